@@ -1,0 +1,41 @@
+using Invector.CharacterController;
+using UnityEngine;
+using UnityEngine.AI;
+ 
+public partial class BasicSuicidePlane : MonoBehaviour
+{
+ 
+    public float lifetime = 60;
+    public GameObject nose;
+    internal vThirdPersonController damageSource;
+    public float spatialBlend = 0.75f;
+    public float audioRange = 10000f;
+ 
+    private Rigidbody rb;
+    private Collider collider;
+ 
+    /// <summary>
+    /// Aims straight at the target and adds a rigidbody without gravity, so the plane does not fall
+    /// on its own.
+    /// </summary>
+    void Start()
+    {
+        transform.LookAt(target);
+ 
+        rb = gameObject.AddComponent<Rigidbody>();
+        rb.useGravity = false;
+ 
+        collider = gameObject.GetComponentInChildren<Collider>();
+    }
+ 
+    public void FaceTarget()
+    {
+        // Y is zeroed so FaceTarget only yaws the plane and keeps it level.
+        Vector3 lookPos = target - transform.position;
+        lookPos.y = 0;
+        Quaternion rotation = Quaternion.LookRotation(lookPos);
+        transform.rotation = rotation;
+    }
+ 
+ 
+}

@@ -1,0 +1,137 @@
+using UnityEngine;
+
+namespace Invector.CharacterController
+{
+    // Different from a simple bullet as this creates an explosion on impact as well as scaling the explosion effect
+
+    public class BasicArtilleryShell : MonoBehaviour
+
+    {
+        /// <summary>
+        /// When set, the shell only shows its explosion effect and deals no damage.
+        /// </summary>
+        public bool actAsEffect;
+
+        [Tooltip("Explosion Effect")]
+        public EffectType explosionEffectType;
+
+        /// <summary>
+        /// Shared by every shell and looked up once, on the first Awake that finds it unset.
+        /// </summary>
+        private static BasicProjectileImpact projectilePool;
+
+
+        private bool exploded;
+
+        [Tooltip("Components")]
+
+        public Rigidbody rb;
+
+        public Collider col;
+
+        [Tooltip("Explosion Variables")]
+        public float damage = 120;
+
+        public float vehicleDamage = 150;
+
+        public float radius = 30;
+
+        /// <summary>
+        /// This is a bit mask that selects only layer 8 for OverlapSphere, not a layer index.
+        /// </summary>
+        private int playerLayerIndex = 1 << 8; // player
+
+        public float explosionEffectScale = 2;
+
+        [HideInInspector]
+        public vThirdPersonController damageSource;
+
+        public void Awake()
+        {
+            InitializeProjectilePool();
+        }
+
+        private static void InitializeProjectilePool()
+        {
+            if (projectilePool == null)
+            {
+                projectilePool = FindObjectOfType<BasicProjectileImpact>();
+            }
+        }
+
+        private void Start()
+        {
+            // Continuous detection keeps a fast shell from passing through thin colliders between
+            // physics steps.
+            rb.collisionDetectionMode = CollisionDetectionMode.Continuous;
+        }
+
+        void Explode()
+        {
+            // Destroy only takes effect at the end of the frame, so this flag stops a second
+            // contact in the same frame from exploding again.
+            exploded = true;
+
+            // The effect's forward axis points straight up.
+            projectilePool.GetEffect(this.explosionEffectType, transform.position, Quaternion.LookRotation(Vector3.up), explosionEffectScale);
+
+            if (!actAsEffect)
+            {
+                BasicExplosion.Explode(gameObject, damage, vehicleDamage, radius, null, Vector3.zero);
+            }
+
+            Destroy(gameObject);
+        }
+
+        void DamageCCs() // any character controllers (human)
+        {
+            Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerIndex);
+
+            foreach (var position in units)
+            {
+                float distance = Mathf.Abs(Vector3.Distance(transform.position, position.gameObject.transform.position));
+                vThirdPersonController cc = position.gameObject.GetComponentInParent<vThirdPersonController>();
+
+                if (cc != null)
+                {
+                    cc.TakeDamage(damage, damageSource);
+                }
+
+                Rigidbody rb = position.GetComponent<Rigidbody>();
+
+                if (rb != null)
+                {
+                    rb.AddExplosionForce(((radius - distance) / radius) * damage * 100, gameObject.transform.position, radius);
+                }
+            }
+        }
+
+        void OnCollisionEnter(Collision other)
+        {
+            if (!exploded)
+            {
+                Explode();
+            }
+        }
+
+        void DamageVehicles()
+        {
+            Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerIndex);
+
+            foreach (var position in units)
+            {
+                var hit = position.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
+
+                if (hit)
+                {
+                    if (!hit.ShouldTakeDamage(damageSource))
+                    {
+                        return;
+                    }
+
+                    hit.Get_Damage(((radius - Vector3.Distance(transform.position, position.transform.position)) / radius), damageSource);
+                }
+            }
+        }
+    }
+}
