@@ -1,0 +1,166 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The Unity player's part: registers the game's scenes, starts the title scene and carries out
+/// typed commands, one a line, printing what a player would see.
+/// </summary>
+public static class Player
+{
+    public const string Usage =
+        "commands: frames N | wait SECONDS | key K | hold K N | mouse DX DY | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
+
+    public static void RegisterScenes()
+    {
+        Engine.RegisterScene(TitleScene.Name, TitleScene.Build);
+        Engine.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
+    }
+
+    public static void Start()
+    {
+        RegisterScenes();
+        Engine.LoadScene(TitleScene.Name);
+    }
+
+    /// <summary>Carries out one command; what it shows goes to output.</summary>
+    public static void Execute(string line, TextWriter output)
+    {
+        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return;
+        string arg1 = words.Length > 1 ? words[1] : null;
+        string arg2 = words.Length > 2 ? words[2] : null;
+        try
+        {
+            switch (words[0])
+            {
+                case "frames": Engine.Run(int.Parse(arg1)); break;
+                case "wait": Engine.RunSeconds(Float(arg1)); break;
+                case "key": Key(arg1, 1); break;
+                case "hold": Key(arg1, int.Parse(arg2)); break;
+                case "mouse":
+                    string[] deltas = (arg1 + " " + arg2).Split(' ');
+                    Input.MoveMouse(Float(deltas[0]), Float(deltas[1]));
+                    Engine.Step();
+                    break;
+                case "click": Click(arg1); break;
+                case "call": Call(arg1, arg2); break;
+                case "set": Set(arg1, arg2 ?? ""); break;
+                case "show": Show(output); break;
+                default: output.WriteLine(Usage); break;
+            }
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
+        {
+            output.WriteLine(e.Message);
+            output.WriteLine(Usage);
+        }
+        catch (Exception e)
+        {
+            // A script's exception is logged and the game goes on, as in Unity.
+            Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
+        }
+    }
+
+    static float Float(string text)
+    {
+        return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+
+    static void Key(string name, int frames)
+    {
+        KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+        Input.Press(key);
+        Engine.Run(frames);
+        Input.Release(key);
+    }
+
+    static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null) throw new ArgumentException("no active object named " + name);
+        return go;
+    }
+
+    static void Click(string name)
+    {
+        GameObject go = Find(name);
+        Button button = go.GetComponent<Button>();
+        if (button == null || !button.isActiveAndEnabled || !button.interactable) throw new ArgumentException(name + " is not an active button");
+        if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(go);
+        button.onClick.Invoke();
+        Engine.Step();
+    }
+
+    static void Call(string target, string arg)
+    {
+        string[] parts = target.Split('.');
+        MonoBehaviour component = Engine.SceneComponents<MonoBehaviour>()
+            .FirstOrDefault(c => c.GetType().Name == parts[0] && c.isActiveAndEnabled);
+        if (component == null) throw new ArgumentException("no active " + parts[0]);
+        MethodInfo method = component.GetType().GetMethods()
+            .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length == (arg == null ? 0 : 1));
+        if (method == null) throw new ArgumentException("no public " + target + " taking " + (arg == null ? "nothing" : "one argument"));
+        object[] args = arg == null ? null : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
+        method.Invoke(component, args);
+        Engine.Step();
+    }
+
+    static object Convert(string text, Type type)
+    {
+        if (type == typeof(string)) return text;
+        if (type == typeof(GameObject)) return Find(text);
+        if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
+        if (type == typeof(bool)) return Bool(text);
+        return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    static bool Bool(string text)
+    {
+        return text == "1" || text.Equals("on", StringComparison.OrdinalIgnoreCase) || bool.Parse(text == "0" || text.Equals("off", StringComparison.OrdinalIgnoreCase) ? "false" : text);
+    }
+
+    static void Set(string name, string value)
+    {
+        GameObject go = Find(name);
+        if (go.GetComponent<InputField>() is InputField field)
+        {
+            field.text = value;
+            field.onEndEdit.Invoke(field.text);
+        }
+        else if (go.GetComponent<Slider>() is Slider slider) slider.value = Float(value);
+        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = Bool(value);
+        else if (go.GetComponent<Dropdown>() is Dropdown dropdown) dropdown.value = Option(dropdown.options.Select(o => o.text).ToList(), value);
+        else if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown tmpDropdown) tmpDropdown.value = Option(tmpDropdown.options.Select(o => o.text).ToList(), value);
+        else throw new ArgumentException(name + " has no input field, slider, toggle or dropdown");
+        Engine.Step();
+    }
+
+    /// <summary>A dropdown's value: the option's index, or the index of the option with that text.</summary>
+    static int Option(System.Collections.Generic.List<string> options, string value)
+    {
+        int index = options.IndexOf(value);
+        return index >= 0 ? index : int.Parse(value);
+    }
+
+    static void Show(TextWriter output)
+    {
+        output.WriteLine("scene: " + Engine.ActiveScene);
+        var panels = Engine.SceneObjects().Where(go => go.name.EndsWith("Panel") && go.activeInHierarchy);
+        output.WriteLine("panels: " + string.Join(", ", panels.Select(go => go.name)));
+        foreach (Graphic text in Engine.SceneComponents<Graphic>())
+        {
+            if (!text.isActiveAndEnabled) continue;
+            string content = text is Text t ? t.text : text is TMP_Text tmp ? tmp.text : null;
+            if (string.IsNullOrEmpty(content)) continue;
+            string label = text.transform.parent == null ? text.name : text.transform.parent.name + "/" + text.name;
+            output.WriteLine(label + ": " + content);
+        }
+    }
+}

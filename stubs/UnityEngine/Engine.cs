@@ -1,0 +1,418 @@
+// The engine stand-in's frame loop: what the Unity player does for a scene. The host (example/ and
+// the tests) registers scene builders, loads a scene and steps frames; this class runs the
+// components' messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable),
+// coroutines, invoked methods and deferred destruction in Unity's order. It is not Unity API.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
+        static readonly List<GameObject> objects = new List<GameObject>();
+        static readonly List<Component> components = new List<Component>();
+        static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+        static string pendingScene;
+        static bool loading;
+        static float fixedAccumulator;
+
+        /// <summary>Seconds of unscaled time that one frame takes.</summary>
+        public static float frameTime = 0.02f;
+
+        /// <summary>Name of the scene that is loaded now.</summary>
+        public static string ActiveScene { get; private set; } = "";
+
+        /// <summary>Set by Application.Quit.</summary>
+        public static bool QuitRequested { get; internal set; }
+
+        /// <summary>How many errors and exceptions have been logged since the start.</summary>
+        public static int ErrorCount
+        {
+            get { return Debug.errorCount; }
+        }
+
+        /// <summary>Runs once each fixed step, after FixedUpdate: the physics and navigation step.</summary>
+        public static event Action FixedStep;
+
+        public static void RegisterScene(string name, Action build)
+        {
+            sceneBuilders[name] = build;
+        }
+
+        internal static bool HasScene(string name)
+        {
+            return name != null && sceneBuilders.ContainsKey(name);
+        }
+
+        internal static void RequestScene(string name)
+        {
+            pendingScene = name;
+        }
+
+        /// <summary>Ends the current scene and builds the named one at once.</summary>
+        public static void LoadScene(string name)
+        {
+            pendingScene = null;
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (go.transform.parent == null) DestroyNow(go);
+            }
+            objects.Clear();
+            components.Clear();
+            destroyQueue.Clear();
+            ActiveScene = name;
+            Time.OnSceneLoaded();
+            loading = true;
+            try
+            {
+                sceneBuilders[name]();
+            }
+            finally
+            {
+                loading = false;
+            }
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (!go.destroyed && go.activeInHierarchy) AwakenComponents(go);
+            }
+        }
+
+        /// <summary>Starts the program over: no scene, time at zero, no input, settings read again.</summary>
+        public static void Reset()
+        {
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (go.transform.parent == null) DestroyNow(go);
+            }
+            objects.Clear();
+            components.Clear();
+            destroyQueue.Clear();
+            pendingScene = null;
+            fixedAccumulator = 0f;
+            ActiveScene = "";
+            QuitRequested = false;
+            Time.Reset();
+            Input.Reset();
+            Cursor.Reset();
+            Screen.Reset();
+            QualitySettings.Reset();
+            PlayerPrefs.Reload();
+        }
+
+        /// <summary>Makes a GameObject that is an asset (a prefab): it is in no scene and runs nothing.</summary>
+        public static GameObject Prefab(string name)
+        {
+            return new GameObject(name, true);
+        }
+
+        /// <summary>Runs one frame.</summary>
+        public static void Step()
+        {
+            if (pendingScene != null) LoadScene(pendingScene);
+            Time.BeginFrame(frameTime);
+            RunStarts();
+            fixedAccumulator += Time.deltaTime;
+            while (Time.fixedDeltaTime > 0f && fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
+            {
+                fixedAccumulator -= Time.fixedDeltaTime;
+                Time.BeginFixed();
+                CallAll("FixedUpdate");
+                if (FixedStep != null) FixedStep();
+                Coroutines.Resume(true);
+                Time.EndFixed();
+            }
+            CallAll("Update");
+            RunInvocations();
+            Coroutines.Resume(false);
+            UpdateEngineComponents();
+            CallAll("LateUpdate");
+            CallAll("OnGUI");
+            ProcessDestroyQueue();
+            Input.EndFrame();
+        }
+
+        public static void Run(int frames)
+        {
+            for (int i = 0; i < frames && !QuitRequested; i++) Step();
+        }
+
+        public static void RunSeconds(float seconds)
+        {
+            Run(Mathf.CeilToInt(seconds / frameTime - 1e-4f));
+        }
+
+        /// <summary>The live GameObjects of the scene, in the order they were made.</summary>
+        public static IEnumerable<GameObject> SceneObjects()
+        {
+            return objects.Where(go => !go.destroyed).ToArray();
+        }
+
+        /// <summary>The live components of the scene, in the order they were made.</summary>
+        public static IEnumerable<T> SceneComponents<T>()
+        {
+            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
+        }
+
+        internal static void Register(GameObject go)
+        {
+            objects.Add(go);
+            foreach (Component c in go.components)
+            {
+                if (!(c is Transform)) components.Add(c);
+            }
+        }
+
+        internal static void ComponentAdded(Component c)
+        {
+            if (c.owner.isAsset) return;
+            components.Add(c);
+            if (!loading && c.owner.activeInHierarchy) Awaken(c);
+        }
+
+        /// <summary>Puts a hierarchy that was built as an asset into the scene and wakes it.</summary>
+        internal static void AddToScene(GameObject root)
+        {
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+            {
+                t.gameObject.isAsset = false;
+                Register(t.gameObject);
+            }
+            if (!loading && root.activeInHierarchy) AwakenComponents(root);
+        }
+
+        static void AwakenComponents(GameObject root)
+        {
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+            {
+                GameObject go = t.gameObject;
+                foreach (Component c in go.components.ToArray())
+                {
+                    if (!go.activeInHierarchy || c.destroyed) continue;
+                    if (!c.awoken) Awaken(c);
+                    else if (c is Behaviour b && b.enabled && !c.enableCalled) CallEnable(c);
+                }
+            }
+        }
+
+        static void Awaken(Component c)
+        {
+            c.awoken = true;
+            c.EngineAwake();
+            if (c is MonoBehaviour) Messages.Call(c, "Awake");
+            if (!c.destroyed && c.owner.activeInHierarchy && (!(c is Behaviour b) || b.enabled)) CallEnable(c);
+        }
+
+        static void CallEnable(Component c)
+        {
+            c.enableCalled = true;
+            c.EngineEnable();
+            if (c is MonoBehaviour) Messages.Call(c, "OnEnable");
+        }
+
+        static void CallDisable(Component c)
+        {
+            c.enableCalled = false;
+            c.EngineDisable();
+            if (c is MonoBehaviour) Messages.Call(c, "OnDisable");
+        }
+
+        internal static void ActiveChanged(GameObject go, bool wasActive)
+        {
+            bool now = go.activeInHierarchy;
+            if (now == wasActive || go.isAsset || loading) return;
+            if (now)
+            {
+                AwakenComponents(go);
+                return;
+            }
+            foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+            {
+                foreach (Component c in t.gameObject.components.ToArray())
+                {
+                    if (c.enableCalled) CallDisable(c);
+                    if (c is MonoBehaviour mb) mb.StopAllCoroutines();
+                }
+            }
+        }
+
+        internal static void ParentChanged(GameObject go, bool wasActive)
+        {
+            if (!go.isAsset && go.transform.root.gameObject.isAsset)
+            {
+                foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+                {
+                    t.gameObject.isAsset = true;
+                    objects.Remove(t.gameObject);
+                    components.RemoveAll(c => c.owner == t.gameObject);
+                }
+                return;
+            }
+            ActiveChanged(go, wasActive);
+        }
+
+        internal static void EnabledChanged(Behaviour b)
+        {
+            if (b.owner == null || b.owner.isAsset || loading || !b.awoken || !b.owner.activeInHierarchy) return;
+            if (b.enabled && !b.enableCalled) CallEnable(b);
+            else if (!b.enabled && b.enableCalled) CallDisable(b);
+        }
+
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        }
+
+        static void ProcessDestroyQueue()
+        {
+            var due = destroyQueue.Where(p => p.Value <= Time.time + 1e-5f).ToArray();
+            destroyQueue.RemoveAll(p => p.Value <= Time.time + 1e-5f);
+            foreach (var p in due) DestroyNow(p.Key);
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj.destroyed) return;
+            if (obj is GameObject go)
+            {
+                foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+                foreach (Component c in go.components.ToArray()) DestroyComponent(c);
+                go.destroyed = true;
+                if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+                objects.Remove(go);
+            }
+            else if (obj is Component c)
+            {
+                if (c is Transform)
+                {
+                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+                    return;
+                }
+                DestroyComponent(c);
+                c.owner.components.Remove(c);
+            }
+            else
+            {
+                obj.destroyed = true;
+            }
+        }
+
+        static void DestroyComponent(Component c)
+        {
+            if (c.enableCalled) CallDisable(c);
+            if (c is MonoBehaviour mb)
+            {
+                mb.StopAllCoroutines();
+                if (c.awoken) Messages.Call(c, "OnDestroy");
+            }
+            c.EngineDestroy();
+            c.destroyed = true;
+            components.Remove(c);
+        }
+
+        static bool Runs(MonoBehaviour mb)
+        {
+            return !mb.destroyed && mb.started && mb.enabled && mb.owner.activeInHierarchy;
+        }
+
+        static void RunStarts()
+        {
+            bool any = true;
+            while (any)
+            {
+                any = false;
+                foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
+                {
+                    if (mb.started || mb.destroyed || !mb.awoken || !mb.enabled || !mb.owner.activeInHierarchy) continue;
+                    mb.started = true;
+                    any = true;
+                    Messages.Call(mb, "Start");
+                }
+            }
+        }
+
+        static void CallAll(string message)
+        {
+            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
+            {
+                if (Runs(mb)) Messages.Call(mb, message);
+            }
+        }
+
+        /// <summary>The engine's own per-frame work (animation, sound, navigation), after the coroutines.</summary>
+        static void UpdateEngineComponents()
+        {
+            foreach (Component c in components.ToArray())
+            {
+                if (c.destroyed || !c.enableCalled && c is Behaviour || !c.owner.activeInHierarchy) continue;
+                c.EngineUpdate();
+            }
+        }
+
+        static void RunInvocations()
+        {
+            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
+            {
+                if (mb.destroyed || !mb.owner.activeInHierarchy) continue;
+                foreach (Invocation call in mb.invocations.ToArray())
+                {
+                    if (Time.time < call.dueTime || !mb.invocations.Contains(call)) continue;
+                    if (call.repeatRate > 0f) call.dueTime += call.repeatRate;
+                    else mb.invocations.Remove(call);
+                    Messages.Call(mb, call.methodName);
+                }
+            }
+        }
+    }
+
+    /// <summary>Finds and calls message methods by name, private ones too, as Unity does.</summary>
+    internal static class Messages
+    {
+        static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
+
+        public static MethodInfo Find(Type type, string name)
+        {
+            if (cache.TryGetValue((type, name), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
+                if (found != null) break;
+            }
+            cache[(type, name)] = found;
+            return found;
+        }
+
+        public static bool Call(Component target, string name, object arg = null)
+        {
+            MethodInfo method = Find(target.GetType(), name);
+            if (method == null) return false;
+            object[] args = method.GetParameters().Length == 0 ? null : new[] { arg };
+            try
+            {
+                method.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+            }
+            return true;
+        }
+
+        public static bool Send(GameObject go, string name, object arg, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            {
+                received |= Call(mb, name, arg);
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + name + " has no receiver!");
+            }
+            return received;
+        }
+    }
+}
