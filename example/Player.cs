@@ -49,7 +49,7 @@ public static class Player
                     Input.MoveMouse(Float(deltas[0]), Float(deltas[1]));
                     Engine.Step();
                     break;
-                case "click": Click(arg1); break;
+                case "click": Click(line.Trim().Substring(5).Trim()); break;
                 case "call": Call(arg1, arg2); break;
                 case "set": Set(arg1, arg2 ?? ""); break;
                 case "show": Show(output); break;
@@ -81,18 +81,19 @@ public static class Player
         Input.Release(key);
     }
 
-    static GameObject Find(string name)
+    /// <summary>The first active object of that name that has the component, or any active one of that name.</summary>
+    static GameObject Find(string name, Type component = null)
     {
-        GameObject go = GameObject.Find(name);
-        if (go == null) throw new ArgumentException("no active object named " + name);
+        GameObject go = Engine.SceneObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy && (component == null || o.GetComponent(component) != null));
+        if (go == null) throw new ArgumentException("no active " + (component == null ? "object" : component.Name) + " named " + name);
         return go;
     }
 
     static void Click(string name)
     {
-        GameObject go = Find(name);
+        GameObject go = Find(name, typeof(Button));
         Button button = go.GetComponent<Button>();
-        if (button == null || !button.isActiveAndEnabled || !button.interactable) throw new ArgumentException(name + " is not an active button");
+        if (!button.enabled || !button.interactable) throw new ArgumentException(name + " is not an active button");
         if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(go);
         button.onClick.Invoke();
         Engine.Step();
@@ -116,7 +117,7 @@ public static class Player
     {
         if (type == typeof(string)) return text;
         if (type == typeof(GameObject)) return Find(text);
-        if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
+        if (typeof(Component).IsAssignableFrom(type)) return Find(text, type).GetComponent(type);
         if (type == typeof(bool)) return Bool(text);
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
@@ -128,7 +129,7 @@ public static class Player
 
     static void Set(string name, string value)
     {
-        GameObject go = Find(name);
+        GameObject go = Find(name, typeof(Selectable));
         if (go.GetComponent<InputField>() is InputField field)
         {
             field.text = value;

@@ -80,6 +80,7 @@ public static class SceneKit
     public static InputField Field(string name, Transform parent, UnityAction<string> onEndEdit = null)
     {
         InputField field = Obj(name, parent).AddComponent<InputField>();
+        field.textComponent = Label("Text", field.transform, "");
         if (onEndEdit != null) field.onEndEdit.AddListener(onEndEdit);
         return field;
     }

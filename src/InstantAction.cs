@@ -126,6 +126,13 @@ public class InstantAction : MonoBehaviour {
     PopulateMapButtons();
     DisableBotCountWarningPanel();
     LoadAllPresets();
+    LoadReverseMode();
+    LoadTeam0HasArtillery();
+    LoadTeam1HasArtillery();
+    LoadTeam0HasVehicles();
+    LoadTeam1HasVehicles();
+    LoadTeam0SpecialAbility();
+    LoadTeam1SpecialAbility();
   }
 
   /// <summary>

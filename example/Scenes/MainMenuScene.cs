@@ -53,6 +53,8 @@ public static class MainMenuScene
         mainMenuButton.gameObject.AddComponent<DeleteMainMenuButtonOnMainMenu>().mainMenu = menu;
         menu.mainMenuButton = mainMenuButton.gameObject;
 
+        menu.fadeOverlay = FadeOverlay(canvas.transform, out menu.fadeAnimator);
+        InstantActionPanel.Build(menu.instantActionPanel, buttons, menu.fadeOverlay, menu.fadeAnimator);
         Button("CloseInstantActionButton", menu.instantActionPanel.transform, "Back", menu.CloseInstantActionPanel);
 
         Transform types = menu.typesOfSettingsPanel.transform;
@@ -68,7 +70,6 @@ public static class MainMenuScene
         Label("CreditsText", menu.creditsPanel.transform, "Made by the game's developers.");
         Button("CloseCreditsButton", menu.creditsPanel.transform, "Back", menu.CloseCreditsPanel);
 
-        menu.fadeOverlay = FadeOverlay(canvas.transform, out menu.fadeAnimator);
         menu.fadeOverlay.gameObject.SetActive(false);
     }
 

@@ -180,6 +180,9 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
+        /// <summary>The text that shows the field's content.</summary>
+        public Text textComponent { get; set; }
+
         public string text
         {
             get { return content; }
@@ -188,6 +191,7 @@ namespace UnityEngine.UI
                 string next = value ?? "";
                 if (next == content) return;
                 content = next;
+                if (textComponent != null) textComponent.text = content;
                 onValueChanged.Invoke(content);
             }
         }

@@ -152,11 +152,14 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
+        internal static int? reportedFrequency;
+
         /// <summary>The processor's clock in MHz as this machine reports it, or 0 where it can't be read.</summary>
         public static int processorFrequency
         {
             get
             {
+                if (reportedFrequency.HasValue) return reportedFrequency.Value;
                 try
                 {
                     string max = "/sys/devices/system/cpu/cpu0/cpufreq/cpuinfo_max_freq";

@@ -99,7 +99,14 @@ namespace UnityEngine
             Cursor.Reset();
             Screen.Reset();
             QualitySettings.Reset();
+            SystemInfo.reportedFrequency = null;
             PlayerPrefs.Reload();
+        }
+
+        /// <summary>Host: the processor clock that SystemInfo reports from now on, in place of this machine's.</summary>
+        public static void SetProcessorFrequency(int mhz)
+        {
+            SystemInfo.reportedFrequency = mhz;
         }
 
         /// <summary>Makes a GameObject that is an asset (a prefab): it is in no scene and runs nothing.</summary>

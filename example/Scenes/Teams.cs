@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// The team prefabs that the Instant Action panel and the map scenes share: each team's name,
+/// side and icon. The soldiers of each team are added to these prefabs by the match scenes.
+/// </summary>
+public static class Teams
+{
+    public static BasicTeamPrefabsContainer Build()
+    {
+        BasicTeamPrefabsContainer container = SceneKit.Obj("Teams").AddComponent<BasicTeamPrefabsContainer>();
+        container.allTeamPrefabs = new System.Collections.Generic.List<BasicTeamPrefab>
+        {
+            Team("Americans", OwnerEnum.Owner.ALLIED, 0),
+            Team("Germans", OwnerEnum.Owner.AXIS, 1),
+            Team("British", OwnerEnum.Owner.ALLIED, 0),
+            Team("Italians", OwnerEnum.Owner.AXIS, 1)
+        };
+        return container;
+    }
+
+    static BasicTeamPrefab Team(string name, OwnerEnum.Owner owner, int id)
+    {
+        BasicTeamPrefab team = Engine.Prefab(name).AddComponent<BasicTeamPrefab>();
+        team.teamName = name;
+        team.teamOwner = owner;
+        team.teamId = id;
+        team.teamIcon = new Sprite { name = name + "Icon" };
+        return team;
+    }
+}
