@@ -15,6 +15,10 @@ public partial class AirplaneBombingRun : MonoBehaviour
     public float pullUpSpeed = 10;
     public float bombDropDelay = 0.1f;
     public int bombCount = 5;
+    [Tooltip("Flying speed, metres per second")]
+    public float speed = 100f;
+    [HideInInspector]
+    public Vector3 target;
  
     private Rigidbody rb;
     private Rigidbody bombRb;
@@ -45,6 +49,15 @@ public partial class AirplaneBombingRun : MonoBehaviour
         CheckIfWithinBombDropDistance();
  
         FlyUpwardAfterBombdrop();
+    }
+
+    /// <summary>
+    /// Flies along the nose at speed, coming down to 40 above the target before the drop.
+    /// </summary>
+    void FixedUpdate()
+    {
+        FlyDownwardBeforeBombDrop();
+        rb.velocity = transform.forward * speed;
     }
  
     private void FlyDownwardBeforeBombDrop()

@@ -21,6 +21,8 @@ public partial class BasicFlames : MonoBehaviour
 
     private bool playing = false;
 
+    private Vector3 origin;
+
     void Awake()
     {
         source = gameObject.GetComponent<AudioSource>();
@@ -42,6 +44,28 @@ public partial class BasicFlames : MonoBehaviour
         KillOverDistanceIfNotPlaying();
 
         ScaleDown();
+    }
+
+    /// <summary>
+    /// As a bullet does: a flame that has caught on nothing 3 seconds after SetFire goes back to
+    /// its pool or is destroyed.
+    /// </summary>
+    private void LateUpdate()
+    {
+        if (!playing && Time.time > fireTime + 3f)
+        {
+            if (shouldPool)
+                ReturnToPool();
+            else
+                Destroy(gameObject);
+        }
+    }
+
+    private void ReturnToPool()
+    {
+        rb.velocity = Vector3.zero;
+        gameObject.transform.parent = parentTransform;
+        gameObject.SetActive(false);
     }
 
     void KillOverDistanceIfNotPlaying()

@@ -116,7 +116,7 @@ public class BasicProjectileImpact : MonoBehaviour
         }
     }
 
-    public GameObject GetEffect(EffectType typeOfExplosion, Vector3 position, Quaternion rotation, float scale)
+    public GameObject GetEffect(EffectType typeOfExplosion, Vector3 position, Quaternion rotation, float scale = 1f)
     {
         GameObject particleEffect = null;
         EffectKey effectKey = null;

@@ -10,9 +10,40 @@ public partial class BasicSuicidePlane : MonoBehaviour
     internal vThirdPersonController damageSource;
     public float spatialBlend = 0.75f;
     public float audioRange = 10000f;
+    [Tooltip("Flying speed, metres per second")]
+    public float speed = 100f;
+    [HideInInspector]
+    public Vector3 target;
  
     private Rigidbody rb;
     private Collider collider;
+    private bool armed = false;
+
+    void Awake()
+    {
+        Destroy(gameObject, lifetime);
+        foreach (AudioSource source in GetComponentsInChildren<AudioSource>(true))
+        {
+            source.spatialBlend = spatialBlend;
+            source.maxDistance = audioRange;
+        }
+    }
+
+    /// <summary>
+    /// Dives along the nose, which Start pointed at the target. BasicExplodeOnCollision on the
+    /// plane blows it up on impact and credits the kills to damageSource.
+    /// </summary>
+    void Update()
+    {
+        if (!armed)
+        {
+            armed = true;
+            BasicExplodeOnCollision explosive = GetComponentInChildren<BasicExplodeOnCollision>();
+            if (explosive != null)
+                explosive.damageSource = damageSource;
+        }
+        rb.velocity = transform.forward * speed;
+    }
  
     /// <summary>
     /// Aims straight at the target and adds a rigidbody without gravity, so the plane does not fall

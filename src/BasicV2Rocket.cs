@@ -14,10 +14,40 @@ public partial class BasicV2Rocket : MonoBehaviour
     public AudioSource pyschologicalSfx;
     public float spatialBlend = 0.75f;
     public float audioRange = 10000f;
+    [Tooltip("Flying speed, metres per second")]
+    public float speed = 150f;
+    [HideInInspector]
+    public Vector3 target;
  
     private bool playedPyschoSFX = false;
     private Rigidbody rb;
     private Collider collider;
+    private Vector3 levelTargetPos;
+    private bool diving = false;
+
+    void Awake()
+    {
+        Destroy(gameObject, lifetime);
+        foreach (AudioSource source in GetComponentsInChildren<AudioSource>(true))
+        {
+            source.spatialBlend = spatialBlend;
+            source.maxDistance = audioRange;
+        }
+    }
+
+    /// <summary>
+    /// Flies level towards the point above the target, then, from turnToTargetDistance on (when
+    /// the nose starts turning), straight at the target.
+    /// </summary>
+    void FixedUpdate()
+    {
+        if (rb == null)
+            return;
+        if (!diving && Vector3.Distance(transform.position, levelTargetPos) <= turnToTargetDistance)
+            diving = true;
+        Vector3 aimPoint = diving ? target : levelTargetPos;
+        rb.velocity = (aimPoint - transform.position).normalized * speed;
+    }
  
     void Start()
     {

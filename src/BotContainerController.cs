@@ -187,4 +187,31 @@ public class BotContainerController : MonoBehaviour
         // normal bot movement.
         sniperSpotContainer = FindObjectOfType<SniperSpotContainer>();
     }
+
+    /// <summary>
+    /// The spawn points of a team's objectives, which are the objectives' children. When more bots
+    /// wait than this, ConquestGameMode spawns them by index and adds spawn points.
+    /// </summary>
+    internal int GetTotalSpawnPointsAvailableForTeam0()
+    {
+        return CountSpawnPoints(team0Objectives);
+    }
+
+    internal int GetTotalSpawnPointsAvailableForTeam1()
+    {
+        return CountSpawnPoints(team1Objectives);
+    }
+
+    private static int CountSpawnPoints(List<BasicObjective> objectives)
+    {
+        int total = 0;
+        foreach (BasicObjective objective in objectives)
+        {
+            if (objective != null)
+            {
+                total += objective.transform.childCount;
+            }
+        }
+        return total;
+    }
 }

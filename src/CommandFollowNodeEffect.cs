@@ -6,6 +6,7 @@ public partial class CommandFollowNodeEffect : MonoBehaviour
 {
     MeshRenderer meshRenderer;
     public float speed = 10f;
+    private Vector3 targetScale;
 
     private void Awake()
     {

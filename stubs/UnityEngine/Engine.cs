@@ -34,7 +34,7 @@ namespace UnityEngine
             get { return Debug.errorCount; }
         }
 
-        /// <summary>Runs once each fixed step, after FixedUpdate: the physics and navigation step.</summary>
+        /// <summary>Runs once each fixed step, after FixedUpdate and the physics step: the navigation step.</summary>
         public static event Action FixedStep;
 
         public static void RegisterScene(string name, Action build)
@@ -90,6 +90,7 @@ namespace UnityEngine
             objects.Clear();
             components.Clear();
             destroyQueue.Clear();
+            PhysicsWorld.Reset();
             pendingScene = null;
             fixedAccumulator = 0f;
             ActiveScene = "";
@@ -101,6 +102,12 @@ namespace UnityEngine
             QualitySettings.Reset();
             SystemInfo.reportedFrequency = null;
             PlayerPrefs.Reload();
+        }
+
+        /// <summary>Host: names a layer (0 to 31), as the project's layer settings do; LayerMask looks names up here.</summary>
+        public static void SetLayerName(int layer, string name)
+        {
+            PhysicsLayers.SetName(layer, name);
         }
 
         /// <summary>Host: the processor clock that SystemInfo reports from now on, in place of this machine's.</summary>
@@ -127,6 +134,7 @@ namespace UnityEngine
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.BeginFixed();
                 CallAll("FixedUpdate");
+                PhysicsWorld.Step(Time.fixedDeltaTime);
                 if (FixedStep != null) FixedStep();
                 Coroutines.Resume(true);
                 Time.EndFixed();
@@ -199,7 +207,7 @@ namespace UnityEngine
                 {
                     if (!go.activeInHierarchy || c.destroyed) continue;
                     if (!c.awoken) Awaken(c);
-                    else if (c is Behaviour b && b.enabled && !c.enableCalled) CallEnable(c);
+                    else if ((!(c is Behaviour b) || b.enabled) && !c.enableCalled) CallEnable(c);
                 }
             }
         }

@@ -117,7 +117,12 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return FindAll(type).ToArray();
+            Object[] found = FindAll(type).ToArray();
+            if (!typeof(Object).IsAssignableFrom(type) || type == typeof(Object)) return found;
+            // As in Unity, the array is of the requested type, so that it can be cast to T[].
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
         }
 
         static IEnumerable<Object> FindAll(Type type)

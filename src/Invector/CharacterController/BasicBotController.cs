@@ -151,6 +151,9 @@ namespace Invector.CharacterController
 		private GameObject defenseMoveTarget;
 		private GameObject fallBackWhenHurtPosition;
 		private float originalSpeed;
+		private Vector3 prevSpineRotation;
+		private Vector3 previousMoveTargetPosition;
+		internal BasicObjective assignedObjective;
 		#endregion
 		#region Initalization
 		public virtual void Awake()

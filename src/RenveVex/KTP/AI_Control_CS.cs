@@ -60,6 +60,7 @@ namespace RenveVex.KTP
 		private Transform parentTransform;
 		private NavMeshAgent navAgent;
 		private Transform navAgentTransform;
+		private Vector3[] wayPoints;
 		private int nextWayPoint = -1;
 		private float setDestCount;
 		private float searchingCount;

@@ -7,6 +7,8 @@ namespace RenveVex.PTS
     {
         private Transform thisTransform;
         private Transform childTransform;
+        private Vector3 currentAngles;
+        private Vector3 currentChildPos;
 
         private void Awake()
         {

@@ -11,6 +11,7 @@ namespace RenveVex.PTS
 		public float Return_Speed = 0.05f;
 		private bool isSmall;
 		private Transform thisTransform;
+		private Vector3 currentScale;
 
 		void Awake ()
 		{

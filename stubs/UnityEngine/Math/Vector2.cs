@@ -17,8 +17,9 @@ namespace UnityEngine
 
         public static Vector2 up => new Vector2(0f, 1f);
 
-        // Not used by the scripts; for the rest of the engine stand-in.
-        internal static Vector2 zero => new Vector2(0f, 0f);
+        public static Vector2 zero => new Vector2(0f, 0f);
+
+        public float magnitude => MathF.Sqrt(x * x + y * y);
 
         public static float Distance(Vector2 a, Vector2 b)
         {
