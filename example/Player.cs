@@ -17,10 +17,22 @@ public static class Player
     public const string Usage =
         "commands: frames N | wait SECONDS | key K | hold K N | mouse DX DY | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
 
+    /// <summary>The project's layers: soldiers are on "Player"; 9 to 11 are the tank kit's, set up by Game_Controller_CS.</summary>
+    static readonly string[] layers =
+    {
+        null, null, null, null, null, null, null, null,
+        "Player", "Tank Wheels", "Tank Reinforce", "Tank Body", "Smoke", "Run Over", "Bullet", "Sightline"
+    };
+
     public static void RegisterScenes()
     {
+        for (int i = 0; i < layers.Length; i++)
+        {
+            if (layers[i] != null) Engine.SetLayerName(i, layers[i]);
+        }
         Engine.RegisterScene(TitleScene.Name, TitleScene.Build);
         Engine.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
+        MatchScene.Register();
     }
 
     public static void Start()
@@ -163,5 +175,6 @@ public static class Player
             string label = text.transform.parent == null ? text.name : text.transform.parent.name + "/" + text.name;
             output.WriteLine(label + ": " + content);
         }
+        foreach (string item in Ticker.Ticker.LiveItems) output.WriteLine("feed: " + item);
     }
 }

@@ -1169,7 +1169,8 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
         if (updateText != string.Empty)
         {
             this.botContainer.playerUI.UpdateObjectiveForSeconds(updateText, 5.0f);
-            this.botContainer.respawnUI.UpdateObjectiveForSeconds(updateText, 5.0f);
+            if (this.botContainer.respawnUI.gameObject.activeSelf)
+                this.botContainer.respawnUI.UpdateObjectiveForSeconds(updateText, 5.0f);
         }
     }
 

@@ -95,8 +95,10 @@ public class FrontEndTests : Game
         int errors = Engine.ErrorCount;
         Run("click TrainingButton", "wait 1.1");
         Assert.Equal(1, PlayerPrefs.GetInt("Team", 0));
-        Assert.Equal(errors + 1, Engine.ErrorCount);
+        Assert.Equal(MainMenuScene.TrainingSceneName, Engine.ActiveScene);
+        Assert.Equal(errors, Engine.ErrorCount);
 
+        Restart(MainMenuScene.Name);
         Run("click QuitButton");
         Assert.True(Engine.QuitRequested);
     }

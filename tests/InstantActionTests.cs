@@ -54,7 +54,8 @@ public class InstantActionTests : Game
         Assert.Equal(1, PlayerPrefs.GetInt("reverseTeams", 0));
         Assert.Equal(3f, PlayerPrefs.GetFloat("team1AggressivenessMultiplier", 0f));
         Assert.Equal("British", PlayerPrefs.GetString("selectedTeam0", ""));
-        Assert.Equal(errors + 1, Engine.ErrorCount);
+        Assert.Equal("Airfield", Engine.ActiveScene);
+        Assert.Equal(errors, Engine.ErrorCount);
     }
 
     [Fact]

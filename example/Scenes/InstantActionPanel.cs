@@ -18,16 +18,18 @@ public static class InstantActionPanel
         new[] { "ForestCrossing", "Forest Crossing", "A crossroads in a dense forest.", "16 vs 16, no Axis tanks" }
     };
 
-    public static void Build(GameObject panel, GameObject mainMenuPanel, Image fadeOverlay, Animator fadeAnimator)
+    /// <summary>holder (null in the main menu scene) keeps the teams and maps objects of a prefab copy.</summary>
+    public static void Build(GameObject panel, GameObject mainMenuPanel, Image fadeOverlay, Animator fadeAnimator, Transform holder = null)
     {
         Transform p = panel.transform;
         InstantAction ia = panel.AddComponent<InstantAction>();
         ia.allAvailableTeams = Teams.Build();
+        if (holder != null) ia.allAvailableTeams.transform.SetParent(holder, false);
         ia.mainMenuPanel = mainMenuPanel;
         ia.fadeOverlay = fadeOverlay;
         ia.fadeAnimator = fadeAnimator;
         ia.demoScenes = new List<SceneWrapper>();
-        ia.scenes = BuildMaps(ia.allAvailableTeams.allTeamPrefabs);
+        ia.scenes = BuildMaps(ia.allAvailableTeams.allTeamPrefabs, holder);
 
         ia.mapSelectScrollView = ScrollView("MapSelectScrollView", p);
         ia.presetsScrollView = ScrollView("PresetsScrollView", p);
@@ -80,9 +82,9 @@ public static class InstantActionPanel
         Button("DeployButton", p, "Deploy", ia.OnDeployButtonClick);
     }
 
-    static List<SceneWrapper> BuildMaps(List<BasicTeamPrefab> teams)
+    static List<SceneWrapper> BuildMaps(List<BasicTeamPrefab> teams, Transform holder)
     {
-        GameObject maps = Obj("Maps");
+        GameObject maps = Obj("Maps", holder);
         var wrappers = new List<SceneWrapper>();
         foreach (string[] map in Maps)
         {

@@ -23,10 +23,31 @@ public static class MainMenuScene
         MainMenuBackgroundSelector selector = backgrounds.AddComponent<MainMenuBackgroundSelector>();
         for (int i = 1; i <= 3; i++) selector.mainMenuBackgrounds.Add(Obj("Background" + i, backgrounds.transform));
 
+        BuildMenu(canvas, null, true);
+    }
+
+    /// <summary>
+    /// The main menu's prefab (its canvas with the menu, the panels and the settings menus), which
+    /// a match uses as its pause menu and for the end screen's next-battle settings. Its "Main
+    /// Menu" button stays: only the main menu scene removes it.
+    /// </summary>
+    public static GameObject Prefab()
+    {
+        GameObject canvas = Engine.Prefab("MainMenuCanvas");
+        canvas.AddComponent<RectTransform>();
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<CanvasScaler>();
+        BuildMenu(canvas, canvas.transform, false);
+        return canvas;
+    }
+
+    /// <summary>The menu on its canvas; holder (null in the scene) keeps the objects that sit beside the canvas.</summary>
+    static void BuildMenu(GameObject canvas, Transform holder, bool onMainMenu)
+    {
         AudioMixer mixer = new AudioMixer { name = "MasterMixer" };
         foreach (string parameter in new[] { "Master_Volume", "SE_Volume", "Music_Volume" }) mixer.Expose(parameter, 0f);
 
-        MainMenu menu = Obj("MainMenu").AddComponent<MainMenu>();
+        MainMenu menu = Obj("MainMenu", holder).AddComponent<MainMenu>();
         menu.updateNewsURL = "https://example.com/news";
         menu.discordInviteURL = "https://example.com/discord";
         menu.mainMenuScene = SceneRef(Name);
@@ -50,11 +71,11 @@ public static class MainMenuScene
         Button("WorkshopUploadButton", buttons.transform, "Upload To Workshop", menu.OnWorkshopUploadButton);
         Button("QuitButton", buttons.transform, "Quit", menu.OnQuitButtonClick);
         Button mainMenuButton = Button("MainMenuButton", buttons.transform, "Main Menu", menu.OnMainMenuClick);
-        mainMenuButton.gameObject.AddComponent<DeleteMainMenuButtonOnMainMenu>().mainMenu = menu;
+        if (onMainMenu) mainMenuButton.gameObject.AddComponent<DeleteMainMenuButtonOnMainMenu>().mainMenu = menu;
         menu.mainMenuButton = mainMenuButton.gameObject;
 
         menu.fadeOverlay = FadeOverlay(canvas.transform, out menu.fadeAnimator);
-        InstantActionPanel.Build(menu.instantActionPanel, buttons, menu.fadeOverlay, menu.fadeAnimator);
+        InstantActionPanel.Build(menu.instantActionPanel, buttons, menu.fadeOverlay, menu.fadeAnimator, holder);
         Button("CloseInstantActionButton", menu.instantActionPanel.transform, "Back", menu.CloseInstantActionPanel);
 
         Transform types = menu.typesOfSettingsPanel.transform;

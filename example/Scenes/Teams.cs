@@ -2,11 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// The team prefabs that the Instant Action panel and the map scenes share: each team's name,
-/// side and icon. The soldiers of each team are added to these prefabs by the match scenes.
+/// side and icon. In the map scenes each team prefab also lists its soldier prefabs; the main menu
+/// only shows the teams, so it builds them without soldiers.
 /// </summary>
 public static class Teams
 {
-    public static BasicTeamPrefabsContainer Build()
+    public static BasicTeamPrefabsContainer Build(bool withSoldiers = false)
     {
         BasicTeamPrefabsContainer container = SceneKit.Obj("Teams").AddComponent<BasicTeamPrefabsContainer>();
         container.allTeamPrefabs = new System.Collections.Generic.List<BasicTeamPrefab>
@@ -16,6 +17,10 @@ public static class Teams
             Team("British", OwnerEnum.Owner.ALLIED, 0),
             Team("Italians", OwnerEnum.Owner.AXIS, 1)
         };
+        if (withSoldiers)
+        {
+            foreach (BasicTeamPrefab team in container.allTeamPrefabs) team.teamPrefabs = Soldiers.Build(team);
+        }
         return container;
     }
 

@@ -146,6 +146,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool started;
+        [NonSerialized] internal bool listedAsInvoker;
         [NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         [NonSerialized] internal readonly List<Invocation> invocations = new List<Invocation>();
 
@@ -201,11 +202,13 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             invocations.Add(new Invocation(methodName, Time.time + time, -1f));
+            Engine.NoteInvocations(this);
         }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             invocations.Add(new Invocation(methodName, Time.time + time, repeatRate));
+            Engine.NoteInvocations(this);
         }
 
         public void CancelInvoke()

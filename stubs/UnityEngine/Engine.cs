@@ -15,6 +15,16 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Component> components = new List<Component>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+        // What each phase of the frame visits, kept as components come and go (so that a frame does
+        // not scan every component): the behaviours that have each per-frame message, those not
+        // started yet, those with invoked methods, and the engine's own components that update.
+        static readonly string[] frameMessages = { "FixedUpdate", "Update", "LateUpdate", "OnGUI" };
+        static readonly List<MessageTarget>[] messageTargets = { new List<MessageTarget>(), new List<MessageTarget>(), new List<MessageTarget>(), new List<MessageTarget>() };
+        static readonly List<MonoBehaviour> unstarted = new List<MonoBehaviour>();
+        static readonly List<MonoBehaviour> invokers = new List<MonoBehaviour>();
+        static readonly List<Component> engineUpdaters = new List<Component>();
+        static readonly Dictionary<Type, bool> updatesInEngine = new Dictionary<Type, bool>();
+        static bool listsNeedCompact;
         static string pendingScene;
         static bool loading;
         static float fixedAccumulator;
@@ -61,7 +71,7 @@ namespace UnityEngine
                 if (go.transform.parent == null) DestroyNow(go);
             }
             objects.Clear();
-            components.Clear();
+            ClearComponents();
             destroyQueue.Clear();
             ActiveScene = name;
             Time.OnSceneLoaded();
@@ -88,7 +98,7 @@ namespace UnityEngine
                 if (go.transform.parent == null) DestroyNow(go);
             }
             objects.Clear();
-            components.Clear();
+            ClearComponents();
             destroyQueue.Clear();
             PhysicsWorld.Reset();
             pendingScene = null;
@@ -126,6 +136,7 @@ namespace UnityEngine
         public static void Step()
         {
             if (pendingScene != null) LoadScene(pendingScene);
+            CompactLists();
             Time.BeginFrame(frameTime);
             RunStarts();
             fixedAccumulator += Time.deltaTime;
@@ -133,18 +144,18 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.BeginFixed();
-                CallAll("FixedUpdate");
+                CallAll(0);
                 PhysicsWorld.Step(Time.fixedDeltaTime);
                 if (FixedStep != null) FixedStep();
                 Coroutines.Resume(true);
                 Time.EndFixed();
             }
-            CallAll("Update");
+            CallAll(1);
             RunInvocations();
             Coroutines.Resume(false);
             UpdateEngineComponents();
-            CallAll("LateUpdate");
-            CallAll("OnGUI");
+            CallAll(2);
+            CallAll(3);
             ProcessDestroyQueue();
             Input.EndFrame();
         }
@@ -162,13 +173,13 @@ namespace UnityEngine
         /// <summary>The live GameObjects of the scene, in the order they were made.</summary>
         public static IEnumerable<GameObject> SceneObjects()
         {
-            return objects.Where(go => !go.destroyed).ToArray();
+            return objects.Where(go => !go.destroyed && !go.isAsset).ToArray();
         }
 
         /// <summary>The live components of the scene, in the order they were made.</summary>
         public static IEnumerable<T> SceneComponents<T>()
         {
-            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
+            return components.Where(c => !Gone(c)).OfType<T>().ToArray();
         }
 
         internal static void Register(GameObject go)
@@ -176,15 +187,79 @@ namespace UnityEngine
             objects.Add(go);
             foreach (Component c in go.components)
             {
-                if (!(c is Transform)) components.Add(c);
+                if (!(c is Transform)) Track(c);
             }
         }
 
         internal static void ComponentAdded(Component c)
         {
             if (c.owner.isAsset) return;
-            components.Add(c);
+            Track(c);
             if (!loading && c.owner.activeInHierarchy) Awaken(c);
+        }
+
+        /// <summary>A component joins the scene: it goes on the lists of the frame phases that concern it.</summary>
+        static void Track(Component c)
+        {
+            components.Add(c);
+            if (c is MonoBehaviour mb)
+            {
+                if (!mb.started) unstarted.Add(mb);
+                for (int i = 0; i < frameMessages.Length; i++)
+                {
+                    MessageTarget target = MessageTarget.For(mb, frameMessages[i]);
+                    if (target != null) messageTargets[i].Add(target);
+                }
+                if (mb.invocations.Count > 0) NoteInvocations(mb);
+            }
+            if (UpdatesInEngine(c.GetType())) engineUpdaters.Add(c);
+        }
+
+        static bool UpdatesInEngine(Type type)
+        {
+            if (!updatesInEngine.TryGetValue(type, out bool updates))
+            {
+                MethodInfo method = type.GetMethod("EngineUpdate", BindingFlags.Instance | BindingFlags.NonPublic);
+                updates = method != null && method.DeclaringType != typeof(Component);
+                updatesInEngine[type] = updates;
+            }
+            return updates;
+        }
+
+        /// <summary>The behaviour has methods to invoke; RunInvocations visits it until it has none.</summary>
+        internal static void NoteInvocations(MonoBehaviour mb)
+        {
+            if (mb.listedAsInvoker || mb.owner == null || mb.owner.isAsset) return;
+            mb.listedAsInvoker = true;
+            invokers.Add(mb);
+        }
+
+        static bool Gone(Component c)
+        {
+            return c.destroyed || c.owner == null || c.owner.isAsset;
+        }
+
+        static void ClearComponents()
+        {
+            components.Clear();
+            foreach (List<MessageTarget> list in messageTargets) list.Clear();
+            unstarted.Clear();
+            foreach (MonoBehaviour mb in invokers) mb.listedAsInvoker = false;
+            invokers.Clear();
+            engineUpdaters.Clear();
+            listsNeedCompact = false;
+        }
+
+        /// <summary>Drops the components that were destroyed or moved into an asset since the last frame.</summary>
+        static void CompactLists()
+        {
+            if (!listsNeedCompact) return;
+            listsNeedCompact = false;
+            objects.RemoveAll(go => go.destroyed || go.isAsset);
+            components.RemoveAll(Gone);
+            foreach (List<MessageTarget> list in messageTargets) list.RemoveAll(t => Gone(t.behaviour));
+            unstarted.RemoveAll(Gone);
+            engineUpdaters.RemoveAll(Gone);
         }
 
         /// <summary>Puts a hierarchy that was built as an asset into the scene and wakes it.</summary>
@@ -260,8 +335,7 @@ namespace UnityEngine
                 foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
                 {
                     t.gameObject.isAsset = true;
-                    objects.Remove(t.gameObject);
-                    components.RemoveAll(c => c.owner == t.gameObject);
+                    listsNeedCompact = true;
                 }
                 return;
             }
@@ -296,7 +370,7 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToArray()) DestroyComponent(c);
                 go.destroyed = true;
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
-                objects.Remove(go);
+                listsNeedCompact = true;
             }
             else if (obj is Component c)
             {
@@ -324,12 +398,12 @@ namespace UnityEngine
             }
             c.EngineDestroy();
             c.destroyed = true;
-            components.Remove(c);
+            listsNeedCompact = true;
         }
 
         static bool Runs(MonoBehaviour mb)
         {
-            return !mb.destroyed && mb.started && mb.enabled && mb.owner.activeInHierarchy;
+            return !mb.destroyed && mb.started && mb.enabled && !mb.owner.isAsset && mb.owner.activeInHierarchy;
         }
 
         static void RunStarts()
@@ -338,39 +412,50 @@ namespace UnityEngine
             while (any)
             {
                 any = false;
-                foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
+                // Start may make new behaviours; they are appended and started in this pass.
+                for (int i = 0; i < unstarted.Count; i++)
                 {
-                    if (mb.started || mb.destroyed || !mb.awoken || !mb.enabled || !mb.owner.activeInHierarchy) continue;
+                    MonoBehaviour mb = unstarted[i];
+                    if (mb.started || Gone(mb) || !mb.awoken || !mb.enabled || !mb.owner.activeInHierarchy) continue;
                     mb.started = true;
                     any = true;
                     Messages.Call(mb, "Start");
                 }
+                unstarted.RemoveAll(mb => mb.started || Gone(mb));
             }
         }
 
-        static void CallAll(string message)
+        static void CallAll(int message)
         {
-            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
+            List<MessageTarget> targets = messageTargets[message];
+            // Behaviours made during this pass have not started, so they are not called this frame.
+            int count = targets.Count;
+            for (int i = 0; i < count && i < targets.Count; i++)
             {
-                if (Runs(mb)) Messages.Call(mb, message);
+                MessageTarget target = targets[i];
+                if (Runs(target.behaviour)) target.Invoke();
             }
         }
 
         /// <summary>The engine's own per-frame work (animation, sound, navigation), after the coroutines.</summary>
         static void UpdateEngineComponents()
         {
-            foreach (Component c in components.ToArray())
+            int count = engineUpdaters.Count;
+            for (int i = 0; i < count && i < engineUpdaters.Count; i++)
             {
-                if (c.destroyed || !c.enableCalled && c is Behaviour || !c.owner.activeInHierarchy) continue;
+                Component c = engineUpdaters[i];
+                if (Gone(c) || !c.enableCalled && c is Behaviour || !c.owner.activeInHierarchy) continue;
                 c.EngineUpdate();
             }
         }
 
         static void RunInvocations()
         {
-            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
+            int count = invokers.Count;
+            for (int i = 0; i < count && i < invokers.Count; i++)
             {
-                if (mb.destroyed || !mb.owner.activeInHierarchy) continue;
+                MonoBehaviour mb = invokers[i];
+                if (mb.destroyed || !mb.owner.activeInHierarchy || mb.invocations.Count == 0) continue;
                 foreach (Invocation call in mb.invocations.ToArray())
                 {
                     if (Time.time < call.dueTime || !mb.invocations.Contains(call)) continue;
@@ -378,6 +463,55 @@ namespace UnityEngine
                     else mb.invocations.Remove(call);
                     Messages.Call(mb, call.methodName);
                 }
+            }
+            invokers.RemoveAll(mb =>
+            {
+                if (mb.invocations.Count > 0 && !Gone(mb)) return false;
+                mb.listedAsInvoker = false;
+                return true;
+            });
+        }
+    }
+
+    /// <summary>A behaviour and its method for one per-frame message, called through a delegate.</summary>
+    internal sealed class MessageTarget
+    {
+        public readonly MonoBehaviour behaviour;
+        readonly Action call;
+        readonly string name;
+
+        MessageTarget(MonoBehaviour behaviour, string name, Action call)
+        {
+            this.behaviour = behaviour;
+            this.name = name;
+            this.call = call;
+        }
+
+        /// <summary>The target for the message, or null when the behaviour's type has no such method.</summary>
+        public static MessageTarget For(MonoBehaviour mb, string name)
+        {
+            MethodInfo method = Messages.Find(mb.GetType(), name);
+            if (method == null) return null;
+            Action call = method.GetParameters().Length == 0 && method.ReturnType == typeof(void)
+                ? (Action)Delegate.CreateDelegate(typeof(Action), mb, method)
+                : null;
+            return new MessageTarget(mb, name, call);
+        }
+
+        public void Invoke()
+        {
+            if (call == null)
+            {
+                Messages.Call(behaviour, name);
+                return;
+            }
+            try
+            {
+                call();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
     }

@@ -92,10 +92,14 @@ namespace UnityEngine.AI
             return Nearest(p, out projected);
         }
 
-        static IEnumerable<NavMeshSurface> Live()
+        /// <summary>The enabled surfaces (a destroyed one is dropped); the list is not copied, as nothing changes it while it is read.</summary>
+        static List<NavMeshSurface> Live()
         {
-            surfaces.RemoveAll(s => s == null);
-            return surfaces.ToArray();
+            for (int i = surfaces.Count - 1; i >= 0; i--)
+            {
+                if (surfaces[i] == null) surfaces.RemoveAt(i);
+            }
+            return surfaces;
         }
     }
 }
