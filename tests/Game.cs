@@ -17,6 +17,9 @@ public abstract class Game : IDisposable
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", prefsFolder);
         Engine.Reset();
+        Engine.SeedRandom(7);
+        // A new run of the program has given out no bot names yet.
+        ((System.Collections.Generic.List<string>)typeof(ParseBotNames).GetField("returnedNames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         Player.RegisterScenes();
     }
 

@@ -163,10 +163,7 @@ public static class Soldiers
         return child;
     }
 
-    /// <summary>
-    /// One soldier prefab. The component order is the prefab's: BasicDeath collects the body's
-    /// rigidbodies before the controller puts the weapons (which get rigidbodies) in the container.
-    /// </summary>
+    /// <summary>One soldier prefab, its weapons already in its weapon container.</summary>
     static GameObject Soldier(BasicTeamPrefab team, Assets assets, string className, float health, float runSpeed, GameObject[] weapons, bool sniper, SpecialAbilityEnum.SpecialAbility ability, GameObject abilityPrefab)
     {
         GameObject soldier = Engine.Prefab(className);
@@ -187,6 +184,7 @@ public static class Soldiers
         Child("Body", soldier, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
         GameObject container = Child("WeaponContainer", spine, new Vector3(0.2f, 0.1f, 0.25f));
         container.AddComponent<BasicWeaponContainer>();
+        foreach (GameObject weapon in weapons) Object.Instantiate(weapon, container.transform).name = weapon.name;
 
         Animator animator = soldier.AddComponent<Animator>();
         animator.SetBone(HumanBodyBones.Spine, spine.transform);

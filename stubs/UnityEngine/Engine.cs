@@ -120,6 +120,12 @@ namespace UnityEngine
             PhysicsLayers.SetName(layer, name);
         }
 
+        /// <summary>Host: seeds UnityEngine.Random, so that a run can be repeated exactly.</summary>
+        public static void SeedRandom(int seed)
+        {
+            Random.Seed(seed);
+        }
+
         /// <summary>Host: the processor clock that SystemInfo reports from now on, in place of this machine's.</summary>
         public static void SetProcessorFrequency(int mhz)
         {

@@ -214,9 +214,8 @@ namespace Invector.CharacterController
         }
 
         /// <summary>
-        /// The container only knows its selected weapon once its weapons were readied: an empty
-        /// container is filled from the class's weapon prefabs, one that already holds weapons
-        /// readies those (child 0 selected).
+        /// The container only knows its selected weapon once its weapons, the children that the
+        /// prefab gives it, were readied (child 0 selected).
         /// </summary>
         private void ReadyWeapons()
         {
@@ -229,14 +228,7 @@ namespace Invector.CharacterController
             basicWeaponContainer.SetAnimator(animator);
             if (basicWeaponContainer.GetBasicShoot() == null)
             {
-                if (basicWeaponContainer.transform.childCount == 0)
-                {
-                    basicWeaponContainer.InstantiateWeapons(weapons != null ? weapons : new List<GameObject>());
-                }
-                else
-                {
-                    basicWeaponContainer.InstantiateWeapons(new List<GameObject>());
-                }
+                basicWeaponContainer.InstantiateWeapons(new List<GameObject>());
             }
             basicShoot = basicWeaponContainer.GetBasicShoot();
         }

@@ -204,8 +204,8 @@ namespace UnityEngine.AI
             Vector3 step = currentVelocity * dt;
             if (hasPath && step.magnitude > ahead)
             {
-                // Arrives this frame: stop at the stopping distance instead of overshooting.
-                step = toEnd.normalized * ahead;
+                // Arrives this frame: stop just inside the stopping distance instead of overshooting.
+                step = toEnd.normalized * Math.Min(toEnd.magnitude, ahead + 1e-3f);
                 currentVelocity = Vector3.zero;
             }
             if (step != Vector3.zero && NavMeshWorld.Project(position + step, out Vector3 next))

@@ -6,7 +6,13 @@ namespace UnityEngine
     // Unity's global random generator, here backed by one System.Random seeded at start-up.
     public static class Random
     {
-        private static readonly System.Random generator = new System.Random();
+        private static System.Random generator = new System.Random();
+
+        // Host: the same seed gives the same sequence (Engine.SeedRandom).
+        internal static void Seed(int seed)
+        {
+            generator = new System.Random(seed);
+        }
 
         // Any float in [minInclusive, maxInclusive], both ends included.
         public static float Range(float minInclusive, float maxInclusive)

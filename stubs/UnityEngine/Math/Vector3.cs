@@ -29,8 +29,8 @@ namespace UnityEngine
 
         // Not used by the scripts; for the rest of the engine stand-in (left-handed: +X right, +Y up, +Z forward).
         internal static Vector3 right => new Vector3(1f, 0f, 0f);
-        internal static Vector3 forward => new Vector3(0f, 0f, 1f);
-        internal static Vector3 back => new Vector3(0f, 0f, -1f);
+        public static Vector3 forward => new Vector3(0f, 0f, 1f);
+        public static Vector3 back => new Vector3(0f, 0f, -1f);
 
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
