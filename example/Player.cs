@@ -150,7 +150,6 @@ public static class Player
         else if (go.GetComponent<Slider>() is Slider slider) slider.value = Float(value);
         else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = Bool(value);
         else if (go.GetComponent<Dropdown>() is Dropdown dropdown) dropdown.value = Option(dropdown.options.Select(o => o.text).ToList(), value);
-        else if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown tmpDropdown) tmpDropdown.value = Option(tmpDropdown.options.Select(o => o.text).ToList(), value);
         else throw new ArgumentException(name + " has no input field, slider, toggle or dropdown");
         Engine.Step();
     }

@@ -96,7 +96,7 @@ public static class SceneKit
     public static TMP_Dropdown TmpDropdown(string name, Transform parent, UnityAction<int> onChange = null)
     {
         TMP_Dropdown dropdown = Obj(name, parent).AddComponent<TMP_Dropdown>();
-        dropdown.captionText = Tmp("Label", dropdown.transform);
+        dropdown.captionText = Label("Label", dropdown.transform, "");
         if (onChange != null) dropdown.onValueChanged.AddListener(onChange);
         return dropdown;
     }

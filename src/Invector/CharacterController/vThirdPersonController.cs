@@ -895,27 +895,24 @@ namespace Invector.CharacterController
         /// <summary>The player's grenade, thrown along the camera's aim.</summary>
         public IEnumerator ThrowGrenadeTowardCamera(GameObject cameraObject)
         {
-            if (!CanThrowGrenade())
+            return ThrowGrenade(() =>
             {
-                yield break;
-            }
-            // Reserved at once, so repeated presses during the wind-up throw nothing more.
-            nextTimeToGrenade = Time.time + grenadeThrowWindup + grenadeRearmDelay;
-            StartThrowAnimation();
-
-            yield return new WaitForSeconds(grenadeThrowWindup);
-            if (isDead || isMounted)
-            {
-                yield break;
-            }
-
-            Vector3 aim = cameraObject != null ? cameraObject.transform.forward : transform.forward;
-            Vector3 direction = (aim.normalized + Vector3.up * 0.2f).normalized;
-            ReleaseGrenade(direction * grenadeThrowSpeed);
+                Vector3 aim = cameraObject != null ? cameraObject.transform.forward : transform.forward;
+                return (aim.normalized + Vector3.up * 0.2f).normalized * grenadeThrowSpeed;
+            });
         }
 
         /// <summary>A bot's grenade, lobbed so that it comes down on the target.</summary>
         public IEnumerator ThrowGrenadeAtTarget(GameObject target)
+        {
+            return ThrowGrenade(() => target != null ? LobVelocity(GrenadeOrigin(), target.transform.position) : (transform.forward + Vector3.up * 0.3f).normalized * grenadeThrowSpeed);
+        }
+
+        /// <summary>
+        /// A grenade when it is ready: the throw is reserved at once (repeated presses during the
+        /// wind-up throw nothing more), animated, and released with the velocity taken after it.
+        /// </summary>
+        private IEnumerator ThrowGrenade(Func<Vector3> velocity)
         {
             if (!CanThrowGrenade())
             {
@@ -929,9 +926,7 @@ namespace Invector.CharacterController
             {
                 yield break;
             }
-
-            Vector3 velocity = target != null ? LobVelocity(GrenadeOrigin(), target.transform.position) : (transform.forward + Vector3.up * 0.3f).normalized * grenadeThrowSpeed;
-            ReleaseGrenade(velocity);
+            ReleaseGrenade(velocity());
         }
 
         private bool CanThrowGrenade()

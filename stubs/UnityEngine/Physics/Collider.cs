@@ -252,45 +252,9 @@ namespace UnityEngine
     /// Without meshes, a mesh collider is the box that the host gives it (center and size in the
     /// object's local space, a unit cube by default), whether or not it is convex.
     /// </summary>
-    public class MeshCollider : Collider
+    public class MeshCollider : BoxCollider
     {
-        bool isConvex;
-        Vector3 boxCenter = Vector3.zero;
-        Vector3 boxSize = Vector3.one;
-
-        public bool convex
-        {
-            get { return isConvex; }
-            set { isConvex = value; }
-        }
-
-        /// <summary>Host: the centre of the box that stands for the mesh, in local space.</summary>
-        public Vector3 center
-        {
-            get { return boxCenter; }
-            set
-            {
-                boxCenter = value;
-                ShapeChanged();
-            }
-        }
-
-        /// <summary>Host: the size of the box that stands for the mesh, in local space.</summary>
-        public Vector3 size
-        {
-            get { return boxSize; }
-            set
-            {
-                boxSize = value;
-                ShapeChanged();
-            }
-        }
-
-        internal override Shape BuildShape(Vector3 position, Quaternion rotation, Vector3 scale)
-        {
-            Vector3 half = AbsScaled(boxSize, scale, 0.5f);
-            return Shape.Box(LocalToWorld(position, rotation, scale, boxCenter), rotation, half);
-        }
+        public bool convex { get; set; }
     }
 
     /// <summary>
