@@ -174,9 +174,7 @@ namespace UnityEngine
                 return null;
             }
             object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
-            Coroutine c = StartCoroutine((IEnumerator)method.Invoke(this, args));
-            if (c != null) c.methodName = methodName;
-            return c;
+            return StartCoroutine((IEnumerator)method.Invoke(this, args));
         }
 
         public void StopCoroutine(IEnumerator routine)
@@ -189,10 +187,6 @@ namespace UnityEngine
             if (routine != null) routine.Stop();
         }
 
-        public void StopCoroutine(string methodName)
-        {
-            coroutines.FindAll(c => c.methodName == methodName).ForEach(c => c.Stop());
-        }
 
         public void StopAllCoroutines()
         {
@@ -211,25 +205,9 @@ namespace UnityEngine
             Engine.NoteInvocations(this);
         }
 
-        public void CancelInvoke()
-        {
-            invocations.Clear();
-        }
 
-        public void CancelInvoke(string methodName)
-        {
-            invocations.RemoveAll(i => i.methodName == methodName);
-        }
 
-        public bool IsInvoking(string methodName)
-        {
-            return invocations.Exists(i => i.methodName == methodName);
-        }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     internal sealed class Invocation

@@ -23,9 +23,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -61,20 +58,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
 
     public sealed class WaitForSecondsRealtime : CustomYieldInstruction
     {
@@ -95,7 +78,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal string methodName;
         internal bool finished;
         internal object waitingOn;
         internal float resumeAt;

@@ -44,9 +44,6 @@ namespace UnityEngine
             get { return Debug.errorCount; }
         }
 
-        /// <summary>Runs once each fixed step, after FixedUpdate and the physics step: the navigation step.</summary>
-        public static event Action FixedStep;
-
         public static void RegisterScene(string name, Action build)
         {
             sceneBuilders[name] = build;
@@ -152,7 +149,6 @@ namespace UnityEngine
                 Time.BeginFixed();
                 CallAll(0);
                 PhysicsWorld.Step(Time.fixedDeltaTime);
-                if (FixedStep != null) FixedStep();
                 Coroutines.Resume(true);
                 Time.EndFixed();
             }

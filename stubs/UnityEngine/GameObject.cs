@@ -177,12 +177,7 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.SceneObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
+            return Engine.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

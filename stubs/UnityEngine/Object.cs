@@ -74,11 +74,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            Engine.DestroyNow(obj);
-        }
 
         public static T Instantiate<T>(T original) where T : Object
         {

@@ -76,9 +76,5 @@ namespace UnityEngine
             return Get(key, "string") ?? defaultValue;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Entries.ContainsKey(key);
-        }
     }
 }

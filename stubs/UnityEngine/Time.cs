@@ -12,9 +12,9 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get; private set; }
-        public static int frameCount { get; private set; }
+        internal static float realtimeSinceStartup { get; private set; }
+        internal static float timeSinceLevelLoad { get; private set; }
+        internal static int frameCount { get; private set; }
 
         public static float time
         {
@@ -26,7 +26,7 @@ namespace UnityEngine
             get { return inFixedStep ? fixedDeltaTime : frameDelta; }
         }
 
-        public static float fixedTime
+        internal static float fixedTime
         {
             get { return fixedTimeNow; }
         }

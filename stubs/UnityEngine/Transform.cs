@@ -219,10 +219,6 @@ namespace UnityEngine
             else rotation = turn * rotation;
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
