@@ -35,10 +35,10 @@ public static class Player
         MatchScene.Register();
     }
 
-    public static void Start()
+    public static void Start(string scene)
     {
         RegisterScenes();
-        Engine.LoadScene(TitleScene.Name);
+        Engine.LoadScene(scene);
     }
 
     /// <summary>Carries out one command; what it shows goes to output.</summary>

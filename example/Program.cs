@@ -1,8 +1,8 @@
 using System;
 using UnityEngine;
 
-// Starts the game at its title scene and reads typed commands until the input ends or the game quits.
-Player.Start();
+// Starts the game at its title scene, or at the scene named on the command line, and reads typed commands until the input ends or the game quits.
+Player.Start(args.Length > 0 ? args[0] : TitleScene.Name);
 Console.WriteLine(Player.Usage);
 string line;
 while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
