@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Invector.CharacterController;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -174,6 +175,16 @@ public static class Player
             string label = text.transform.parent == null ? text.name : text.transform.parent.name + "/" + text.name;
             output.WriteLine(label + ": " + content);
         }
+        foreach (Selectable control in Engine.SceneComponents<Selectable>())
+        {
+            if (!control.isActiveAndEnabled) continue;
+            if (control is Toggle toggle) output.WriteLine(toggle.name + ": " + (toggle.isOn ? "on" : "off"));
+            else if (control is Slider slider) output.WriteLine(slider.name + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
+        }
+        output.WriteLine("cursor: " + (Cursor.visible ? "shown" : "hidden"));
+        // The kill feed is drawn on the HUD's ticker object, so it shows only while that object does.
+        BasicPlayerUI hud = Engine.SceneComponents<BasicPlayerUI>().FirstOrDefault();
+        if (hud == null || !hud.gameFeedTicker.activeInHierarchy) return;
         foreach (string item in Ticker.Ticker.LiveItems) output.WriteLine("feed: " + item);
     }
 }

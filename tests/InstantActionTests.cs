@@ -66,6 +66,7 @@ public class InstantActionTests : Game
         string folder = Path.Combine(Application.persistentDataPath, "savedPresets");
         Assert.True(File.Exists(Path.Combine(folder, "BIG BATTLE.txt")));
         File.WriteAllText(Path.Combine(folder, "BROKEN.txt"), "{ not json");
+        File.WriteAllText(Path.Combine(folder, "LIST.txt"), "[1,2]");
 
         Restart(MainMenuScene.Name);
         Run("click InstantActionButton");

@@ -38,6 +38,23 @@ public static class MatchScene
         }
     }
 
+    /// <summary>A surface that bullets tell apart by its tag (BasicProjectileImpact): Water, Stone or Metal.</summary>
+    sealed class Surface
+    {
+        public string name;
+        public string tag;
+        public Vector3 center;
+        public Vector3 size;
+
+        public Surface(string name, string tag, Vector3 center, Vector3 size)
+        {
+            this.name = name;
+            this.tag = tag;
+            this.center = center;
+            this.size = size;
+        }
+    }
+
     /// <summary>What differs between the maps.</summary>
     sealed class Layout
     {
@@ -47,6 +64,7 @@ public static class MatchScene
         public List<Point> points = new List<Point>();
         public List<Vector3> team0SniperSpots = new List<Vector3>();
         public List<Vector3> team1SniperSpots = new List<Vector3>();
+        public List<Surface> surfaces = new List<Surface>();
         public string nextScene;
         public string nextName;
         public bool training;
@@ -70,6 +88,12 @@ public static class MatchScene
         layout.team0SniperSpots.Add(new Vector3(20f, 0f, -32f));
         layout.team1SniperSpots.Add(new Vector3(-20f, 0f, 32f));
         layout.team1SniperSpots.Add(new Vector3(20f, 0f, 32f));
+        // The river lies at ground level, so shots that miss short of it land in the water; the
+        // walls stand behind each village, the wreck beside the bridge, clear of the spawn points.
+        layout.surfaces.Add(new Surface("River", "Water", new Vector3(0f, -0.49f, 22f), new Vector3(220f, 1f, 8f)));
+        layout.surfaces.Add(new Surface("WestVillageWall", "Stone", new Vector3(0f, 1f, -78f), new Vector3(24f, 2f, 1f)));
+        layout.surfaces.Add(new Surface("EastVillageWall", "Stone", new Vector3(0f, 1f, 78f), new Vector3(24f, 2f, 1f)));
+        layout.surfaces.Add(new Surface("Wreck", "Metal", new Vector3(14f, 1f, 0f), new Vector3(4f, 2f, 6f)));
         return layout;
     }
 
@@ -84,6 +108,8 @@ public static class MatchScene
         layout.team0SniperSpots.Add(new Vector3(-20f, 0f, -45f));
         layout.team1SniperSpots.Add(new Vector3(50f, 0f, 30f));
         layout.team1SniperSpots.Add(new Vector3(60f, 0f, 60f));
+        layout.surfaces.Add(new Surface("HangarWall", "Metal", new Vector3(-30f, 3f, 24f), new Vector3(20f, 6f, 1f)));
+        layout.surfaces.Add(new Surface("TowerWall", "Stone", new Vector3(102f, 3f, 102f), new Vector3(8f, 6f, 8f)));
         return layout;
     }
 
@@ -94,6 +120,9 @@ public static class MatchScene
         layout.points.Add(new Point("Crossroads", OwnerEnum.Owner.NONE, 0f, 0f));
         layout.points.Add(new Point("Clearing", OwnerEnum.Owner.NONE, 10f, 35f));
         layout.points.Add(new Point("East Road", OwnerEnum.Owner.AXIS, 80f, 0f) { baseOfTeam1 = true });
+        layout.surfaces.Add(new Surface("Stream", "Water", new Vector3(40f, -0.49f, 0f), new Vector3(8f, 1f, 120f)));
+        layout.surfaces.Add(new Surface("CrossroadsWall", "Stone", new Vector3(0f, 1f, -13f), new Vector3(16f, 2f, 1f)));
+        layout.surfaces.Add(new Surface("EastRoadGate", "Metal", new Vector3(92f, 1.5f, 0f), new Vector3(1f, 3f, 10f)));
         return layout;
     }
 
@@ -111,6 +140,13 @@ public static class MatchScene
         EventSystem();
         Obj("Sun").AddComponent<Light>();
         Ground(layout);
+        foreach (Surface surface in layout.surfaces)
+        {
+            GameObject go = Obj(surface.name);
+            go.tag = surface.tag;
+            go.transform.position = surface.center;
+            go.AddComponent<BoxCollider>().size = surface.size;
+        }
         BasicTeamPrefabsContainer teams = Teams.Build(true);
         Objectives(layout);
         if (layout.team0SniperSpots.Count > 0 || layout.team1SniperSpots.Count > 0) SniperSpots(layout);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's JsonUtility: public fields (and [SerializeField] ones) to and from JSON text;
-// text that is not valid JSON throws ArgumentException, as Unity's does.
+// text that is not valid JSON, or JSON that is not an object, throws ArgumentException, as Unity's does.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -32,6 +32,7 @@ namespace UnityEngine
             {
                 using (JsonDocument document = JsonDocument.Parse(json))
                 {
+                    if (document.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
                     foreach (FieldInfo f in Fields(objectToOverwrite.GetType()))
                     {
                         if (document.RootElement.TryGetProperty(f.Name, out JsonElement value))
