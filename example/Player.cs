@@ -166,6 +166,7 @@ public static class Player
         output.WriteLine("scene: " + Engine.ActiveScene);
         var panels = Engine.SceneObjects().Where(go => go.name.EndsWith("Panel") && go.activeInHierarchy);
         output.WriteLine("panels: " + string.Join(", ", panels.Select(go => go.name)));
+        Ambient.Show(output);
         foreach (Graphic text in Engine.SceneComponents<Graphic>())
         {
             if (!text.isActiveAndEnabled) continue;
