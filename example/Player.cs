@@ -33,6 +33,7 @@ public static class Player
         Engine.RegisterScene(TitleScene.Name, TitleScene.Build);
         Engine.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
         MatchScene.Register();
+        Engine.RegisterScene(NetworkTankScene.Name, NetworkTankScene.Build);
     }
 
     public static void Start(string scene)

@@ -33,7 +33,7 @@ public class MatchTests : Game
     }
 
     /// <summary>Runs frames until the condition holds or that many seconds of frames have run.</summary>
-    static bool RunUntil(Func<bool> done, float seconds)
+    internal static bool RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.unscaledTime + seconds;
         while (!done() && Time.unscaledTime < end) Engine.Step();

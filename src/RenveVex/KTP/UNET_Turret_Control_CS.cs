@@ -43,6 +43,11 @@ namespace RenveVex.KTP
 		UNET_AI_Control_CS aiScript;
 		UNET_Fire_Spawn_CS fireScript;
 		float previousAng;
+		Vector3 currentAngles;
+		Vector3 targetPos;
+		Vector3 localTargetPos;
+		Vector3 targetOffset;
+		Vector3 adjustAng;
 		const float thresholdAng = 2;
 
 		/// <summary>
@@ -375,9 +380,9 @@ namespace RenveVex.KTP
 				// The server writes the synced value directly; clients send a command only after
 				// turning more than thresholdAng degrees to limit traffic.
 				if (idScript.isServer) {
-					idScript.NetworkturretAng = currentAngles.y;
+					idScript.turretAng = currentAngles.y;
 				} else if (Mathf.Abs (Mathf.DeltaAngle(previousAng, currentAngles.y)) > thresholdAng) {
-					idScript.CallCmdSync_Turret_Rotation (currentAngles.y);
+					idScript.CmdSync_Turret_Rotation (currentAngles.y);
 					previousAng = currentAngles.y;
 				}
 			}

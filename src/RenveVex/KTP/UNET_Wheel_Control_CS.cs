@@ -131,10 +131,10 @@ namespace RenveVex.KTP
 			}
 
 			if (idScript.isServer) {
-				idScript.NetworkwheelLeftRate = wheelLeftRate;
-				idScript.NetworkwheelRightRate = wheelRightRate;
+				idScript.wheelLeftRate = wheelLeftRate;
+				idScript.wheelRightRate = wheelRightRate;
 			} else if (Mathf.Abs (previousLeftRate - wheelLeftRate) > thresholdRate || Mathf.Abs (previousRightRate - wheelRightRate) > thresholdRate) {
-				idScript.CallCmdSync_Wheel_Rate (wheelLeftRate, wheelRightRate);
+				idScript.CmdSync_Wheel_Rate (wheelLeftRate, wheelRightRate);
 				previousLeftRate = wheelLeftRate;
 				previousRightRate = wheelRightRate;
 			}

@@ -10,6 +10,7 @@ namespace RenveVex.KTP
 		UNET_Wheel_Control_CS controlScript;
 		Transform thisTransform;
 		UNET_ID_Control_CS idScript;
+		Vector3 initialAngles;
 
 		void Awake ()
 		{

@@ -30,5 +30,23 @@ namespace UnityEngine
             float y = local.y / (divisor * halfHeight);
             return new Vector3((x + 1f) * 0.5f * Screen.width, (y + 1f) * 0.5f * Screen.height, depth);
         }
+
+        /// <summary>The world point at the screen pixel x, y and the depth z in front of the camera.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float halfHeight = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float aspect = Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
+            float x = Screen.width > 0 ? position.x / Screen.width * 2f - 1f : 0f;
+            float y = Screen.height > 0 ? position.y / Screen.height * 2f - 1f : 0f;
+            Vector3 local = new Vector3(x * position.z * halfHeight * aspect, y * position.z * halfHeight, position.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        /// <summary>The ray from the camera through the screen pixel x, y.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            position.z = 1f;
+            return new Ray(transform.position, ScreenToWorldPoint(position) - transform.position);
+        }
     }
 }
