@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public static class Player
 {
     public const string Usage =
-        "commands: frames N | wait SECONDS | key K | hold K N | mouse DX DY | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
+        "commands: frames N | wait SECONDS | key K | hold K N | press K | release K | mouse DX DY | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
 
     /// <summary>The project's layers: soldiers are on "Player"; 9 to 11 are the tank kit's, set up by Game_Controller_CS.</summary>
     static readonly string[] layers =
@@ -56,6 +56,8 @@ public static class Player
                 case "wait": Engine.RunSeconds(Float(arg1)); break;
                 case "key": Key(arg1, 1); break;
                 case "hold": Key(arg1, int.Parse(arg2)); break;
+                case "press": Input.Press(KeyName(arg1)); Engine.Step(); break;
+                case "release": Input.Release(KeyName(arg1)); Engine.Step(); break;
                 case "mouse":
                     string[] deltas = (arg1 + " " + arg2).Split(' ');
                     Input.MoveMouse(Float(deltas[0]), Float(deltas[1]));
@@ -85,9 +87,14 @@ public static class Player
         return float.Parse(text, CultureInfo.InvariantCulture);
     }
 
+    static KeyCode KeyName(string name)
+    {
+        return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
     static void Key(string name, int frames)
     {
-        KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+        KeyCode key = KeyName(name);
         Input.Press(key);
         Engine.Run(frames);
         Input.Release(key);
@@ -166,6 +173,10 @@ public static class Player
         output.WriteLine("scene: " + Engine.ActiveScene);
         var panels = Engine.SceneObjects().Where(go => go.name.EndsWith("Panel") && go.activeInHierarchy);
         output.WriteLine("panels: " + string.Join(", ", panels.Select(go => go.name)));
+        foreach (Camera cam in Engine.SceneComponents<Camera>().Where(c => c.isActiveAndEnabled))
+        {
+            output.WriteLine("camera: " + cam.name + " at " + cam.transform.position + " facing " + cam.transform.forward);
+        }
         foreach (Graphic text in Engine.SceneComponents<Graphic>())
         {
             if (!text.isActiveAndEnabled) continue;

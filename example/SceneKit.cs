@@ -121,7 +121,7 @@ public static class SceneKit
         animator = go.AddComponent<Animator>();
         foreach (string clip in new[] { "FadeIn", "FadeOut" })
         {
-            animator.AddClip(clip, 1f, t => overlay.color = new Color(0f, 0f, 0f, t));
+            animator.AddClip(clip, 1f, (a, t) => a.GetComponent<Image>().color = new Color(0f, 0f, 0f, t));
         }
         return overlay;
     }

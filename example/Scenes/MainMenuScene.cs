@@ -24,6 +24,8 @@ public static class MainMenuScene
         for (int i = 1; i <= 3; i++) selector.mainMenuBackgrounds.Add(Obj("Background" + i, backgrounds.transform));
 
         BuildMenu(canvas, null, true);
+        // Time runs again when the menu is reached from a stopped or paused match.
+        Obj("TimeScale").AddComponent<SetTimeScaleAtStart>();
     }
 
     /// <summary>
@@ -75,6 +77,8 @@ public static class MainMenuScene
         menu.mainMenuButton = mainMenuButton.gameObject;
 
         menu.fadeOverlay = FadeOverlay(canvas.transform, out menu.fadeAnimator);
+        // The fade plays on unscaled time, so that it also ends in a paused match (the pause menu).
+        menu.fadeAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
         InstantActionPanel.Build(menu.instantActionPanel, buttons, menu.fadeOverlay, menu.fadeAnimator, holder);
         Button("CloseInstantActionButton", menu.instantActionPanel.transform, "Back", menu.CloseInstantActionPanel);
 

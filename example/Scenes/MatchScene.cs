@@ -109,6 +109,8 @@ public static class MatchScene
     static void Build(Layout layout)
     {
         EventSystem();
+        // Time runs from the start, also after a battle whose end or pause menu stopped it.
+        Obj("TimeScale").AddComponent<SetTimeScaleAtStart>();
         Obj("Sun").AddComponent<Light>();
         Ground(layout);
         BasicTeamPrefabsContainer teams = Teams.Build(true);
@@ -119,7 +121,7 @@ public static class MatchScene
         GameObject mainMenuPrefab = MainMenuScene.Prefab();
         GameplayCamera(mainMenuPrefab);
         MatchUI.Build(layout.nextScene, layout.nextName, mainMenuPrefab);
-        if (layout.training) TrainingZones();
+        if (layout.training) Training.Build(GameObject.Find("GameplayCamera"));
 
         // The match root comes last: the objective, sniper spot and UI objects wake before it.
         BotContainerController match = Obj("BotContainer").AddComponent<BotContainerController>();
@@ -310,30 +312,5 @@ public static class MatchScene
         crosshair.transform.localPosition = new Vector3(0f, 0f, 10f);
         crosshair.AddComponent<MeshRenderer>();
         Obj("SpecialAbilityAimPoint", go.transform).transform.localPosition = new Vector3(0f, 0f, 2f);
-    }
-
-    /// <summary>The training scene's lessons: trigger zones that open the tutorial canvas.</summary>
-    static void TrainingZones()
-    {
-        GameObject canvas = Canvas("TutorialCanvas");
-        TutorialUI tutorial = canvas.AddComponent<TutorialUI>();
-        tutorial.title = Tmp("TutorialTitle", canvas.transform);
-        tutorial.description = Tmp("TutorialDescription", canvas.transform);
-        TutorialType[] lessons = { TutorialType.BASICS, TutorialType.SHOOTING, TutorialType.GRENADE, TutorialType.NEUTRALPOINT };
-        for (int i = 0; i < lessons.Length; i++)
-        {
-            GameObject zone = Obj(lessons[i] + "Zone");
-            zone.layer = LayerMask.NameToLayer("Ignore Raycast");
-            zone.transform.position = new Vector3(-30f + i * 20f, 0f, -30f);
-            BoxCollider box = zone.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.center = new Vector3(0f, 2f, 0f);
-            box.size = new Vector3(8f, 4f, 8f);
-            TutorialZone lesson = zone.AddComponent<TutorialZone>();
-            lesson.tutorialCanvas = tutorial;
-            lesson.type = lessons[i];
-            lesson.indicator = Obj("Indicator", zone.transform);
-            lesson.indicator.AddComponent<MeshRenderer>();
-        }
     }
 }

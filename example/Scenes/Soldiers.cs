@@ -245,6 +245,7 @@ public static class Soldiers
         command.followNodeAnchorsRootPrefab = assets.followNodeAnchors;
         command.followEffectPrefab = assets.followEffect;
         command.moveToPrefab = assets.moveToIcon;
+        soldier.AddComponent<vThirdPersonCommandIconController>().underCommandNodePrefab = SquadMarker.Prefab();
         return soldier;
     }
 }

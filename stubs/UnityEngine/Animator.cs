@@ -1,6 +1,8 @@
 // Stand-in for Unity's Animator: it keeps the parameters that scripts set, and plays the clips that
 // a scene gives it. A clip starts when its parameter turns true or its trigger is set, and samples
-// its action from 0 to exactly 1 over its length. Nothing is drawn.
+// its action on the animator (so that a copy of the object animates the copy) from 0 to exactly 1
+// over its length, on scaled time or, in UnscaledTime update mode, on unscaled time (so that it
+// plays while the game is paused). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +11,12 @@ namespace UnityEngine
     public enum HumanBodyBones
     {
         Spine = 7
+    }
+
+    public enum AnimatorUpdateMode
+    {
+        Normal = 0,
+        UnscaledTime = 2
     }
 
     public class Animator : Behaviour
@@ -23,16 +31,19 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
 
+        public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
+
+        [Serializable]
         sealed class Clip
         {
             public string parameter;
             public float length;
-            public Action<float> sample;
+            public Action<Animator, float> sample;
             public float played = -1f;
         }
 
         /// <summary>Host: gives this animator a clip that plays when the parameter turns true or is triggered.</summary>
-        public void AddClip(string parameter, float length, Action<float> sample)
+        public void AddClip(string parameter, float length, Action<Animator, float> sample)
         {
             clips.Add(new Clip { parameter = parameter, length = length, sample = sample });
         }
@@ -117,9 +128,9 @@ namespace UnityEngine
             foreach (Clip clip in clips)
             {
                 if (clip.played < 0f) continue;
-                clip.played += Time.deltaTime * speed;
+                clip.played += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
                 bool done = clip.played >= clip.length;
-                clip.sample(done ? 1f : clip.played / clip.length);
+                clip.sample(this, done ? 1f : clip.played / clip.length);
                 if (done) clip.played = -1f;
             }
         }
