@@ -24,7 +24,6 @@ public static class Ambient
         {
             point.Find("CameraPivot").gameObject.AddComponent<BasicCameraPivotLookAt>().target = point.gameObject;
         }
-        Obj("MapSettings").AddComponent<SetTimeScaleAtStart>().timeScale = 1f;
         TitleCard();
 
         // The tank only needs to be a heavy moving body whose name the roadkill script knows; the
