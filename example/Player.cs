@@ -169,11 +169,18 @@ public static class Player
         foreach (Graphic text in Engine.SceneComponents<Graphic>())
         {
             if (!text.isActiveAndEnabled) continue;
-            string content = text is Text t ? t.text : text is TMP_Text tmp ? tmp.text : null;
+            string content = text is Text t ? t.text : text is TMP_Text tmp ? tmp.text : text is Image image ? Icon(image) : null;
             if (string.IsNullOrEmpty(content)) continue;
             string label = text.transform.parent == null ? text.name : text.transform.parent.name + "/" + text.name;
             output.WriteLine(label + ": " + content);
         }
         foreach (string item in Ticker.Ticker.LiveItems) output.WriteLine("feed: " + item);
+    }
+
+    /// <summary>A visible icon as [sprite name], with how full it is when it fills up (a cooldown).</summary>
+    static string Icon(Image image)
+    {
+        if (image.sprite == null || image.color.a <= 0f || image.GetComponent<Button>() != null) return null;
+        return "[" + image.sprite.name + (image.fillAmount < 1f ? " " + (int)(image.fillAmount * 100f) + "%" : "") + "]";
     }
 }

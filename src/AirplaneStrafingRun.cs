@@ -24,7 +24,6 @@ public partial class AirplaneStrafingRun : MonoBehaviour
  
     private float descentRate;
     private bool descentComplete = false;
-    private bool descentRateCalculated = false;
  
     /// <summary>
     /// The damage source is handed to every gun so their hits are credited to the caller.
@@ -51,33 +50,11 @@ public partial class AirplaneStrafingRun : MonoBehaviour
     }
 
     /// <summary>
-    /// Flies along the nose at speed. The descent rate is worked out on the first frame, once the
-    /// target has been set.
+    /// Flies along the nose at speed.
     /// </summary>
     void Update()
     {
-        if (!descentRateCalculated)
-        {
-            descentRate = CalculateDescentRate();
-            descentRateCalculated = true;
-        }
         rb.velocity = transform.forward * speed;
-    }
-
-    /// <summary>
-    /// As the bombing run's: the horizontal distance still to cover before shooting starts, over
-    /// the height to lose before pulling out at pullUpDistance above the target. Positive, as
-    /// FlyDownwardAndStrafeWhenClose expects.
-    /// </summary>
-    private float CalculateDescentRate()
-    {
-        Vector2 planePosition = new Vector2(transform.position.x, transform.position.z);
-        Vector2 targetPosition = new Vector2(target.x, target.z);
-        float height = (transform.position.y - target.y) - pullUpDistance;
-        float distance = Vector2.Distance(planePosition, targetPosition) - shootDistance;
-        if (height <= 0f || distance <= 0f)
-            return 0f;
-        return distance / height;
     }
 
     /// <summary>

@@ -23,7 +23,6 @@ public partial class BasicV2Rocket : MonoBehaviour
     private Rigidbody rb;
     private Collider collider;
     private Vector3 levelTargetPos;
-    private bool diving = false;
 
     void Awake()
     {
@@ -36,17 +35,14 @@ public partial class BasicV2Rocket : MonoBehaviour
     }
 
     /// <summary>
-    /// Flies level towards the point above the target, then, from turnToTargetDistance on (when
-    /// the nose starts turning), straight at the target.
+    /// Flies along its nose: level at first, as Start points it, then wherever TurnToFaceTarget
+    /// turns it.
     /// </summary>
     void FixedUpdate()
     {
         if (rb == null)
             return;
-        if (!diving && Vector3.Distance(transform.position, levelTargetPos) <= turnToTargetDistance)
-            diving = true;
-        Vector3 aimPoint = diving ? target : levelTargetPos;
-        rb.velocity = (aimPoint - transform.position).normalized * speed;
+        rb.velocity = transform.forward * speed;
     }
  
     void Start()

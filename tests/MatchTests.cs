@@ -19,7 +19,7 @@ public class MatchTests : Game
     }
 
     /// <summary>The map loads with the battle settings that Instant Action saves.</summary>
-    static void Battle(string map, int team0Bots, int team1Bots, int team0Tickets = 10, int team1Tickets = 10, int corpses = 0)
+    internal static void Battle(string map, int team0Bots, int team1Bots, int team0Tickets = 10, int team1Tickets = 10, int corpses = 0)
     {
         PlayerPrefs.SetInt("Team0BotCount", team0Bots);
         PlayerPrefs.SetInt("Team1BotCount", team1Bots);
@@ -33,7 +33,7 @@ public class MatchTests : Game
     }
 
     /// <summary>Runs frames until the condition holds or that many seconds of frames have run.</summary>
-    static bool RunUntil(Func<bool> done, float seconds)
+    internal static bool RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.unscaledTime + seconds;
         while (!done() && Time.unscaledTime < end) Engine.Step();

@@ -113,6 +113,7 @@ public static class MatchScene
         Ground(layout);
         BasicTeamPrefabsContainer teams = Teams.Build(true);
         Objectives(layout);
+        foreach (Point point in layout.points) if (point.baseOfTeam0 || point.baseOfTeam1) Abilities.HealthCrate(point.position + new Vector3(8f, 0f, 8f));
         if (layout.team0SniperSpots.Count > 0 || layout.team1SniperSpots.Count > 0) SniperSpots(layout);
         Effects();
         GameObject tankController = TankGameController();

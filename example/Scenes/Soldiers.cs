@@ -6,7 +6,8 @@ using UnityEngine.AI;
 /// <summary>
 /// The soldier prefabs of a team, as the game's prefab assets hold them: a rifleman, a support
 /// soldier who drops ammo boxes and a sniper, each with its weapons, grenade, special ability,
-/// audio and the parts that the bot and the player scripts read. Art is left blank.
+/// audio and the parts that the bot and the player scripts read (Abilities adds the classes that
+/// carry the other special abilities). Art is left blank.
 /// </summary>
 public static class Soldiers
 {
@@ -14,12 +15,14 @@ public static class Soldiers
     public static List<GameObject> Build(BasicTeamPrefab team)
     {
         Assets assets = new Assets();
-        return new List<GameObject>
+        List<GameObject> classes = new List<GameObject>
         {
             Soldier(team, assets, "Rifleman", 100f, 3f, new[] { assets.rifle, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null),
-            Soldier(team, assets, "Support", 120f, 2.8f, new[] { assets.machineGun, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.AMMO_BOX, assets.ammoBox),
-            Soldier(team, assets, "Sniper", 90f, 3.1f, new[] { assets.sniperRifle, assets.pistol }, true, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null)
+            Soldier(team, assets, "Support", 120f, 2.8f, new[] { assets.machineGun, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.AMMO_BOX, assets.ammoBox)
         };
+        Abilities.AddClasses(team, classes, (className, ability, prefab) => Soldier(team, assets, className, 100f, 3f, new[] { assets.rifle, assets.pistol }, false, ability, prefab));
+        classes.Add(Soldier(team, assets, "Sniper", 90f, 3.1f, new[] { assets.sniperRifle, assets.pistol }, true, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null));
+        return classes;
     }
 
     /// <summary>The shared assets of a team's soldiers: weapons, bullets, grenade and ability props.</summary>

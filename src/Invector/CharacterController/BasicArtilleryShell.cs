@@ -77,7 +77,7 @@ namespace Invector.CharacterController
 
             if (!actAsEffect)
             {
-                BasicExplosion.Explode(gameObject, damage, vehicleDamage, radius, null, Vector3.zero);
+                BasicExplosion.Explode(gameObject, damage, vehicleDamage, radius, damageSource, Vector3.zero);
             }
 
             Destroy(gameObject);

@@ -536,7 +536,7 @@ namespace Invector.CharacterController
 							}
 						}
 					}
-					else if (cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.AMMO_BOX)
+					else if (cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.AMMO_BOX || cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.DEPLOYABLE_SANDBAGS)
 					{
 						if (cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.DEPLOYABLE_SANDBAGS)
 						{
