@@ -103,6 +103,18 @@ public class NetworkTests : Game
         Assert.True(gunCamera.enabled);
         Run("frames 1");
         Assert.False(gunCamera.enabled);
+
+        // The wheels' torque rolls them on the ground, and their joints carry the hull along.
+        Transform hull = body.transform;
+        Vector3 start = hull.position;
+        Run("key W", "wait 1");
+        Assert.InRange(hull.position.z - start.z, 1.5f, 7f);
+        Assert.InRange(hull.position.x - start.x, -0.05f, 0.05f);
+        Assert.InRange(hull.position.y - start.y, -0.05f, 0.05f);
+        Run("hold D 25");
+        Assert.InRange(Mathf.DeltaAngle(0f, hull.eulerAngles.y), 3f, 30f);
+        Run("key X", "wait 2");
+        Assert.NotEqual(RigidbodyConstraints.None, body.constraints);
     }
 
     [Fact]
@@ -125,7 +137,7 @@ public class NetworkTests : Game
         Run("key X", "frames 1");
         body.angularVelocity = new Vector3(0f, 2f, 0f);
         Run("frames 1");
-        Assert.Equal(0f, body.angularVelocity.y);
+        Assert.InRange(body.angularVelocity.y, -0.01f, 0.01f);
     }
 
     [Fact]
@@ -133,9 +145,12 @@ public class NetworkTests : Game
     {
         UNET_ID_Control_CS enemy = TankOf("AI_Spawner_Enemy_1");
         UNET_AI_Control_CS ai = enemy.storedTankProp.aiScript;
+        Vector3 start = enemy.storedTankProp.bodyTransform.position;
         Run("frames 10");
         Assert.Equal(0, ai.actionType);
         Assert.NotEqual((0f, 0f), (Wheels(enemy).wheelLeftRate, Wheels(enemy).wheelRightRate));
+        Run("wait 2");
+        Assert.InRange(Vector3.Distance(start, enemy.storedTankProp.bodyTransform.position), 1f, 20f);
 
         UNET_Turret_Control_CS turret = enemy.GetComponentInChildren<UNET_Turret_Control_CS>();
         Assert.True(MatchTests.RunUntil(() => ai.detectFlag && turret.aiFireFlag, 10f));

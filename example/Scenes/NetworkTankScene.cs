@@ -96,8 +96,12 @@ public static class NetworkTankScene
 
         GameObject body = Obj("MainBody", root.transform);
         body.transform.localPosition = new Vector3(0f, 1f, 0f);
-        body.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 6f);
-        body.AddComponent<Rigidbody>().mass = 20000f;
+        // The hull rides on its wheels, clear of the ground.
+        BoxCollider hull = body.AddComponent<BoxCollider>();
+        hull.center = new Vector3(0f, 0.4f, 0f);
+        hull.size = new Vector3(3f, 1.2f, 6f);
+        Rigidbody hullBody = body.AddComponent<Rigidbody>();
+        hullBody.mass = 3000f;
         body.AddComponent<UNET_Wheel_Control_CS>();
         body.AddComponent<UNET_Fire_Control_CS>();
         body.AddComponent<SE_Control_CS>();
@@ -114,6 +118,9 @@ public static class NetworkTankScene
             wheel.transform.localRotation = Quaternion.Euler(0f, 0f, left ? 0f : 180f);
             wheel.AddComponent<SphereCollider>().radius = 0.5f;
             wheel.AddComponent<Rigidbody>().mass = 100f;
+            HingeJoint axle = wheel.AddComponent<HingeJoint>();
+            axle.connectedBody = hullBody;
+            axle.axis = Vector3.up;
             wheel.AddComponent<UNET_Wheel_Rotate_CS>();
         }
 

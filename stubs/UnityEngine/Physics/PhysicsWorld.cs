@@ -1,5 +1,5 @@
 // The physics stand-in's world: the colliders and rigidbodies of the scene, the fixed step (motion,
-// sweeps of fast bodies, contacts, triggers and their messages) and the scene queries.
+// hinges, sweeps of fast bodies, contacts, triggers and their messages) and the scene queries.
 using System;
 using System.Collections.Generic;
 
@@ -33,6 +33,8 @@ namespace UnityEngine
         static readonly List<ContactEvent> dispatching = new List<ContactEvent>();
         static readonly List<SweptTouch> swept = new List<SweptTouch>();
         static readonly List<SolidContact> solids = new List<SolidContact>();
+        static readonly List<HingeJoint> hinges = new List<HingeJoint>();
+        static readonly List<Rigidbody> tied = new List<Rigidbody>();
         // Passes over the step's contacts after the first, so that stacks hold.
         const int ExtraIterations = 4;
         static readonly List<RaycastHit> hitBuffer = new List<RaycastHit>();
@@ -112,6 +114,12 @@ namespace UnityEngine
             }
             // The colliders below it now belong to another body.
             MarkSubtreeDirty(rb.transform);
+        }
+
+        internal static void Hinge(HingeJoint joint, bool active)
+        {
+            if (!active) hinges.Remove(joint);
+            else if (!hinges.Contains(joint)) hinges.Add(joint);
         }
 
         static void MarkSubtreeDirty(Transform t)
@@ -204,6 +212,8 @@ namespace UnityEngine
             endedPairs.Clear();
             events.Clear();
             swept.Clear();
+            hinges.Clear();
+            tied.Clear();
             gravity = new Vector3(0f, -9.81f, 0f);
             queriesHitTriggers = true;
             stepIndex = 0;
@@ -472,9 +482,13 @@ namespace UnityEngine
             FullSync();
             SortBodiesByDepth();
             swept.Clear();
+            bool hinged = hinges.Count > 0 || tied.Count > 0;
+            if (hinged) Tie();
             for (int i = 0; i < bodies.Count; i++) Integrate(bodies[i], dt);
+            if (hinged) Carry();
             Detect(dt);
             Relax(dt);
+            if (hinged) Carry();
             foreach (SweptTouch touch in swept)
             {
                 if (touch.a.registered && touch.b.registered) Touch(touch.a, touch.b, true, Vector3.zero, Vector3.up, Vector3.zero, 0f);
@@ -625,6 +639,118 @@ namespace UnityEngine
             foreach (Collider c in rb.colliders) c.shape.Translate(offset);
             rb.worldPosition += offset;
             rb.moved = true;
+            if (rb.riders == 0) return;
+            foreach (HingeJoint h in hinges)
+            {
+                if (!ReferenceEquals(h.body, null) && ReferenceEquals(h.body.hinge, h) && ReferenceEquals(h.connectedBody, rb)) Translate(h.body, offset);
+            }
+        }
+
+        /// <summary>The hinged bodies of this step, each held by its joint, the first time where it is now.</summary>
+        static void Tie()
+        {
+            foreach (Rigidbody rb in tied)
+            {
+                rb.hinge = null;
+                rb.riders = 0;
+            }
+            tied.Clear();
+            foreach (HingeJoint h in hinges)
+            {
+                Rigidbody rb = h.body = h.GetComponent<Rigidbody>();
+                Rigidbody c = h.connectedBody;
+                if (rb == null || c == null || !rb.registered || !c.registered || rb.isKinematic || c.isKinematic || !ReferenceEquals(rb.hinge, null)) continue;
+                if (!h.held)
+                {
+                    h.held = true;
+                    Quaternion inverse = Quaternion.Inverse(c.worldRotation);
+                    h.connectedAnchor = inverse * (rb.worldPosition - c.worldPosition);
+                    h.restRotation = inverse * rb.worldRotation;
+                }
+                rb.hinge = h;
+                c.riders++;
+                tied.Add(rb);
+                tied.Add(c);
+            }
+        }
+
+        /// <summary>Puts each hinged body back on its anchor with its connected body's motion, keeping its own turn about the axis.</summary>
+        static void Carry()
+        {
+            foreach (HingeJoint h in hinges)
+            {
+                Rigidbody rb = h.body;
+                if (ReferenceEquals(rb, null) || !ReferenceEquals(rb.hinge, h)) continue;
+                Rigidbody c = h.connectedBody;
+                Vector3 axis = h.axis.normalized;
+                Quaternion relative = Quaternion.Inverse(c.worldRotation * h.restRotation) * rb.worldRotation;
+                float along = relative.x * axis.x + relative.y * axis.y + relative.z * axis.z;
+                Quaternion twist = PhysicsMath.Normalize(new Quaternion(axis.x * along, axis.y * along, axis.z * along, relative.w));
+                Quaternion rotation = PhysicsMath.Normalize(c.worldRotation * h.restRotation * twist);
+                Vector3 anchor = c.worldPosition + c.worldRotation * h.connectedAnchor;
+                float spin = Vector3.Dot(rb.spin - c.spin, rb.worldRotation * axis);
+                SetPose(rb, anchor, rotation, true);
+                rb.spin = c.spin + rotation * axis * spin;
+                rb.linearVelocity = c.linearVelocity + Vector3.Cross(c.spin, anchor - CentreOfMass(c));
+            }
+        }
+
+        /// <summary>The body that a contact of this one moves: the body that a hinge holds it to, or itself.</summary>
+        static Rigidbody Mover(Rigidbody rb)
+        {
+            return ReferenceEquals(rb.hinge, null) ? rb : rb.hinge.connectedBody;
+        }
+
+        static bool Spinning(Rigidbody rb)
+        {
+            return rb.spin.x != 0f || rb.spin.y != 0f || rb.spin.z != 0f;
+        }
+
+        /// <summary>A contact point's velocity (v + w x r): of a body, or of a hinged body with the body it is held to.</summary>
+        static Vector3 PointVelocity(Rigidbody rb, Vector3 point)
+        {
+            if (ReferenceEquals(rb, null)) return Vector3.zero;
+            if (rb.isKinematic) return rb.contactVelocity;
+            Rigidbody m = Mover(rb);
+            Vector3 v = m.linearVelocity;
+            if (Spinning(m)) v += Vector3.Cross(m.spin, point - CentreOfMass(m));
+            if (!ReferenceEquals(m, rb)) v += Vector3.Cross(rb.spin - m.spin, point - rb.worldPosition);
+            return v;
+        }
+
+        /// <summary>
+        /// How a push at the point turns bodies: a hinged body about its axis, a body holding others about
+        /// the vertical, any other spinning body about all its axes. Returns the inverse inertia that a unit
+        /// push meets; applies the push's turn if asked.
+        /// </summary>
+        static float Spin(Rigidbody rb, Vector3 point, Vector3 push, bool apply)
+        {
+            Rigidbody m = Mover(rb);
+            float k = 0f;
+            if (!ReferenceEquals(m, rb))
+            {
+                Vector3 axis = rb.worldRotation * rb.hinge.axis.normalized;
+                float arm = Vector3.Dot(Vector3.Cross(point - rb.worldPosition, push), axis);
+                float turn = arm / Vector3.Dot(Vector3.Scale(axis, axis), Inertia(rb));
+                k += arm * turn;
+                if (apply) rb.spin += axis * turn;
+            }
+            if (m.riders > 0)
+            {
+                if ((m.constraints & RigidbodyConstraints.FreezeRotationY) != 0) return k;
+                float arm = Vector3.Cross(point - CentreOfMass(m), push).y;
+                float turn = arm / Inertia(m).y;
+                k += arm * turn;
+                if (apply) m.spin.y += turn;
+            }
+            else if (Spinning(m))
+            {
+                Vector3 arm = FreeRotation(Vector3.Cross(point - CentreOfMass(m), push), m.constraints);
+                Vector3 turn = Divide(arm, Inertia(m));
+                k += Vector3.Dot(arm, turn);
+                if (apply) m.spin += turn;
+            }
+            return k;
         }
 
         /// <summary>
@@ -721,7 +847,7 @@ namespace UnityEngine
             if (separation >= Skin) return;
             Vector3 velocityA = ContactVelocity(a.body);
             Vector3 velocityB = ContactVelocity(b.body);
-            float impulse = Resolve(a.body, b.body, dynamicA, dynamicB, separation, normal, dt);
+            float impulse = Resolve(a.body, b.body, dynamicA, dynamicB, separation, normal, point, dt);
             int before = events.Count;
             Touch(a, b, false, point, normal, velocityB - velocityA, impulse);
             SolidContact contact = new SolidContact();
@@ -744,7 +870,7 @@ namespace UnityEngine
                     SolidContact c = solids[(pass & 1) == 0 ? solids.Count - 1 - k : k];
                     float separation = Geometry.Separation(c.a.shape, c.b.shape, out Vector3 normal, out Vector3 point);
                     if (separation >= Skin) continue;
-                    float impulse = Resolve(c.a.body, c.b.body, c.dynamicA, c.dynamicB, separation, normal, dt);
+                    float impulse = Resolve(c.a.body, c.b.body, c.dynamicA, c.dynamicB, separation, normal, point, dt);
                     if (impulse <= 0f && separation >= 0f) continue;
                     any = true;
                     if (c.eventIndex >= 0 && impulse > 0f)
@@ -773,44 +899,58 @@ namespace UnityEngine
 
         /// <summary>
         /// Pushes the dynamic side(s) out along the normal (shared by inverse mass), removes the speed
-        /// into the surface (more than what closes the gap) and applies friction. Returns the impulse.
+        /// into the surface (more than what closes the gap) and applies friction against the contact
+        /// point's slide, which turns spinning and hinged bodies too. A hinged body's contact moves the
+        /// body it is held to, as one of its riders (sharing out its weight). Returns the impulse.
         /// </summary>
-        static float Resolve(Rigidbody a, Rigidbody b, bool dynamicA, bool dynamicB, float separation, Vector3 normal, float dt)
+        static float Resolve(Rigidbody a, Rigidbody b, bool dynamicA, bool dynamicB, float separation, Vector3 normal, Vector3 point, float dt)
         {
-            RigidbodyConstraints ca = dynamicA ? a.constraints : 0;
-            RigidbodyConstraints cb = dynamicB ? b.constraints : 0;
-            float wa = dynamicA ? 1f / a.mass : 0f;
-            float wb = dynamicB ? 1f / b.mass : 0f;
-            float ea = wa * FreeShare(normal, ca);
-            float eb = wb * FreeShare(normal, cb);
+            Rigidbody ma = dynamicA ? Mover(a) : a;
+            Rigidbody mb = dynamicB ? Mover(b) : b;
+            RigidbodyConstraints ca = dynamicA ? ma.constraints : 0;
+            RigidbodyConstraints cb = dynamicB ? mb.constraints : 0;
+            float wa = dynamicA ? 1f / ma.mass : 0f;
+            float wb = dynamicB ? 1f / mb.mass : 0f;
+            float sa = ReferenceEquals(ma, a) ? wa : wa * ma.riders;
+            float sb = ReferenceEquals(mb, b) ? wb : wb * mb.riders;
+            float ea = sa * FreeShare(normal, ca);
+            float eb = sb * FreeShare(normal, cb);
             float total = ea + eb;
             if (total <= 0f) return 0f;
             if (separation < 0f)
             {
                 float depth = -separation;
-                if (dynamicA) Translate(a, FreePosition(normal * (depth * ea / total), ca));
-                if (dynamicB) Translate(b, FreePosition(normal * (-depth * eb / total), cb));
+                if (dynamicA) Translate(ma, FreePosition(normal * (depth * ea / total), ca));
+                if (dynamicB) Translate(mb, FreePosition(normal * (-depth * eb / total), cb));
             }
-            Vector3 va = ContactVelocity(a);
-            Vector3 vb = ContactVelocity(b);
+            Vector3 va = ContactVelocity(ma);
+            Vector3 vb = ContactVelocity(mb);
             float closing = Vector3.Dot(va - vb, normal);
             float allowedClosing = separation > 0f ? -separation / dt : 0f;
             if (closing >= allowedClosing) return 0f;
             float impulse = (allowedClosing - closing) / total;
-            if (dynamicA) va += FreePosition(normal * (impulse * wa), ca);
-            if (dynamicB) vb -= FreePosition(normal * (impulse * wb), cb);
-            Vector3 relative = va - vb;
+            if (dynamicA) ma.linearVelocity = va + FreePosition(normal * (impulse * wa), ca);
+            if (dynamicB) mb.linearVelocity = vb - FreePosition(normal * (impulse * wb), cb);
+            Vector3 relative = PointVelocity(a, point) - PointVelocity(b, point);
             Vector3 tangent = relative - normal * Vector3.Dot(relative, normal);
             float slide = tangent.magnitude;
             if (slide > 1e-6f)
             {
-                float friction = MathF.Min(slide / (wa + wb), Friction * impulse);
                 Vector3 along = tangent * (1f / slide);
-                if (dynamicA) va -= FreePosition(along * (friction * wa), ca);
-                if (dynamicB) vb += FreePosition(along * (friction * wb), cb);
+                float ka = dynamicA ? sa + Spin(a, point, along, false) : 0f;
+                float kb = dynamicB ? sb + Spin(b, point, along, false) : 0f;
+                float friction = MathF.Min(slide / (ka + kb), Friction * impulse);
+                if (dynamicA)
+                {
+                    ma.linearVelocity -= FreePosition(along * (friction * wa), ca);
+                    Spin(a, point, along * -friction, true);
+                }
+                if (dynamicB)
+                {
+                    mb.linearVelocity += FreePosition(along * (friction * wb), cb);
+                    Spin(b, point, along * friction, true);
+                }
             }
-            if (dynamicA) a.linearVelocity = va;
-            if (dynamicB) b.linearVelocity = vb;
             return impulse;
         }
 

@@ -79,6 +79,9 @@ namespace UnityEngine
         [NonSerialized] internal float thickness;
         [NonSerialized] internal bool moved;
         [NonSerialized] internal bool turned;
+        // A hinge joint that holds this body to another this step, and how many bodies it holds itself.
+        [NonSerialized] internal HingeJoint hinge;
+        [NonSerialized] internal int riders;
 
         public float mass
         {
