@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public static class Player
 {
     public const string Usage =
-        "commands: frames N | wait SECONDS | key K | hold K N | mouse DX DY | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
+        "commands: frames N | wait SECONDS | key K | hold K[+K] N | mouse DX DY | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
 
     /// <summary>The project's layers: soldiers are on "Player"; 9 to 11 are the tank kit's, set up by Game_Controller_CS.</summary>
     static readonly string[] layers =
@@ -85,12 +85,13 @@ public static class Player
         return float.Parse(text, CultureInfo.InvariantCulture);
     }
 
+    /// <summary>Keys joined by + are held together (hold W+LeftShift 50).</summary>
     static void Key(string name, int frames)
     {
-        KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
-        Input.Press(key);
+        KeyCode[] keys = name.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
+        foreach (KeyCode key in keys) Input.Press(key);
         Engine.Run(frames);
-        Input.Release(key);
+        foreach (KeyCode key in keys) Input.Release(key);
     }
 
     /// <summary>The first active object of that name that has the component, or any active one of that name.</summary>
@@ -175,5 +176,36 @@ public static class Player
             output.WriteLine(label + ": " + content);
         }
         foreach (string item in Ticker.Ticker.LiveItems) output.WriteLine("feed: " + item);
+        ShowPlayer(output);
+    }
+
+    /// <summary>While the player is deployed: where the player stands, the stance, health and ammo.</summary>
+    static void ShowPlayer(TextWriter output)
+    {
+        var cc = Engine.SceneComponents<Invector.CharacterController.vThirdPersonInput>().Where(i => i.isActiveAndEnabled)
+            .Select(i => i.GetComponent<Invector.CharacterController.vThirdPersonController>()).FirstOrDefault(c => c != null && !c.isDead);
+        if (cc == null)
+        {
+            // The kill cam: the camera follows the killer.
+            var cam = Engine.SceneComponents<Invector.CharacterController.vThirdPersonCamera>().FirstOrDefault();
+            var followed = cam == null || cam.target == null ? null : cam.target.GetComponent<Invector.CharacterController.vThirdPersonController>();
+            if (followed != null) output.WriteLine("camera: follows " + followed.displayName);
+            return;
+        }
+        Vector3 p = cc.transform.position;
+        string stance = cc.isProning ? "prone" : cc.isCrouching ? "crouching" : !cc.isGrounded ? "airborne" : cc.isSprinting ? "sprinting" : "standing";
+        output.WriteLine(string.Format(CultureInfo.InvariantCulture, "player: {0} at ({1:0.0}, {2:0.0}, {3:0.0}) facing {4:0}°, {5}{6}, health {7:0}/{8:0}", cc.displayName, p.x, p.y, p.z, cc.transform.eulerAngles.y, stance, cc.isAiming ? " aiming" : "", cc.currentHealth, cc.originalHealth)
+            + (cc.basicShoot == null ? "" : ", " + cc.basicShoot.weaponName + " " + cc.basicShoot.currentAmmo + " | " + cc.basicShoot.ammoReserve + (cc.basicShoot.isReloading ? " reloading" : "")));
+        // The living enemies in front of the camera within 150 m, with where they are from the aim.
+        if (Camera.main == null) return;
+        Transform view = Camera.main.transform;
+        foreach (var enemy in Engine.SceneComponents<Invector.CharacterController.vThirdPersonController>().Where(e => e.Team != cc.Team && !e.isDead && e.gameObject.activeInHierarchy))
+        {
+            Vector3 to = enemy.spine.transform.position - view.position;
+            if (to.magnitude > 150f || Vector3.Dot(to, view.forward) <= 0f) continue;
+            float yaw = Mathf.DeltaAngle(view.eulerAngles.y, MathF.Atan2(to.x, to.z) * Mathf.Rad2Deg);
+            float pitch = Mathf.DeltaAngle(-view.eulerAngles.x, MathF.Atan2(to.y, new Vector2(to.x, to.z).magnitude) * Mathf.Rad2Deg);
+            output.WriteLine(string.Format(CultureInfo.InvariantCulture, "enemy: {0} {1:0}m, {2:0.0}° {3}, {4:0.0}° {5}", enemy.displayName, to.magnitude, Mathf.Abs(yaw), yaw < 0f ? "left" : "right", Mathf.Abs(pitch), pitch < 0f ? "down" : "up"));
+        }
     }
 }

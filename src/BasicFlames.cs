@@ -46,28 +46,6 @@ public partial class BasicFlames : MonoBehaviour
         ScaleDown();
     }
 
-    /// <summary>
-    /// As a bullet does: a flame that has caught on nothing 3 seconds after SetFire goes back to
-    /// its pool or is destroyed.
-    /// </summary>
-    private void LateUpdate()
-    {
-        if (!playing && Time.time > fireTime + 3f)
-        {
-            if (shouldPool)
-                ReturnToPool();
-            else
-                Destroy(gameObject);
-        }
-    }
-
-    private void ReturnToPool()
-    {
-        rb.velocity = Vector3.zero;
-        gameObject.transform.parent = parentTransform;
-        gameObject.SetActive(false);
-    }
-
     void KillOverDistanceIfNotPlaying()
     {
         if (!playing)

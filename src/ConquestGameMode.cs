@@ -460,6 +460,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
 
     private void LoadSettings()
     {
+        this.botContainer.timeRemaining = this.botContainer.timeLimit;
         // In the editor with the override set, or in training, the values already on the container
         // are used and nothing is read from PlayerPrefs.
         if (this.botContainer.ignorePlayerPrefsOverride && Application.isEditor)

@@ -8,7 +8,7 @@ using Xunit;
 
 public class MatchTests : Game
 {
-    static BotContainerController Match
+    internal static BotContainerController Match
     {
         get { return Engine.SceneComponents<BotContainerController>().Single(); }
     }
@@ -19,7 +19,7 @@ public class MatchTests : Game
     }
 
     /// <summary>The map loads with the battle settings that Instant Action saves.</summary>
-    static void Battle(string map, int team0Bots, int team1Bots, int team0Tickets = 10, int team1Tickets = 10, int corpses = 0)
+    internal static void Battle(string map, int team0Bots, int team1Bots, int team0Tickets = 10, int team1Tickets = 10, int corpses = 0)
     {
         PlayerPrefs.SetInt("Team0BotCount", team0Bots);
         PlayerPrefs.SetInt("Team1BotCount", team1Bots);
@@ -33,7 +33,7 @@ public class MatchTests : Game
     }
 
     /// <summary>Runs frames until the condition holds or that many seconds of frames have run.</summary>
-    static bool RunUntil(Func<bool> done, float seconds)
+    internal static bool RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.unscaledTime + seconds;
         while (!done() && Time.unscaledTime < end) Engine.Step();
@@ -47,7 +47,7 @@ public class MatchTests : Game
     }
 
     /// <summary>A soldier of a team's first class, standing still: its bot brain is switched off before it starts.</summary>
-    static vThirdPersonController Soldier(int team, Vector3 position, Vector3 facing)
+    internal static vThirdPersonController Soldier(int team, Vector3 position, Vector3 facing)
     {
         BasicTeamPrefab prefabs = team == 0 ? Match.team0Prefabs : Match.team1Prefabs;
         GameObject soldier = UnityEngine.Object.Instantiate(prefabs.teamPrefabs[0], position, Quaternion.LookRotation(facing));

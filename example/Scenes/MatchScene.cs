@@ -50,6 +50,7 @@ public static class MatchScene
         public string nextScene;
         public string nextName;
         public bool training;
+        public bool hazards;
     }
 
     public static void Register()
@@ -62,7 +63,7 @@ public static class MatchScene
 
     static Layout RiversideLayout()
     {
-        Layout layout = new Layout { width = 220f, depth = 220f, nextScene = Airfield, nextName = "Airfield" };
+        Layout layout = new Layout { width = 220f, depth = 220f, nextScene = Airfield, nextName = "Airfield", hazards = true };
         layout.points.Add(new Point("West Village", OwnerEnum.Owner.ALLIED, 0f, -65f) { baseOfTeam0 = true });
         layout.points.Add(new Point("Bridge", OwnerEnum.Owner.NONE, 0f, 0f));
         layout.points.Add(new Point("East Village", OwnerEnum.Owner.AXIS, 0f, 65f) { baseOfTeam1 = true });
@@ -120,6 +121,7 @@ public static class MatchScene
         GameplayCamera(mainMenuPrefab);
         MatchUI.Build(layout.nextScene, layout.nextName, mainMenuPrefab);
         if (layout.training) TrainingZones();
+        if (layout.hazards) Hazards.Build();
 
         // The match root comes last: the objective, sniper spot and UI objects wake before it.
         BotContainerController match = Obj("BotContainer").AddComponent<BotContainerController>();
@@ -242,6 +244,7 @@ public static class MatchScene
             ParticleEffectWrapper wrapper = Obj(type + "Effect", effects.transform).AddComponent<ParticleEffectWrapper>();
             wrapper.effectType = type;
             wrapper.effect = ParticleEffect(type.ToString());
+            SoldierProps.ImpactSound(wrapper.effect);
             wrapper.instanceCount = 12;
             wrapper.scale = 1f;
             wrapper.particleHelper = true;
@@ -301,7 +304,7 @@ public static class MatchScene
         go.transform.position = new Vector3(0f, 20f, -40f);
         go.AddComponent<Camera>();
         go.AddComponent<AudioListener>();
-        go.AddComponent<PostProcessingBehaviour>();
+        go.AddComponent<PostProcessingBehaviour>().profile = new PostProcessingProfile { name = "GameplayProfile" };
         go.AddComponent<DetailDistanceIncrease>();
         go.AddComponent<vThirdPersonCamera>();
         go.AddComponent<BasicPauseMenu>().pauseMenuUIPrefab = pauseMenuPrefab;

@@ -5,8 +5,9 @@ using UnityEngine.AI;
 
 /// <summary>
 /// The soldier prefabs of a team, as the game's prefab assets hold them: a rifleman, a support
-/// soldier who drops ammo boxes and a sniper, each with its weapons, grenade, special ability,
-/// audio and the parts that the bot and the player scripts read. Art is left blank.
+/// soldier who drops ammo boxes and throws impact grenades, a sniper and a flamethrower who
+/// carries sticky TNT, each with its weapons, grenade, special ability, audio and the parts that
+/// the bot and the player scripts read. Art is left blank.
 /// </summary>
 public static class Soldiers
 {
@@ -17,7 +18,8 @@ public static class Soldiers
         return new List<GameObject>
         {
             Soldier(team, assets, "Rifleman", 100f, 3f, new[] { assets.rifle, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null),
-            Soldier(team, assets, "Support", 120f, 2.8f, new[] { assets.machineGun, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.AMMO_BOX, assets.ammoBox),
+            Soldier(team, assets, "Support", 120f, 2.8f, new[] { assets.machineGun, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.AMMO_BOX, assets.ammoBox, assets.impactGrenade),
+            Soldier(team, assets, "Flamethrower", 110f, 2.9f, new[] { assets.flamethrower, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null, assets.tnt),
             Soldier(team, assets, "Sniper", 90f, 3.1f, new[] { assets.sniperRifle, assets.pistol }, true, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null)
         };
     }
@@ -26,11 +28,17 @@ public static class Soldiers
     sealed class Assets
     {
         public readonly GameObject tracer;
+        public readonly GameObject casing;
+        public readonly GameObject blood;
         public readonly GameObject rifle;
         public readonly GameObject machineGun;
         public readonly GameObject sniperRifle;
         public readonly GameObject pistol;
         public readonly GameObject grenade;
+        public readonly GameObject impactGrenade;
+        public readonly GameObject tnt;
+        public readonly GameObject flamethrower;
+        public readonly GameObject bulletSnapSphere;
         public readonly GameObject ammoBox;
         public readonly GameObject parachute;
         public readonly GameObject abilityIndicator;
@@ -42,11 +50,19 @@ public static class Soldiers
         public Assets()
         {
             tracer = Tracer();
+            casing = SoldierProps.Casing();
+            blood = Engine.Prefab("Blood");
+            blood.AddComponent<ParticleSystem>();
             rifle = Weapon("Rifle", 1, 40f, 8, 64, 2f, true, 0.015f, 2.2f, false);
+            rifle.GetComponent<BasicShoot>().bayonet = true;
             machineGun = Weapon("Machine Gun", 2, 22f, 30, 240, 8f, false, 0.03f, 3.5f, false);
             sniperRifle = Weapon("Sniper Rifle", 3, 95f, 5, 150, 0.6f, true, 0.004f, 2.8f, true);
             pistol = Weapon("Pistol", 4, 20f, 8, 32, 3f, true, 0.03f, 1.5f, false);
-            grenade = Grenade();
+            grenade = SoldierProps.Grenade("Hand Grenade", 120f, 6f, 3.5f).gameObject;
+            impactGrenade = SoldierProps.ImpactGrenade();
+            tnt = SoldierProps.Tnt();
+            flamethrower = SoldierProps.Flamethrower(Weapon("Flamethrower", 5, 8f, 100, 200, 10f, false, 0.02f, 3f, false));
+            bulletSnapSphere = SoldierProps.BulletSnapSphere();
             ammoBox = AmmoBox();
             parachute = Engine.Prefab("Parachute");
             abilityIndicator = Engine.Prefab("AbilityIndicator");
@@ -90,29 +106,13 @@ public static class Soldiers
             shoot.scopeOverlay = scoped ? new Sprite { name = "ScopeOverlay" } : null;
             shoot.tracerEffect = tracer;
             shoot.tracerPoolSize = semi ? 6 : 12;
+            shoot.casingPrefab = casing;
             shoot.fireSound = AudioClip.Create(weaponName + "Shot", 4410, 1, 44100, false);
             shoot.reloadSound = AudioClip.Create(weaponName + "Reload", 4410, 1, 44100, false);
             shoot.holsterSound = AudioClip.Create(weaponName + "Holster", 4410, 1, 44100, false);
             shoot.firespot = Child("Firespot", weapon, new Vector3(0f, 0.05f, 0.6f));
             shoot.muzzlespot = Child("Muzzlespot", weapon, new Vector3(0f, 0.05f, 0.6f));
             return weapon;
-        }
-
-        GameObject Grenade()
-        {
-            GameObject go = Engine.Prefab("Hand Grenade");
-            go.AddComponent<SphereCollider>().radius = 0.06f;
-            go.AddComponent<Rigidbody>().mass = 0.6f;
-            go.AddComponent<MeshRenderer>();
-            go.AddComponent<ThrowBack>();
-            BasicGrenade grenadeScript = go.AddComponent<BasicGrenade>();
-            grenadeScript.icon = new Sprite { name = "GrenadeIcon" };
-            grenadeScript.damage = 120f;
-            grenadeScript.radius = 6f;
-            grenadeScript.delay = 3.5f;
-            grenadeScript.typeOfExplosion = EffectType.DIRT;
-            grenadeScript.canDamageVehicle = false;
-            return go;
         }
 
         /// <summary>The ammo box a support soldier puts down: its trigger resupplies whoever walks in.</summary>
@@ -164,7 +164,7 @@ public static class Soldiers
     }
 
     /// <summary>One soldier prefab, its weapons already in its weapon container.</summary>
-    static GameObject Soldier(BasicTeamPrefab team, Assets assets, string className, float health, float runSpeed, GameObject[] weapons, bool sniper, SpecialAbilityEnum.SpecialAbility ability, GameObject abilityPrefab)
+    static GameObject Soldier(BasicTeamPrefab team, Assets assets, string className, float health, float runSpeed, GameObject[] weapons, bool sniper, SpecialAbilityEnum.SpecialAbility ability, GameObject abilityPrefab, GameObject grenade = null)
     {
         GameObject soldier = Engine.Prefab(className);
         soldier.tag = "Player";
@@ -205,7 +205,7 @@ public static class Soldiers
         cc.displayName = className;
         cc.originalHealth = health;
         cc.weapons = new List<GameObject>(weapons);
-        cc.grenadePrefab = assets.grenade;
+        cc.grenadePrefab = grenade ?? assets.grenade;
         cc.grenadeRearmDelay = 15f;
         cc.specialAbilityDelay = 60f;
         cc.parachute = assets.parachute;
@@ -213,6 +213,7 @@ public static class Soldiers
         cc.strafeSprintSpeed = runSpeed * 1.5f;
         cc.spine = spine;
         cc.head = head;
+        cc.bloodEffect = assets.blood;
 
         BasicBotController bot = sniper ? soldier.AddComponent<SniperBotController>() : soldier.AddComponent<BasicBotController>();
         bot.shootRange = sniper ? 70f : 30f;
@@ -225,12 +226,11 @@ public static class Soldiers
 
         vThirdPersonInput input = soldier.AddComponent<vThirdPersonInput>();
         input.enabled = false;
-        soldier.AddComponent<vThirdPersonFallDamage>();
+        // Deploying switches the player's fall damage on.
+        soldier.AddComponent<vThirdPersonFallDamage>().enabled = false;
 
-        vThirdPersonAudioController audio = soldier.AddComponent<vThirdPersonAudioController>();
-        audio.footSteps.Add(AudioClip.Create("Footstep", 4410, 1, 44100, false));
-        audio.hurtMoans.Add(AudioClip.Create("HurtMoan", 4410, 1, 44100, false));
-        audio.finalMoans.Add(AudioClip.Create("FinalMoan", 4410, 1, 44100, false));
+        SoldierProps.Audio(soldier.AddComponent<vThirdPersonAudioController>());
+        soldier.AddComponent<vThirdPersonBulletSnap>().bulletSnapSphere = assets.bulletSnapSphere.GetComponent<BulletSnapSphere>();
 
         SpecialAbilityHolder holder = soldier.AddComponent<SpecialAbilityHolder>();
         holder.specialAbilityType = ability;

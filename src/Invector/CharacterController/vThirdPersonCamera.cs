@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.PostProcessing;
 
 namespace Invector.CharacterController
 {
@@ -85,10 +86,6 @@ namespace Invector.CharacterController
         [NonSerialized] private bool mouseSmoothingEnabled;
         [NonSerialized] private float scopeSensitivityMultiplier = 0.5f;
         [NonSerialized] private bool use3DCrosshair;
-        [NonSerialized] private bool motionBlur;
-        [NonSerialized] private bool ambientOcclusion = true;
-        [NonSerialized] private bool antiAliasing = true;
-        [NonSerialized] private bool depthOfField;
         [NonSerialized] private int viewBlockMask;
 
         #endregion
@@ -161,13 +158,19 @@ namespace Invector.CharacterController
             }
         }
 
-        /// <summary>The effect toggles; the stand-in renders no effects, so they are only kept.</summary>
+        /// <summary>The saved effect toggles switch the effects of the camera's post-processing profile.</summary>
         public void LoadPostProcessingSettings()
         {
-            motionBlur = PlayerPrefs.GetInt("motionBlur", 0) == 1;
-            ambientOcclusion = PlayerPrefs.GetInt("ambientOcclusion", 1) == 1;
-            antiAliasing = PlayerPrefs.GetInt("antiAliasing", 1) == 1;
-            depthOfField = PlayerPrefs.GetInt("depthOfField", 0) == 1;
+            PostProcessingBehaviour postProcessing = GetComponent<PostProcessingBehaviour>();
+            if (postProcessing == null || postProcessing.profile == null)
+            {
+                return;
+            }
+            PostProcessingProfile profile = postProcessing.profile;
+            profile.motionBlur.enabled = PlayerPrefs.GetInt("motionBlur", 0) == 1;
+            profile.ambientOcclusion.enabled = PlayerPrefs.GetInt("ambientOcclusion", 1) == 1;
+            profile.antialiasing.enabled = PlayerPrefs.GetInt("antiAliasing", 1) == 1;
+            profile.depthOfField.enabled = PlayerPrefs.GetInt("depthOfField", 0) == 1;
         }
 
         #endregion
