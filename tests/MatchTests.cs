@@ -8,7 +8,7 @@ using Xunit;
 
 public class MatchTests : Game
 {
-    static BotContainerController Match
+    internal static BotContainerController Match
     {
         get { return Engine.SceneComponents<BotContainerController>().Single(); }
     }
@@ -47,7 +47,7 @@ public class MatchTests : Game
     }
 
     /// <summary>A soldier of a team's first class, standing still: its bot brain is switched off before it starts.</summary>
-    static vThirdPersonController Soldier(int team, Vector3 position, Vector3 facing)
+    internal static vThirdPersonController Soldier(int team, Vector3 position, Vector3 facing)
     {
         BasicTeamPrefab prefabs = team == 0 ? Match.team0Prefabs : Match.team1Prefabs;
         GameObject soldier = UnityEngine.Object.Instantiate(prefabs.teamPrefabs[0], position, Quaternion.LookRotation(facing));
@@ -152,7 +152,7 @@ public class MatchTests : Game
     [Fact]
     public void SniperBotsTakeAFreeSpotOfTheirTeamAndCrouchThere()
     {
-        Battle(MatchScene.Riverside, 8, 0);
+        Battle(MatchScene.Riverside, 16, 0);
         SniperBotController sniper = Match.team0Bots.Select(b => b.GetComponent<SniperBotController>()).First(s => s != null);
         SniperSpot[] spots = Engine.SceneComponents<SniperSpot>().Where(s => s.team == 0).ToArray();
         Assert.True(RunUntil(() => sniper.GetComponent<vThirdPersonController>().isCrouching, 120f));
