@@ -51,7 +51,7 @@ public static class Abilities
     {
         GameObject root = Engine.Prefab("Medkit");
         root.AddComponent<MeshRenderer>();
-        GameObject pickup = Child("Pickup", root, Vector3.zero);
+        GameObject pickup = Soldiers.Child("Pickup", root, Vector3.zero);
         BoxCollider trigger = pickup.AddComponent<BoxCollider>();
         trigger.isTrigger = true;
         trigger.size = new Vector3(1.5f, 1.5f, 1.5f);
@@ -90,7 +90,7 @@ public static class Abilities
         GameObject barrage = Engine.Prefab("MortarStrike");
         for (int i = 0; i < 3; i++)
         {
-            ArtillerySpawner gun = Child("Mortar" + i, barrage, new Vector3((i - 1) * 10f, 0f, 0f)).AddComponent<ArtillerySpawner>();
+            ArtillerySpawner gun = Soldiers.Child("Mortar" + i, barrage, new Vector3((i - 1) * 10f, 0f, 0f)).AddComponent<ArtillerySpawner>();
             gun.artilleryShell = shell;
             gun.shellCount = 3;
             gun.radius = 8f;
@@ -123,7 +123,7 @@ public static class Abilities
         GameObject plane = Plane("Bomber");
         AirplaneBombingRun run = plane.AddComponent<AirplaneBombingRun>();
         run.nose = plane.transform.Find("Nose").gameObject;
-        run.bombBay = Child("BombBay", plane, new Vector3(0f, -1.5f, 0f));
+        run.bombBay = Soldiers.Child("BombBay", plane, new Vector3(0f, -1.5f, 0f));
         run.bomb = bomb;
         // Thrown forward slowly enough to land near the aimed point from 40 m up.
         run.bombDropForwardSpeed = 15f;
@@ -147,7 +147,7 @@ public static class Abilities
         run.guns = new BasicAirplaneMachinegun[2];
         for (int i = 0; i < 2; i++)
         {
-            BasicAirplaneMachinegun gun = Child("Gun" + i, plane, new Vector3(i == 0 ? -0.3f : 0.3f, 0f, 2f)).AddComponent<BasicAirplaneMachinegun>();
+            BasicAirplaneMachinegun gun = Soldiers.Child("Gun" + i, plane, new Vector3(i == 0 ? -0.3f : 0.3f, 0f, 2f)).AddComponent<BasicAirplaneMachinegun>();
             gun.tracerEffect = tracer;
             gun.fire = AudioClip.Create("PlaneGunShot", 4410, 1, 44100, false);
             run.guns[i] = gun;
@@ -174,7 +174,7 @@ public static class Abilities
         script.speed = 100f;
         // Turns fast enough to come down on the target from where it starts turning.
         script.turnSpeed = 15f;
-        script.pyschologicalSfx = Child("Whistle", rocket, Vector3.zero).AddComponent<AudioSource>();
+        script.pyschologicalSfx = Soldiers.Child("Whistle", rocket, Vector3.zero).AddComponent<AudioSource>();
         script.pyschologicalSfx.clip = AudioClip.Create("V2Whistle", 44100, 1, 44100, false);
         return rocket;
     }
@@ -184,7 +184,7 @@ public static class Abilities
         GameObject plane = Engine.Prefab(name);
         plane.AddComponent<MeshRenderer>();
         plane.AddComponent<AudioSource>().clip = AudioClip.Create(name + "Engine", 44100, 1, 44100, false);
-        Child("Nose", plane, new Vector3(0f, 0f, 5f));
+        Soldiers.Child("Nose", plane, new Vector3(0f, 0f, 5f));
         return plane;
     }
 
@@ -209,13 +209,5 @@ public static class Abilities
         main.duration = 2f;
         main.loop = false;
         return effect;
-    }
-
-    static GameObject Child(string name, GameObject parent, Vector3 localPosition)
-    {
-        GameObject child = Engine.Prefab(name);
-        child.transform.SetParent(parent.transform, false);
-        child.transform.localPosition = localPosition;
-        return child;
     }
 }

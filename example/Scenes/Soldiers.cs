@@ -158,7 +158,7 @@ public static class Soldiers
         }
     }
 
-    static GameObject Child(string name, GameObject parent, Vector3 localPosition)
+    internal static GameObject Child(string name, GameObject parent, Vector3 localPosition)
     {
         GameObject child = Engine.Prefab(name);
         child.transform.SetParent(parent.transform, false);
