@@ -33,6 +33,7 @@ public static class Player
         Engine.RegisterScene(TitleScene.Name, TitleScene.Build);
         Engine.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
         MatchScene.Register();
+        Engine.RegisterScene(TankBattleScene.Name, TankBattleScene.Build);
     }
 
     public static void Start(string scene)
@@ -169,6 +170,7 @@ public static class Player
         foreach (Graphic text in Engine.SceneComponents<Graphic>())
         {
             if (!text.isActiveAndEnabled) continue;
+            if (text.GetComponentInParent<Canvas>() is Canvas canvas && !canvas.enabled) continue;
             string content = text is Text t ? t.text : text is TMP_Text tmp ? tmp.text : null;
             if (string.IsNullOrEmpty(content)) continue;
             string label = text.transform.parent == null ? text.name : text.transform.parent.name + "/" + text.name;

@@ -28,6 +28,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
         TurnOnAllNavMeshses();
         InitializeLoadedResources();
         InitializeTankSpawners();
+        InitializeVehicles();
         HandleReverseModeObjectives();
         HandleReverseModeSniperSpots();
         RespawnTanks();

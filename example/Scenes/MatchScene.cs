@@ -120,6 +120,7 @@ public static class MatchScene
         GameplayCamera(mainMenuPrefab);
         MatchUI.Build(layout.nextScene, layout.nextName, mainMenuPrefab);
         if (layout.training) TrainingZones();
+        else Vehicles.AddToMap(teams, layout.points.ConvertAll(p => p.position));
 
         // The match root comes last: the objective, sniper spot and UI objects wake before it.
         BotContainerController match = Obj("BotContainer").AddComponent<BotContainerController>();

@@ -70,5 +70,13 @@ namespace RenveVex.KTP
                 thisTransform.localPosition = direction * currentDistance;
             }
         }
+
+        void Get_ID_Script(ID_Control_CS tempScript)
+        { // Called from 'ID_Control'. A kit tank that nobody gets into is driven with its own keys.
+            if (tempScript.isPlayer && GetComponentInParent<BasicVehicle>() == null)
+            {
+                playerInput = tempScript.GetComponent<vThirdPersonInput>();
+            }
+        }
     }
 }

@@ -112,6 +112,11 @@ namespace RenveVex.KTP
             {
                 aiScript = tempScript.storedTankProp.aiScript;
             }
+            if (GetComponentInParent<Invector.CharacterController.BasicVehicle>() == null)
+            {
+                // A kit tank that nobody gets into.
+                isAI = aiScript != null;
+            }
         }
     }
 }

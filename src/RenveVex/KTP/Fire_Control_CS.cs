@@ -125,6 +125,10 @@ namespace RenveVex.KTP
         {
             isLoaded = false;
             loadingCount = 0f;
+            if (isAI && turretScript)
+            {
+                turretScript.AI_Random_Offset();
+            }
             if (fireAudio)
             {
                 fireAudio.Play();
@@ -157,6 +161,12 @@ namespace RenveVex.KTP
             if (idScript.storedTankProp != null)
             {
                 aiScript = idScript.storedTankProp.aiScript;
+            }
+            if (vehicle == null)
+            {
+                // A kit tank that nobody gets into: its ID tells the AI from the player.
+                isAI = aiScript != null;
+                playerInput = idScript.isPlayer ? idScript.GetComponent<vThirdPersonInput>() : null;
             }
         }
     }

@@ -162,6 +162,7 @@ namespace RenveVex.KTP
 		private void Get_ID_Script (ID_Control_CS tempScript)
 		{
 			idScript = tempScript;
+			playerInput = idScript.GetComponent<vThirdPersonInput> (); // The key bindings of the player's tank.
 			bodyRigidbody = idScript.storedTankProp.bodyRigidbody;
 			bodyTransform = idScript.storedTankProp.bodyTransform;
 			// isAI stays false when the tank has no AI script.

@@ -114,21 +114,22 @@ namespace RenveVex.KTP
 
         void FixedUpdate()
         {
+            if (bodyRigidbody)
+            {
+                // The tracks give the body its speed, so what it runs into feels it (BasicRunOver).
+                Vector3 velocity = bodyTransform.forward * (maxSpeed * currentSpeedRate);
+                velocity.y = bodyRigidbody.velocity.y;
+                bodyRigidbody.velocity = velocity;
+                bodyRigidbody.angularVelocity = bodyTransform.up * (turnSpeed * currentTurnRate * Mathf.Deg2Rad);
+                return;
+            }
             if (currentSpeedRate == 0f && currentTurnRate == 0f)
             {
                 return;
             }
             Vector3 newPosition = bodyTransform.position + bodyTransform.forward * (maxSpeed * currentSpeedRate * Time.fixedDeltaTime);
             Quaternion newRotation = bodyTransform.rotation * Quaternion.Euler(0f, turnSpeed * currentTurnRate * Time.fixedDeltaTime, 0f);
-            if (bodyRigidbody)
-            {
-                bodyRigidbody.MovePosition(newPosition);
-                bodyRigidbody.MoveRotation(newRotation);
-            }
-            else
-            {
-                bodyTransform.SetPositionAndRotation(newPosition, newRotation);
-            }
+            bodyTransform.SetPositionAndRotation(newPosition, newRotation);
         }
 
         /// <summary>

@@ -1,0 +1,112 @@
+using RenveVex.KTP;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
+using static SceneKit;
+
+/// <summary>
+/// The tank kit's tank battle, as its scene file holds it: flat ground with its NavMesh, the game
+/// controller with its kill counter, message text, music and tank list, the canvas of the position
+/// markers, the enemies' patrol waypoints, the touch controls, and the spawners: the player's tank and a friend AI tank
+/// against two enemy AI tanks. Destroying three tanks of a side ends the mission.
+/// </summary>
+public static class TankBattleScene
+{
+    public const string Name = "TankBattle";
+
+    public static void Build()
+    {
+        Obj("Sun").AddComponent<Light>();
+        GameObject ground = Obj("Terrain");
+        ground.AddComponent<Terrain>();
+        ground.AddComponent<TerrainCollider>();
+        NavMeshSurface surface = ground.AddComponent<NavMeshSurface>();
+        surface.center = Vector3.zero;
+        surface.size = new Vector3(300f, 10f, 300f);
+
+        Obj("Explosions").AddComponent<BasicExplosion>();
+        GameObject markers = Canvas("Canvas_Images");
+        markers.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);
+
+        GameObject waypoints = Obj("Waypoint_Pack");
+        for (int i = 0; i < 4; i++)
+        {
+            Obj("Waypoint" + i, waypoints.transform).transform.position = new Vector3(i % 2 == 0 ? -40f : 40f, 0f, i < 2 ? 60f : 100f);
+        }
+
+        GameObject shell = Vehicles.Shell();
+        GameObject marker = Vehicles.Marker();
+        GameObject playerTank = Vehicles.KitTank("Player_Tank", true, shell, marker);
+        GameObject aiTank = Vehicles.KitTank("AI_Tank", false, shell, marker);
+        Spawner_CS[] spawners =
+        {
+            Spawner("Player_Spawner", playerTank, 0, new Vector3(0f, 0f, -40f), 0, null),
+            Spawner("Friend_Spawner", aiTank, 0, new Vector3(-20f, 0f, -50f), 2, null),
+            Spawner("Enemy_Spawner_1", aiTank, 1, new Vector3(-20f, 0f, 80f), 2, waypoints),
+            Spawner("Enemy_Spawner_2", aiTank, 1, new Vector3(20f, 0f, 80f), 2, waypoints)
+        };
+        Controller(spawners);
+
+        // The touch controls, which the rig hides on a desktop: a throttle lever on the vertical axis.
+        GameObject touch = Canvas("Touch_Controls");
+        touch.AddComponent<MobileControlRig>();
+        Slider lever = Slider("Throttle_Lever", touch.transform, 0f, 1f);
+        InputAxisScrollbar axis = lever.gameObject.AddComponent<InputAxisScrollbar>();
+        axis.axis = "Vertical";
+        lever.onValueChanged.AddListener(axis.HandleInput);
+    }
+
+    static Spawner_CS Spawner(string name, GameObject tank, int relationship, Vector3 position, int respawnTimes, GameObject waypoints)
+    {
+        GameObject go = Obj(name);
+        go.transform.position = position;
+        go.transform.rotation = Quaternion.LookRotation(relationship == 0 ? Vector3.forward : Vector3.back);
+        Spawner_CS spawner = go.AddComponent<Spawner_CS>();
+        spawner.tankPrefab = tank;
+        spawner.relationship = relationship;
+        spawner.respawnTimes = respawnTimes;
+        spawner.waypointPack = waypoints;
+        return spawner;
+    }
+
+    /// <summary>The game controller with what it reads, and the tank list with one row per spawner.</summary>
+    static void Controller(Spawner_CS[] spawners)
+    {
+        GameObject go = Obj("Game_Controller");
+        GameObject hud = Canvas("Canvas_Texts");
+        Text counter = Label("Kill_Counter", hud.transform, "");
+        counter.gameObject.AddComponent<KillCounter_CS>();
+        Text message = Label("Large_Text", hud.transform, "");
+        message.gameObject.AddComponent<Message_Motion_CS>();
+        GameObject pause = Canvas("Pause_Canvas");
+        Label("Paused", pause.transform, "Pause");
+
+        GameObject list = Canvas("Tank_List_Canvas");
+        Tank_List_CS tankList = list.AddComponent<Tank_List_CS>();
+        tankList.tankList = new tankListProp[spawners.Length];
+        for (int i = 0; i < spawners.Length; i++)
+        {
+            GameObject row = Obj(spawners[i].name + "_Row", list.transform);
+            tankList.tankList[i] = new tankListProp
+            {
+                spawnerScript = spawners[i],
+                hpText = Label("HP", row.transform, ""),
+                killsText = Label("Kills", row.transform, ""),
+                killedText = Label("Killed", row.transform, "")
+            };
+        }
+
+        Audio_Manager_CS audio = go.AddComponent<Audio_Manager_CS>();
+        audio.musicClip = AudioClip.Create("BattleMusic", 44100, 2, 44100, false);
+        audio.victoryClip = AudioClip.Create("Victory", 44100, 2, 44100, false);
+        audio.defeatClip = AudioClip.Create("Defeat", 44100, 2, 44100, false);
+        // On phones the enemies are weaker; on a desktop the manager removes itself.
+        go.AddComponent<Mobile_Difficulty_Manager_CS>();
+        Game_Controller_CS controller = go.AddComponent<Game_Controller_CS>();
+        controller.killCounterScript = counter.GetComponent<KillCounter_CS>();
+        controller.largeText = message;
+        controller.pauseCanvas = pause.GetComponent<Canvas>();
+        controller.tankListScript = tankList;
+    }
+}
