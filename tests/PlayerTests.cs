@@ -381,7 +381,7 @@ public class PlayerTests : Game
     [Fact]
     public void SoldierSoundsPlayTheClipOfEachEvent()
     {
-        vThirdPersonController player = Deployed("Rifleman", 1);
+        vThirdPersonController player = Deployed("Rifleman", 4);
         AudioSource[] sources = player.GetComponents<AudioSource>();
         Run("hold W 30");
         Assert.Contains(sources, s => s.lastOneShot != null && s.lastOneShot.name == "Footstep");
@@ -390,7 +390,7 @@ public class PlayerTests : Game
         Assert.Contains(Engine.SceneComponents<BulletImpactRicochet>(), impact => impact.GetComponent<AudioSource>().isPlaying && impact.GetComponent<AudioSource>().clip.name == "DIRTParticlesSound");
 
         // An enemy bullet passing 2 m from the middle of the 4 m near-miss sphere snaps at half volume.
-        vThirdPersonController enemy = EnemyInSight(20f);
+        vThirdPersonController enemy = EnemyInSight(20f, Match.team1Bots.FindIndex(bot => bot.basicShoot.tracerEffect.GetComponent<BasicTracer>() != null));
         AudioSource snap = player.GetComponentInChildren<BulletSnapSphere>().GetComponent<AudioSource>();
         enemy.basicShoot.standingAccuracy = 0f;
         enemy.basicShoot.firespot.transform.LookAt(player.transform.position + Vector3.up + player.transform.right * 2f);

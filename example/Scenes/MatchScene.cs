@@ -160,6 +160,7 @@ public static class MatchScene
         GameplayCamera(mainMenuPrefab);
         MatchUI.Build(layout.nextScene, layout.nextName, mainMenuPrefab);
         if (layout.training) Training.Build(GameObject.Find("GameplayCamera"));
+        else Vehicles.AddToMap(teams, layout.points.ConvertAll(p => p.position));
         if (layout.hazards) Hazards.Build();
         Ambient.Build(layout.width);
 
