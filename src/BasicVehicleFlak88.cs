@@ -19,7 +19,7 @@ public class BasicVehicleFlak88 : BasicVehicle
     public override bool EnterVehicle(vThirdPersonController cc, vThirdPersonCamera cam, KeyCode actionKey)
     {
         // Do nothing when vehicle driven by a character or dead.
-        if (driver != null || transform.root.CompareTag("Finish") || Time.time == exitTime)
+        if (driver != null || transform.root.CompareTag("Finish"))
             return false;
 
         // This is a body snatcher, or AI takes control
@@ -175,7 +175,6 @@ public class BasicVehicleFlak88 : BasicVehicle
 
             driver = null;
             botAttemptingToEnter = false;
-            exitTime = Time.time;
 
         }
 

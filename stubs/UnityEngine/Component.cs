@@ -12,6 +12,9 @@ namespace UnityEngine
         [NonSerialized] internal GameObject owner;
         [NonSerialized] internal bool awoken;
         [NonSerialized] internal bool enableCalled;
+        // The frame-message pass (Engine) during which this was enabled: as in Unity, a behaviour
+        // enabled during a pass joins that message from the next frame on.
+        [NonSerialized] internal int enabledInPass;
 
         // Hooks for the engine's own components (animation, physics, audio), run with the messages.
         internal virtual void EngineAwake()

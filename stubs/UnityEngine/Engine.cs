@@ -25,6 +25,8 @@ namespace UnityEngine
         static readonly List<Component> engineUpdaters = new List<Component>();
         static readonly Dictionary<Type, bool> updatesInEngine = new Dictionary<Type, bool>();
         static bool listsNeedCompact;
+        static int pass;
+        static bool inPass;
         static string pendingScene;
         static bool loading;
         static float fixedAccumulator;
@@ -300,6 +302,7 @@ namespace UnityEngine
         static void CallEnable(Component c)
         {
             c.enableCalled = true;
+            c.enabledInPass = inPass ? pass : 0;
             c.EngineEnable();
             if (c is MonoBehaviour) Messages.Call(c, "OnEnable");
         }
@@ -430,12 +433,21 @@ namespace UnityEngine
         static void CallAll(int message)
         {
             List<MessageTarget> targets = messageTargets[message];
-            // Behaviours made during this pass have not started, so they are not called this frame.
+            // Behaviours made or enabled during this pass are not called until the next frame.
             int count = targets.Count;
-            for (int i = 0; i < count && i < targets.Count; i++)
+            pass++;
+            inPass = true;
+            try
             {
-                MessageTarget target = targets[i];
-                if (Runs(target.behaviour)) target.Invoke();
+                for (int i = 0; i < count && i < targets.Count; i++)
+                {
+                    MessageTarget target = targets[i];
+                    if (Runs(target.behaviour) && target.behaviour.enabledInPass != pass) target.Invoke();
+                }
+            }
+            finally
+            {
+                inPass = false;
             }
         }
 

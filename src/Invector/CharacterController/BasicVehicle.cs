@@ -62,9 +62,6 @@ namespace Invector.CharacterController
         /// press that entered does not also exit.
         /// </summary>
         protected float timeToNextExit;
-        // The driver's input reads the action key after the vehicle has let it out: that same
-        // press does not put it back in.
-        protected float exitTime = -1f;
         protected Transform originalDriverParent;
 
         /// <summary>
@@ -118,7 +115,7 @@ namespace Invector.CharacterController
         public virtual bool EnterVehicle(vThirdPersonController cc, vThirdPersonCamera cam, KeyCode actionKey)
         {
             // Do nothing when vehicle driven by a character or dead.
-            if (driver != null || transform.root.CompareTag("Finish") || Time.time == exitTime)
+            if (driver != null || transform.root.CompareTag("Finish"))
                 return false;
 
             // This is a body snatcher, or AI takes control
@@ -349,7 +346,6 @@ namespace Invector.CharacterController
 
                     driver = null;
                     botAttemptingToEnter = false;
-                    exitTime = Time.time;
                 }
 
                 // Only player drivers leave tpCam set, so camera restore and player control
