@@ -194,10 +194,13 @@ public class PlayerTests : Game
         Run("frames 1");
         Assert.Equal("Pistol", player.basicShoot.weaponName);
 
-        // The rifle's bayonet kills an enemy within reach at once.
+        // The rifle's bayonet thrust brings its blade into an enemy within reach: it dies at once and bleeds.
         vThirdPersonController second = EnemyInSight(4.5f, 1);
-        Run("key B", "key F");
+        Run("key B", "key F", "wait 0.3");
         Assert.True(player.basicShoot.bayonet && second.isDead);
+        Assert.Same(player, second.damageSource);
+        Assert.Contains(Engine.SceneObjects(), o => o.name == "Blood(Clone)");
+        Assert.False(player.basicShoot.GetComponentInChildren<Bayonet>().GetComponent<Collider>().enabled);
     }
 
     [Fact]
@@ -399,6 +402,28 @@ public class PlayerTests : Game
         Assert.True(snap.isPlaying);
         Assert.Equal("BulletSnap", snap.clip.name);
         Assert.InRange(snap.volume, 0.4f, 1f);
+
+        // A grenade that lands within the sphere dings; a shot at the wreck's metal dings; the V2's explosion booms as it appears.
+        Object.Instantiate(player.grenadePrefab, player.transform.position + player.transform.right * 3f, Quaternion.identity);
+        Assert.True(MatchTests.RunUntil(() => snap.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name == "GrenadeDing"), 0.1f));
+        AudioSource ding = GameObject.Find("Wreck").GetComponent<AudioSource>();
+        Run("wait 0.5");
+        player.basicShoot.standingAccuracy = 0f;
+        player.basicShoot.firespot.transform.LookAt(ding.transform.position);
+        player.Shoot();
+        Assert.True(MatchTests.RunUntil(() => ding.isPlaying && ding.clip.name == "BulletDing", 1f));
+        GameObject v2 = Match.team1Prefabs.teamPrefabs.Single(p => p.name == "Officer").GetComponent<SpecialAbilityHolder>().specialAbilityPrefab;
+        Object.Instantiate(v2, new Vector3(80f, 1f, -65f), Quaternion.identity);
+        Assert.True(MatchTests.RunUntil(() => GameObject.Find("Explosion(Clone)") is GameObject boom && boom.GetComponent<AudioSource>().isPlaying && boom.GetComponent<AudioSource>().clip.name == "ExplosionSound", 0.2f));
+
+        // A crate that something runs into breaks with the sound of the debris effect.
+        GameObject crate = new GameObject("Crate");
+        crate.transform.position = player.transform.position;
+        crate.AddComponent<BoxCollider>().isTrigger = true;
+        crate.AddComponent<DestroyOnRunOver>();
+        Run("frames 2");
+        Assert.False(crate.activeSelf);
+        Assert.Equal("WoodBreak", Engine.SceneComponents<PlayOneShotOnAwake>().Single(e => e.gameObject.activeSelf).source.lastOneShot.name);
 
         Run("wait 3");
         player.TakeDamage(500f, enemy);

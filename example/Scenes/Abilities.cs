@@ -25,6 +25,7 @@ public static class Abilities
     public static void AddClasses(BasicTeamPrefab team, List<GameObject> classes, Func<string, SpecialAbilityEnum.SpecialAbility, GameObject, GameObject> soldier)
     {
         GameObject explosion = Effect("Explosion");
+        SoldierProps.ExplosionSound(explosion);
         classes.Add(soldier("Medic", SpecialAbilityEnum.SpecialAbility.MEDKIT, Medkit()));
         classes.Add(soldier("Engineer", SpecialAbilityEnum.SpecialAbility.DEPLOYABLE_SANDBAGS, Sandbags()));
         classes.Add(soldier("Mortarman", SpecialAbilityEnum.SpecialAbility.MORTAR_STRIKE, MortarStrike()));

@@ -149,6 +149,7 @@ public static class MatchScene
             go.tag = surface.tag;
             go.transform.position = surface.center;
             go.AddComponent<BoxCollider>().size = surface.size;
+            if (surface.tag == "Metal") SoldierProps.BulletDing(go);
         }
         BasicTeamPrefabsContainer teams = Teams.Build(true);
         Objectives(layout);
@@ -285,6 +286,7 @@ public static class MatchScene
             wrapper.effectType = type;
             wrapper.effect = ParticleEffect(type.ToString());
             SoldierProps.ImpactSound(wrapper.effect);
+            if (type == EffectType.WOOD_DEBRIS) SoldierProps.BreakSound(wrapper.effect);
             wrapper.instanceCount = 12;
             wrapper.scale = 1f;
             wrapper.particleHelper = true;

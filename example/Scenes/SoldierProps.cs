@@ -2,8 +2,9 @@ using Invector.CharacterController;
 using UnityEngine;
 
 /// <summary>
-/// The soldier prefabs' explosives, flamethrower, near-miss sphere and voice and footstep clips,
-/// and the impact effects' sounds, as the game's prefab assets hold them. Sounds are blank clips.
+/// The soldier prefabs' explosives, flamethrower, bayonet, near-miss sphere and voice and
+/// footstep clips, and the sounds of the impact and explosion effects and of struck metal, as
+/// the game's prefab assets hold them. Sounds are blank clips.
 /// </summary>
 public static class SoldierProps
 {
@@ -79,6 +80,23 @@ public static class SoldierProps
         return weapon;
     }
 
+    /// <summary>
+    /// The rifle's bayonet: a blade past the muzzle whose collider is off until the thrust
+    /// (vThirdPersonController.BayonetAttack) turns it on.
+    /// </summary>
+    public static void Bayonet(GameObject rifle)
+    {
+        rifle.GetComponent<BasicShoot>().bayonet = true;
+        GameObject blade = Engine.Prefab("Bayonet");
+        blade.layer = LayerMask.NameToLayer("Player");
+        blade.transform.SetParent(rifle.transform, false);
+        blade.transform.localPosition = new Vector3(0f, 0.05f, 0.8f);
+        BoxCollider edge = blade.AddComponent<BoxCollider>();
+        edge.size = new Vector3(0.03f, 0.03f, 0.4f);
+        edge.enabled = false;
+        blade.AddComponent<Bayonet>();
+    }
+
     /// <summary>A spent casing: thrown from the weapon, it clinks once when it lands.</summary>
     public static GameObject Casing()
     {
@@ -103,7 +121,30 @@ public static class SoldierProps
         sphere.center = new Vector3(0f, 1f, 0f);
         BulletSnapSphere snap = go.AddComponent<BulletSnapSphere>();
         snap.bulletSnaps.Add(Clip("BulletSnap"));
+        // A grenade that comes within the sphere dings for the player.
+        go.AddComponent<GrenadeDing>().grenadeDing = Clip("GrenadeDing");
         return go;
+    }
+
+    /// <summary>Metal that a bullet, rocket or tank shell strikes dings.</summary>
+    public static void BulletDing(GameObject metal)
+    {
+        metal.AddComponent<BulletDing>().bulletDing = Clip("BulletDing");
+    }
+
+    /// <summary>A big explosion's sound, played as the effect appears.</summary>
+    public static void ExplosionSound(GameObject effect)
+    {
+        effect.AddComponent<ExplosionSoundOnAwake>().explosions.Add(Clip("ExplosionSound"));
+    }
+
+    /// <summary>The sound of scenery breaking, played by whatever shows the debris effect.</summary>
+    public static void BreakSound(GameObject effect)
+    {
+        AudioSource source = effect.AddComponent<AudioSource>();
+        source.clip = Clip("WoodBreak");
+        source.playOnAwake = false;
+        effect.AddComponent<PlayOneShotOnAwake>().source = source;
     }
 
     /// <summary>An impact effect's sound, played each time the pooled effect is shown.</summary>

@@ -57,7 +57,7 @@ public static class Soldiers
             blood = Engine.Prefab("Blood");
             blood.AddComponent<ParticleSystem>();
             rifle = Weapon("Rifle", 1, 40f, 8, 64, 2f, true, 0.015f, 2.2f, false);
-            rifle.GetComponent<BasicShoot>().bayonet = true;
+            SoldierProps.Bayonet(rifle);
             machineGun = Weapon("Machine Gun", 2, 22f, 30, 240, 8f, false, 0.03f, 3.5f, false);
             sniperRifle = Weapon("Sniper Rifle", 3, 95f, 5, 150, 0.6f, true, 0.004f, 2.8f, true);
             pistol = Weapon("Pistol", 4, 20f, 8, 32, 3f, true, 0.03f, 1.5f, false);

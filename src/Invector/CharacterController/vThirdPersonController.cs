@@ -829,20 +829,50 @@ namespace Invector.CharacterController
             }
         }
 
-        /// <summary>The player's bayonet thrust along the aim.</summary>
+        /// <summary>
+        /// The player's bayonet thrust: the weapon's blade, whose collider is on only while it
+        /// thrusts, goes out along the aim up to bayonetReach beyond its rest and back, and the
+        /// Bayonet on it kills whatever character it touches.
+        /// </summary>
         public void BayonetAttack()
         {
             if (isDead || isMounted || basicShoot == null || !basicShoot.bayonet || Time.time < nextTimeToBayonet)
             {
                 return;
             }
+            Bayonet blade = basicShoot.GetComponentInChildren<Bayonet>();
+            if (blade == null)
+            {
+                return;
+            }
             nextTimeToBayonet = Time.time + bayonetDelay;
-            BayonetAttackRaycast();
+            StartCoroutine(Thrust(blade));
+        }
+
+        private IEnumerator Thrust(Bayonet blade)
+        {
+            Transform bladeTransform = blade.transform;
+            Vector3 restPosition = bladeTransform.localPosition;
+            Quaternion restRotation = bladeTransform.localRotation;
+            Collider edge = blade.GetComponent<Collider>();
+            edge.enabled = true;
+            float thrustTime = bayonetDelay * 0.5f;
+            for (float t = 0f; t < thrustTime && !isDead; t += Time.deltaTime)
+            {
+                Vector3 aim = basicShoot.firespot != null ? basicShoot.firespot.transform.forward : transform.forward;
+                Vector3 start = bladeTransform.parent.TransformPoint(restPosition);
+                bladeTransform.SetPositionAndRotation(start + aim * (bayonetReach * t / thrustTime), Quaternion.LookRotation(aim));
+                yield return null;
+            }
+            edge.enabled = false;
+            bladeTransform.localPosition = restPosition;
+            bladeTransform.localRotation = restRotation;
         }
 
         /// <summary>
-        /// Stabs the nearest living enemy within reach in front of the chest, along the weapon's aim:
-        /// it dies at once (damage equal to its full health) and bleeds.
+        /// A bot's stab (two bots' kinematic bodies make no contacts, so no blade touches): the
+        /// nearest living enemy within reach in front of the chest, along the weapon's aim, dies at
+        /// once (damage equal to its full health) and bleeds.
         /// </summary>
         public void BayonetAttackRaycast()
         {
