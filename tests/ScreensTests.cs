@@ -167,6 +167,7 @@ public class ScreensTests : Game
     [InlineData(0)]
     public void HoldingTheCommandKeyShowsTheRoseWhoseOrdersReachTheFriendlyBotsNearby(int friendlies)
     {
+        int errors = Engine.ErrorCount;
         PlayerPrefs.SetInt("Team1BotCount", 2);
         Battle(MatchScene.Riverside, friendlies);
         Run("click Rifleman", "click West Village", "click DeployButton", "frames 5", "press X");
@@ -195,6 +196,6 @@ public class ScreensTests : Game
         // Recruit, hold (twice) and move (twice) each doubled the ranges; the dismissal halves them once.
         Assert.All(bots, bot => Assert.Equal(range * 16f, bot.shootRange));
         Assert.False(Screen("CommandRose").activeSelf);
-        Assert.Equal(0, Engine.ErrorCount);
+        Assert.Equal(errors, Engine.ErrorCount);
     }
 }

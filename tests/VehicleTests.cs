@@ -230,6 +230,7 @@ public class VehicleTests : Game
         player.transform.position = tank.transform.position + new Vector3(-4f, -0.8f, 0f);
         vThirdPersonController enemy = UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], new Vector3(-20f, 0f, -8f), Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
         enemy.GetComponent<BasicBotController>().enabled = false;
+        enemy.GetComponent<BasicBotStats>().gameMode = match.gameMode;
         Run("frames 2", "key E", "hold W 200");
         Assert.Same(player, tank.driver);
         Assert.True(enemy.isDead);
