@@ -16,7 +16,7 @@ using UnityEngine.UI;
 public static class Player
 {
     public const string Usage =
-        "commands: frames N | wait SECONDS | key K | hold K[+K] N | press K | release K | mouse DX DY | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
+        "commands: frames N | wait SECONDS | key K | hold K[+K] N | press K | release K | mouse DX DY | scroll AMOUNT | click NAME | call TYPE.METHOD [ARG] | set NAME VALUE | show";
 
     /// <summary>The project's layers: soldiers are on "Player"; 9 to 11 are the tank kit's, set up by Game_Controller_CS.</summary>
     static readonly string[] layers =
@@ -36,6 +36,7 @@ public static class Player
         MatchScene.Register();
         Engine.RegisterScene(NetworkTankScene.Name, NetworkTankScene.Build);
         Engine.RegisterScene(TankBattleScene.Name, TankBattleScene.Build);
+        Engine.RegisterScene(TankBattleScene.TrackDemo, TankBattleScene.BuildTrackDemo);
     }
 
     public static void Start(string scene)
@@ -66,6 +67,7 @@ public static class Player
                     Input.MoveMouse(Float(deltas[0]), Float(deltas[1]));
                     Engine.Step();
                     break;
+                case "scroll": Input.Scroll(Float(arg1)); Engine.Step(); break;
                 case "click": Click(line.Trim().Substring(5).Trim()); break;
                 case "call": Call(arg1, arg2); break;
                 case "set": Set(arg1, arg2 ?? ""); break;

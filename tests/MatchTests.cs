@@ -153,7 +153,10 @@ public class MatchTests : Game
     public void SniperBotsTakeAFreeSpotOfTheirTeamAndCrouchThere()
     {
         Battle(MatchScene.Riverside, 16, 0);
-        SniperBotController sniper = Match.team0Bots.Select(b => b.GetComponent<SniperBotController>()).First(s => s != null);
+        // A soldier of the sniper class joins at the team's base.
+        GameObject prefab = Match.team0Prefabs.teamPrefabs.Find(p => p.GetComponent<SniperBotController>() != null);
+        SniperBotController sniper = UnityEngine.Object.Instantiate(prefab, Objective("West Village").transform.position, Quaternion.identity, Match.transform).GetComponent<SniperBotController>();
+        sniper.container = Match;
         SniperSpot[] spots = Engine.SceneComponents<SniperSpot>().Where(s => s.team == 0).ToArray();
         Assert.True(RunUntil(() => sniper.GetComponent<vThirdPersonController>().isCrouching, 120f));
         Assert.Contains(spots, spot => Vector3.Distance(spot.transform.position, sniper.transform.position) < 3f);

@@ -230,6 +230,7 @@ public class VehicleTests : Game
         player.transform.position = tank.transform.position + new Vector3(-4f, -0.8f, 0f);
         vThirdPersonController enemy = UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], new Vector3(-20f, 0f, -8f), Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
         enemy.GetComponent<BasicBotController>().enabled = false;
+        enemy.GetComponent<BasicBotStats>().gameMode = match.gameMode;
         Run("frames 2", "key E", "hold W 200");
         Assert.Same(player, tank.driver);
         Assert.True(enemy.isDead);
@@ -288,5 +289,65 @@ public class VehicleTests : Game
         Input.Release(KeyCode.Mouse1);
         Assert.InRange(tracers.Count, 7, 8);
         Assert.All(tracers, t => Assert.Equal(20f, t.getDamage()));
+    }
+
+    [Fact]
+    public void TankCrewBotsTakeTheFreeVehiclesAtTheirBaseAndDriveOff()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 9, 0);
+        BotContainerController match = Engine.SceneComponents<BotContainerController>().Single();
+        Assert.Equal(2, match.team0Bots.Count(b => b.GetComponent<BasicBotController>().tanker));
+        BasicVehicle tank = Vehicle(0, "Tank"), artillery = Vehicle(0, "Artillery");
+        Vector3 start = tank.transform.position;
+        Assert.True(RunUntil(() => tank.driver != null && artillery.driver != null, 10f));
+        Assert.All(new[] { tank.driver, artillery.driver }, crew => Assert.True(crew.GetComponent<BasicBotController>().tanker && !crew.gameObject.activeSelf));
+        Run("wait 3");
+        Assert.True(Vector3.Distance(start, tank.transform.position) > 10f);
+    }
+
+    [Fact]
+    public void AntiTankSoldiersPlayerAndBotFireRocketsThatDamageAnEnemyTank()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 9, 0);
+        BotContainerController match = Engine.SceneComponents<BotContainerController>().Single();
+        // The respawn screen shows the launcher by its rocket's damage to tanks.
+        string shown = Run("click Anti-Tank", "show");
+        Assert.Contains("Primary: Rocket Launcher", shown);
+        Assert.Contains("Damage: 800", shown);
+        Run("click West Village", "click DeployButton", "wait 1.2");
+        vThirdPersonController player = match.player;
+        BasicVehicle tank = Vehicle(1, "Tank");
+        Transform view = Camera.main.transform;
+        Vector3 ahead = new Vector3(view.forward.x, 0f, view.forward.z).normalized;
+        tank.transform.root.position = new Vector3(view.position.x, 0f, view.position.z) + ahead * 8f;
+        Run("frames 1", "key Mouse0", "wait 0.5");
+        Assert.Same(player, tank.dcs.damageSource);
+        Assert.InRange(tank.dcs.durability, 200f, 800f);
+
+        // With an enemy at the controls, the anti-tank bots around take it on.
+        vThirdPersonController driver = UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], tank.transform.position, Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
+        driver.GetComponent<BasicBotStats>().gameMode = match.gameMode;
+        Run("frames 1");
+        Assert.True(tank.EnterVehicle(driver, null, KeyCode.E));
+        Assert.True(RunUntil(() => tank.dcs.damageSource != player, 5f));
+        Assert.True(tank.dcs.damageSource.isBot && tank.dcs.damageSource.GetComponent<BasicBotController>().isRocketeer);
+    }
+
+    [Fact]
+    public void TheTrackDemosSimpleCameraOrbitsAndZoomsWithTheMouseWithinItsLimits()
+    {
+        Engine.LoadScene(TankBattleScene.TrackDemo);
+        Transform pivot = GameObject.Find("Camera_Pivot").transform, cam = pivot.GetChild(0);
+        Run("mouse 2 0", "scroll 0.1");
+        Assert.Equal(2f * 360f * 0.02f, pivot.eulerAngles.y, 3);
+        Assert.Equal(13f, cam.localPosition.x, 3);
+        // The camera tilts up to straight above the hull and zooms out to 50 and in to 5 at most.
+        Run("mouse 0 -50", "scroll -10");
+        Assert.True(Vector3.Distance(pivot.position + Vector3.up * 50f, cam.position) < 0.01f);
+        Run("scroll 10");
+        Assert.Equal(5f, cam.localPosition.x);
+        // Shift frees the cursor, and the mouse no longer turns the camera.
+        Run("key LeftShift", "mouse 2 0");
+        Assert.True(Vector3.Distance(pivot.position + Vector3.up * 5f, cam.position) < 0.01f);
     }
 }

@@ -8,7 +8,7 @@ using UnityEngine.AI;
 /// soldier who drops ammo boxes and throws impact grenades, a flamethrower who carries sticky TNT
 /// and a sniper, each with its weapons, grenade, special ability, audio and the parts that the bot
 /// and the player scripts read (Abilities adds the classes that carry the other special
-/// abilities). Art is left blank.
+/// abilities; Vehicles makes the tank crew and the anti-tank soldier). Art is left blank.
 /// </summary>
 public static class Soldiers
 {
@@ -23,6 +23,8 @@ public static class Soldiers
             Soldier(team, assets, "Flamethrower", 110f, 2.9f, new[] { assets.flamethrower, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null, assets.tnt)
         };
         Abilities.AddClasses(team, classes, (className, ability, prefab) => Soldier(team, assets, className, 100f, 3f, new[] { assets.rifle, assets.pistol }, false, ability, prefab));
+        classes.Add(Vehicles.Crew(Soldier(team, assets, "Tank Crew", 100f, 3f, new[] { assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null), true));
+        classes.Add(Vehicles.Crew(Soldier(team, assets, "Anti-Tank", 100f, 2.9f, new[] { assets.launcher, assets.pistol }, false, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null), false));
         classes.Add(Soldier(team, assets, "Sniper", 90f, 3.1f, new[] { assets.sniperRifle, assets.pistol }, true, SpecialAbilityEnum.SpecialAbility.FIRST_AID, null));
         return classes;
     }
@@ -41,6 +43,7 @@ public static class Soldiers
         public readonly GameObject impactGrenade;
         public readonly GameObject tnt;
         public readonly GameObject flamethrower;
+        public readonly GameObject launcher;
         public readonly GameObject bulletSnapSphere;
         public readonly GameObject ammoBox;
         public readonly GameObject parachute;
@@ -65,6 +68,7 @@ public static class Soldiers
             impactGrenade = SoldierProps.ImpactGrenade();
             tnt = SoldierProps.Tnt();
             flamethrower = SoldierProps.Flamethrower(Weapon("Flamethrower", 5, 8f, 100, 200, 10f, false, 0.02f, 3f, false));
+            launcher = Vehicles.Launcher(Weapon("Rocket Launcher", SpecialAbilityEnum.WeaponType.TANK_SHELL, 120f, 1, 6, 0.5f, true, 0.01f, 3f, false));
             bulletSnapSphere = SoldierProps.BulletSnapSphere();
             ammoBox = AmmoBox();
             parachute = Engine.Prefab("Parachute");

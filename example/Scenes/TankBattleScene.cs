@@ -57,6 +57,39 @@ public static class TankBattleScene
         lever.onValueChanged.AddListener(axis.HandleInput);
     }
 
+    public const string TrackDemo = "TrackDemo";
+
+    /// <summary>
+    /// The track kit's demo: a tracked hull on the ground whose road wheels grow in, and the
+    /// simple camera, whose pivot the mouse turns and whose camera (its child, out along its x
+    /// axis and looking back at it) the scroll wheel moves in and out.
+    /// </summary>
+    public static void BuildTrackDemo()
+    {
+        Obj("Sun").AddComponent<Light>();
+        Obj("Terrain").AddComponent<TerrainCollider>().gameObject.AddComponent<Terrain>();
+        GameObject hull = Obj("Track_Vehicle");
+        hull.transform.position = new Vector3(0f, 1f, 0f);
+        hull.AddComponent<BoxCollider>().size = new Vector3(3f, 1.6f, 6f);
+        hull.AddComponent<MeshRenderer>();
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject wheel = Obj("RoadWheel_" + (i == 0 ? "L" : "R"), hull.transform);
+            wheel.transform.localPosition = new Vector3(i == 0 ? -1.4f : 1.4f, -0.6f, 0f);
+            wheel.AddComponent<MeshRenderer>();
+            wheel.AddComponent<RenveVex.PTS.PTS_Wheel_Resize_CS>();
+        }
+        GameObject pivot = Obj("Camera_Pivot");
+        pivot.transform.SetPositionAndRotation(hull.transform.position, Quaternion.Euler(0f, 0f, 20f));
+        GameObject cam = Obj("Main Camera", pivot.transform);
+        cam.tag = "MainCamera";
+        cam.transform.localPosition = new Vector3(15f, 0f, 0f);
+        cam.transform.localRotation = Quaternion.LookRotation(Vector3.left);
+        cam.AddComponent<Camera>();
+        cam.AddComponent<AudioListener>();
+        pivot.AddComponent<RenveVex.PTS.PTS_Simple_Camera_CS>();
+    }
+
     static Spawner_CS Spawner(string name, GameObject tank, int relationship, Vector3 position, int respawnTimes, GameObject waypoints)
     {
         GameObject go = Obj(name);

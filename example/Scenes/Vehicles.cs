@@ -40,6 +40,25 @@ public static class Vehicles
         return rocket;
     }
 
+    /// <summary>The anti-tank launcher: its one round is the rocket, which the respawn screen shows by its tank damage.</summary>
+    public static GameObject Launcher(GameObject weapon)
+    {
+        weapon.GetComponent<BasicShoot>().rocketPrefab = Rocket();
+        return weapon;
+    }
+
+    /// <summary>
+    /// A tank crew class (its bots seek a free tank when they spawn at a base with tanks) or an
+    /// anti-tank class (its bots fire their launcher at enemy tanks).
+    /// </summary>
+    public static GameObject Crew(GameObject soldier, bool tanker)
+    {
+        BasicBotController bot = soldier.GetComponent<BasicBotController>();
+        bot.tanker = tanker;
+        bot.isRocketeer = !tanker;
+        return soldier;
+    }
+
     /// <summary>The marker that ID_Control_CS puts on the marker canvas for each tank.</summary>
     public static GameObject Marker()
     {
@@ -113,6 +132,10 @@ public static class Vehicles
         for (int team = 0; team < 2; team++)
         {
             Vector3 teamBase = points[team == 0 ? 0 : points.Count - 1];
+            // The tank crews who spawn at the base look for the tanks parked beside it.
+            BasicObjective home = System.Array.Find(Object.FindObjectsOfType<BasicObjective>(), o => o.transform.position == teamBase);
+            if (team == 0) home.team0TankSpawn = true;
+            else home.team1TankSpawn = true;
             GameObject spawner = SceneKit.Obj("TankSpawner" + team);
             spawner.transform.position = teamBase + new Vector3(14f, 0f, 0f);
             spawner.transform.rotation = Quaternion.LookRotation(-teamBase.normalized);
