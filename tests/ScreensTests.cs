@@ -144,20 +144,20 @@ public class ScreensTests : Game
         Run("key Escape", "frames 1");
         Assert.True(canvas.activeSelf);
 
-        Teleport(new Vector3(-55f, 0f, 20f));
-        Assert.StartsWith("Enter/Exit: E\n", Find<TextMeshProUGUI>("TutorialDescription").text);
-        Assert.False(Screen("TankIndicator").activeSelf);
         Teleport(new Vector3(-20f, 0f, -60f));
         Assert.False(canvas.activeSelf);
 
+        // South of the training tank the player walks up to it (its lesson shows), gets in and drives into the range.
         GameObject target = Screen("TankTarget0");
-        Assert.False(target.activeSelf);
-        GameObject.Find("TrainingTank").transform.position = new Vector3(-60f, 0f, 50f);
-        Engine.Run(3);
+        Teleport(new Vector3(-60f, 0f, 10f));
+        Run("hold W 100");
+        Assert.StartsWith("Enter/Exit: E\n", Find<TextMeshProUGUI>("TutorialDescription").text);
+        Assert.False(Screen("TankIndicator").activeSelf || target.activeSelf);
+        Run("key E", "hold W 300");
         Assert.True(target.activeSelf);
+        Run("key E", "frames 2");
 
         // Out of the spawn protection, the supply tent takes the player back to the respawn screen.
-        Run("wait 3");
         Teleport(GameObject.Find("SupplyTent").transform.position);
         Assert.True(RunUntil(() => Screen("RespawnScreen").activeSelf, 5f));
     }

@@ -185,7 +185,8 @@ public static class MatchScene
             match.team0TicketCount = match.team0MaxTicketCount = 50;
             match.team1TicketCount = match.team1MaxTicketCount = 50;
             match.team0RespawnDelay = match.team1RespawnDelay = 10f;
-            match.team0HasVehicles = match.team1HasVehicles = false;
+            // Team 0 keeps its vehicles: the training tank is one, and the match would put it away.
+            match.team1HasVehicles = false;
             match.team0HasArtillery = match.team1HasArtillery = false;
         }
     }

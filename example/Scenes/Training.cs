@@ -70,33 +70,37 @@ public static class Training
     }
 
     /// <summary>
-    /// The tank placed on the training ground, as the tank prefab would be: its hull and its tank
-    /// lesson zone, which InjectTutorialCanvasDepdenciesForTank wires to the scene's tutorial
-    /// canvas and to the tank indicator above it.
+    /// The tank placed on the training ground, as the map's prefab would place it: team 0's map
+    /// tank, whose hull carries its tank lesson zone; InjectTutorialCanvasDepdenciesForTank wires
+    /// that zone to the scene's tutorial canvas and to the tank indicator above the tank.
     /// </summary>
     static GameObject TrainingTank(GameObject camera)
     {
         Indicator("TankIndicator", null, camera).AddComponent<TankIndicator>().transform.position = new Vector3(-60f, 5f, 20f);
-        GameObject tank = Obj("TrainingTank");
-        tank.transform.position = new Vector3(-60f, 0f, 20f);
-        BoxCollider hull = tank.AddComponent<BoxCollider>();
-        hull.center = new Vector3(0f, 1.2f, 0f);
-        hull.size = new Vector3(3f, 2.4f, 6f);
-        tank.AddComponent<Rigidbody>().isKinematic = true;
-        tank.AddComponent<MeshRenderer>();
-        GameObject lesson = Trigger("TankZone", tank.transform.position, 12f);
-        lesson.transform.SetParent(tank.transform, true);
+        BasicTeamPrefab team = Object.FindObjectOfType<BasicTeamPrefabsContainer>().allTeamPrefabs[0];
+        GameObject tracer = team.teamPrefabs[0].GetComponent<vThirdPersonController>().weapons[0].GetComponent<BasicShoot>().tracerEffect;
+        GameObject explosion = Engine.Prefab("TankExplosion");
+        explosion.AddComponent<ParticleSystem>();
+        GameObject prefab = Vehicles.MapTank(team.teamName + " Tank", team.teamId, Vehicles.Shell(), tracer, explosion);
+        GameObject lesson = Trigger("TankZone", Vector3.zero, 12f);
+        lesson.transform.SetParent(prefab.transform.Find("MainBody"), false);
+        lesson.transform.localPosition = new Vector3(0f, -1f, 0f);
         TutorialZone zone = lesson.AddComponent<TutorialZone>();
         zone.type = TutorialType.TANK;
-        tank.AddComponent<InjectTutorialCanvasDepdenciesForTank>().tankTutorialZone = zone;
+        prefab.AddComponent<InjectTutorialCanvasDepdenciesForTank>().tankTutorialZone = zone;
+        GameObject tank = Object.Instantiate(prefab, new Vector3(-60f, 0f, 20f), Quaternion.identity);
+        tank.name = "TrainingTank";
         return tank;
     }
 
-    /// <summary>The tank range: its targets stand up when the training tank drives in.</summary>
+    /// <summary>
+    /// The tank range: its targets stand up when the training tank drives in. The trigger is told
+    /// of the collider that enters, the tank's hull on its main body.
+    /// </summary>
     static void TankRange(GameObject tank)
     {
         ActivateIfEntered range = Trigger("TankRange", new Vector3(-60f, 0f, 50f), 20f).AddComponent<ActivateIfEntered>();
-        range.Trigger.Add(tank);
+        range.Trigger.Add(tank.transform.Find("MainBody").gameObject);
         for (int i = 0; i < 3; i++)
         {
             GameObject target = Obj("TankTarget" + i, range.transform);
