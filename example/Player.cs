@@ -214,10 +214,12 @@ public static class Player
             .Select(i => i.GetComponent<Invector.CharacterController.vThirdPersonController>()).FirstOrDefault(c => c != null && !c.isDead);
         if (cc == null)
         {
-            // The kill cam: the camera follows the killer.
+            // The kill cam: the camera follows the killer; or the player is in a vehicle.
             var cam = Engine.SceneComponents<Invector.CharacterController.vThirdPersonCamera>().FirstOrDefault();
             var followed = cam == null || cam.target == null ? null : cam.target.GetComponent<Invector.CharacterController.vThirdPersonController>();
-            if (followed != null) output.WriteLine("camera: follows " + followed.displayName);
+            if (followed == null) return;
+            var input = followed.GetComponent<Invector.CharacterController.vThirdPersonInput>();
+            output.WriteLine(input != null && input.enabled && followed.isMounted ? "player: " + followed.displayName + " in a vehicle" : "camera: follows " + followed.displayName);
             return;
         }
         Vector3 p = cc.transform.position;
