@@ -239,10 +239,12 @@ public static class Player
         }
     }
 
-    /// <summary>A visible icon as [sprite name], with how full it is when it fills up (a cooldown).</summary>
+    /// <summary>A visible icon as [sprite name]; an image that is filling up (a cooldown, the reload or the deploy timer) with how full it is.</summary>
     static string Icon(Image image)
     {
-        if (image.sprite == null || image.color.a <= 0f || image.GetComponent<Button>() != null) return null;
-        return "[" + image.sprite.name + (image.fillAmount < 1f ? " " + (int)(image.fillAmount * 100f) + "%" : "") + "]";
+        if (image.color.a <= 0f) return null;
+        if (image.fillAmount < 1f) return "[" + (image.sprite != null ? image.sprite.name : image.name) + " " + (int)(image.fillAmount * 100f) + "%]";
+        if (image.sprite == null || image.GetComponent<Button>() != null) return null;
+        return "[" + image.sprite.name + "]";
     }
 }
