@@ -118,6 +118,19 @@ public class NetworkTests : Game
     }
 
     [Fact]
+    public void TheMouseTurnsTheLocalCameraAndTheFreeAimingTurretFollowsIt()
+    {
+        UNET_ID_Control_CS tank = LocalTank;
+        Transform view = Camera.main.transform;
+        Run("key R", "frames 5", "mouse 10 0", "frames 1");
+        Assert.InRange(Mathf.DeltaAngle(30f, view.eulerAngles.y), -0.5f, 0.5f);
+        Run("wait 3");
+        Assert.InRange(Mathf.DeltaAngle(30f, tank.turretAng), -2f, 2f);
+        Run("mouse 0 20", "frames 1");
+        Assert.InRange(Mathf.DeltaAngle(-30f, view.eulerAngles.x), -0.5f, 0.5f);
+    }
+
+    [Fact]
     public void ThrottleStepsSteeringIsCappedAndMirroredInReverseAndTheBrakeLetsGo()
     {
         UNET_ID_Control_CS tank = LocalTank;
@@ -160,6 +173,17 @@ public class NetworkTests : Game
             .Where(t => t.relationship == 0 && t != LocalTank).Sum(t => t.GetComponent<UNET_Damage_Control_CS>().durability);
         Assert.True(MatchTests.RunUntil(() => Engine.SceneComponents<UNET_Bullet_Nav_CS>().Any(b => b.spawnerScript.relationship == 1), 5f));
         Assert.True(MatchTests.RunUntil(() => Engine.SceneComponents<UNET_Damage_Control_CS>().Where(d => d.GetComponent<UNET_ID_Control_CS>().relationship == 0).Sum(d => d.durability) < hp, 3f));
+    }
+
+    [Fact]
+    public void ADestroyedTanksWreckAndItsCameraStayAboveTheGround()
+    {
+        UNET_ID_Control_CS player = LocalTank;
+        Transform turret = player.GetComponentInChildren<UNET_Turret_Control_CS>().transform;
+        player.GetComponent<UNET_Damage_Control_CS>().Get_Damage(1000f);
+        Run("wait 4");
+        Assert.InRange(turret.position.y, 0.3f, 10f);
+        Assert.InRange(Camera.main.transform.position.y, 0.5f, 15f);
     }
 
     [Fact]

@@ -126,6 +126,10 @@ public static class NetworkTankScene
 
         GameObject turret = Obj("Turret", body.transform);
         turret.transform.localPosition = new Vector3(0f, 0.8f, 0f);
+        // The turret sits on the hull; blown off a destroyed tank, it lands on the ground.
+        BoxCollider turretShape = turret.AddComponent<BoxCollider>();
+        turretShape.center = new Vector3(0f, 0.5f, 0f);
+        turretShape.size = new Vector3(2.4f, 0.8f, 3f);
         UNET_Turret_Control_CS turretScript = turret.AddComponent<UNET_Turret_Control_CS>();
         GameObject fireObj = Obj("FireObj", turret.transform);
         fireObj.transform.localPosition = new Vector3(0f, -0.4f, 4.5f);

@@ -12,7 +12,8 @@ namespace UnityEngine
         static Vector2 mouseDelta;
         static float scroll;
 
-        public static Vector3 mousePosition { get; private set; }
+        /// <summary>Starts at the centre of the screen, where Unity holds a locked cursor.</summary>
+        public static Vector3 mousePosition { get; private set; } = ScreenCentre();
 
         public static bool anyKeyDown
         {
@@ -100,7 +101,12 @@ namespace UnityEngine
         {
             held.Clear();
             EndFrame();
-            mousePosition = Vector3.zero;
+            mousePosition = ScreenCentre();
+        }
+
+        static Vector3 ScreenCentre()
+        {
+            return new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
         }
     }
 }
