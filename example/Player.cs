@@ -43,6 +43,8 @@ public static class Player
     {
         RegisterScenes();
         Engine.LoadScene(scene);
+        // The scene's first frame runs before the player can type.
+        Engine.Step();
     }
 
     /// <summary>Carries out one command; what it shows goes to output.</summary>
@@ -171,7 +173,9 @@ public static class Player
     static int Option(System.Collections.Generic.List<string> options, string value)
     {
         int index = options.IndexOf(value);
-        return index >= 0 ? index : int.Parse(value);
+        if (index >= 0) return index;
+        if (int.TryParse(value, out index)) return index;
+        throw new ArgumentException("no option " + value + "; the options are " + string.Join(", ", options));
     }
 
     static void Show(TextWriter output)
@@ -210,16 +214,19 @@ public static class Player
     /// <summary>While the player is deployed: where the player stands, the stance, health and ammo.</summary>
     static void ShowPlayer(TextWriter output)
     {
-        var cc = Engine.SceneComponents<Invector.CharacterController.vThirdPersonInput>().Where(i => i.isActiveAndEnabled)
-            .Select(i => i.GetComponent<Invector.CharacterController.vThirdPersonController>()).FirstOrDefault(c => c != null && !c.isDead);
-        if (cc == null)
+        BotContainerController match = Engine.SceneComponents<BotContainerController>().FirstOrDefault();
+        var cc = match == null ? null : match.player;
+        if (cc == null || cc.isDead)
         {
-            // The kill cam: the camera follows the killer; or the player is in a vehicle.
+            // The kill cam: the camera follows the killer.
             var cam = Engine.SceneComponents<Invector.CharacterController.vThirdPersonCamera>().FirstOrDefault();
             var followed = cam == null || cam.target == null ? null : cam.target.GetComponent<Invector.CharacterController.vThirdPersonController>();
-            if (followed == null) return;
-            var input = followed.GetComponent<Invector.CharacterController.vThirdPersonInput>();
-            output.WriteLine(input != null && input.enabled && followed.isMounted ? "player: " + followed.displayName + " in a vehicle" : "camera: follows " + followed.displayName);
+            if (followed != null && followed != cc) output.WriteLine("camera: follows " + followed.displayName);
+            return;
+        }
+        if (cc.isMounted)
+        {
+            output.WriteLine("player: " + cc.displayName + " in a vehicle");
             return;
         }
         Vector3 p = cc.transform.position;
