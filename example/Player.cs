@@ -204,6 +204,17 @@ public static class Player
             else if (control is Slider slider) output.WriteLine(slider.name + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
         }
         output.WriteLine("cursor: " + (Cursor.visible ? "shown" : "hidden"));
+        // What the special abilities put into the world (aircraft, shells, supplies), and the training range.
+        foreach (MonoBehaviour thing in Engine.SceneComponents<MonoBehaviour>().Where(m => m.isActiveAndEnabled && (m is AirplaneBombingRun || m is AirplaneStrafingRun
+            || m is BasicSuicidePlane || m is BasicV2Rocket || m is BasicArtilleryShell || m is BasicAmmoBox || m is BasicMedkit || m is FreezeSandbagsInPlace)))
+        {
+            Vector3 at = thing.transform.position;
+            output.WriteLine(string.Format(CultureInfo.InvariantCulture, "world: {0} at ({1:0}, {2:0}, {3:0})", thing.name, at.x, at.y, at.z));
+        }
+        foreach (ActivateIfEntered range in Engine.SceneComponents<ActivateIfEntered>())
+        {
+            output.WriteLine("world: " + range.name + " " + (range.Objects.Any(o => o.activeSelf) ? "targets up" : "targets down"));
+        }
         ShowPlayer(output);
         // The kill feed is drawn on the HUD's ticker object, so it shows only while that object does.
         BasicPlayerUI hud = Engine.SceneComponents<BasicPlayerUI>().FirstOrDefault();
@@ -226,13 +237,22 @@ public static class Player
         }
         if (cc.isMounted)
         {
-            output.WriteLine("player: " + cc.displayName + " in a vehicle");
+            BasicVehicle vehicle = Engine.SceneComponents<BasicVehicle>().FirstOrDefault(v => v.driver == cc);
+            Vector3 at = vehicle == null ? Vector3.zero : vehicle.transform.position;
+            output.WriteLine(vehicle == null ? "player: " + cc.displayName + " in a vehicle" : string.Format(CultureInfo.InvariantCulture,
+                "player: {0} in {1} at ({2:0.0}, {3:0.0}, {4:0.0}), hit points {5:0}", cc.displayName, vehicle.transform.root.name, at.x, at.y, at.z, vehicle.dcs.durability));
             return;
         }
         Vector3 p = cc.transform.position;
         string stance = cc.isProning ? "prone" : cc.isCrouching ? "crouching" : !cc.isGrounded ? "airborne" : cc.isSprinting ? "sprinting" : "standing";
         output.WriteLine(string.Format(CultureInfo.InvariantCulture, "player: {0} at ({1:0.0}, {2:0.0}, {3:0.0}) facing {4:0}°, {5}{6}, health {7:0}/{8:0}", cc.displayName, p.x, p.y, p.z, cc.transform.eulerAngles.y, stance, cc.isAiming ? " aiming" : "", cc.currentHealth, cc.originalHealth)
             + (cc.basicShoot == null ? "" : ", " + cc.basicShoot.weaponName + " " + cc.basicShoot.currentAmmo + " | " + cc.basicShoot.ammoReserve + (cc.basicShoot.isReloading ? " reloading" : "")));
+        // The player's squad, with the order each member follows.
+        foreach (BasicBotController bot in Engine.SceneComponents<BasicBotController>().Where(b => b.beingCommanded && b.isActiveAndEnabled))
+        {
+            string order = bot.followingPlayer ? "following" : bot.movingToCommandedPosition ? "moving to or holding a position" : bot.holdingPosition ? "holding" : "commanded";
+            output.WriteLine("squad: " + bot.GetComponent<Invector.CharacterController.vThirdPersonController>().displayName + " " + order + (bot.GetComponent<Invector.CharacterController.vThirdPersonController>().isCrouching ? ", in cover" : ""));
+        }
         // The living enemies in front of the camera within 150 m, with where they are from the aim.
         if (Camera.main == null) return;
         Transform view = Camera.main.transform;
