@@ -1136,6 +1136,33 @@ namespace UnityEngine
             return lo;
         }
 
+        static readonly List<Collider> candidateBuffer = new List<Collider>();
+
+        /// <summary>
+        /// The colliders that a query of those layers and that trigger interaction accepts and whose
+        /// bounds meet the box qmin..qmax, in the order of the sorted list.
+        /// </summary>
+        static List<Collider> Candidates(Vector3 qmin, Vector3 qmax, int layerMask, QueryTriggerInteraction query)
+        {
+            candidateBuffer.Clear();
+            int count = colliders.Count;
+            int start = FirstCandidate(qmin.x);
+            for (int i = 0; i < count; i++)
+            {
+                if (i == unboundedCount && start > i) i = start;
+                if (i >= count) break;
+                Collider c = colliders[i];
+                if (c.shape.min.x > qmax.x)
+                {
+                    if (i >= unboundedCount) break;
+                    continue;
+                }
+                if (c.shape.max.x < qmin.x || c.shape.min.y > qmax.y || c.shape.max.y < qmin.y || c.shape.min.z > qmax.z || c.shape.max.z < qmin.z) continue;
+                if (Accepts(c, layerMask, query)) candidateBuffer.Add(c);
+            }
+            return candidateBuffer;
+        }
+
         static bool Accepts(Collider c, int layerMask, QueryTriggerInteraction query)
         {
             if (!c.registered) return false;
@@ -1176,20 +1203,8 @@ namespace UnityEngine
             SegmentBounds(origin, d, maxDistance, out Vector3 qmin, out Vector3 qmax);
             float best = maxDistance;
             bool found = false;
-            int count = colliders.Count;
-            int start = FirstCandidate(qmin.x);
-            for (int i = 0; i < count; i++)
+            foreach (Collider c in Candidates(qmin, qmax, layerMask, query))
             {
-                if (i == unboundedCount && start > i) i = start;
-                if (i >= count) break;
-                Collider c = colliders[i];
-                if (c.shape.min.x > qmax.x)
-                {
-                    if (i >= unboundedCount) break;
-                    continue;
-                }
-                if (c.shape.max.x < qmin.x || c.shape.min.y > qmax.y || c.shape.max.y < qmin.y || c.shape.min.z > qmax.z || c.shape.max.z < qmin.z) continue;
-                if (!Accepts(c, layerMask, query)) continue;
                 if (!PhysicsMath.RayHitsBounds(origin, d, best, c.shape.min, c.shape.max)) continue;
                 if (!Geometry.Raycast(c.shape, origin, d, best, out float t, out Vector3 normal)) continue;
                 if (found && t >= best) continue;
@@ -1216,20 +1231,8 @@ namespace UnityEngine
             SegmentBounds(Vector3.zero, d, maxDistance, out Vector3 travelMin, out Vector3 travelMax);
             Vector3 qmin = moving.min + travelMin;
             Vector3 qmax = moving.max + travelMax;
-            int count = colliders.Count;
-            int start = FirstCandidate(qmin.x);
-            for (int i = 0; i < count; i++)
+            foreach (Collider c in Candidates(qmin, qmax, layerMask, query))
             {
-                if (i == unboundedCount && start > i) i = start;
-                if (i >= count) break;
-                Collider c = colliders[i];
-                if (c.shape.min.x > qmax.x)
-                {
-                    if (i >= unboundedCount) break;
-                    continue;
-                }
-                if (c.shape.max.x < qmin.x || c.shape.min.y > qmax.y || c.shape.max.y < qmin.y || c.shape.min.z > qmax.z || c.shape.max.z < qmin.z) continue;
-                if (!Accepts(c, layerMask, query)) continue;
                 if (!Geometry.Sweep(moving, d, maxDistance, c.shape, out float t, out Vector3 normal, out Vector3 point, out float gap)) continue;
                 if (gap < 0f)
                 {
@@ -1250,20 +1253,8 @@ namespace UnityEngine
             Shape sphere = Shape.Capsule(position, position, MathF.Max(0f, radius));
             Vector3 qmin = sphere.min;
             Vector3 qmax = sphere.max;
-            int count = colliders.Count;
-            int start = FirstCandidate(qmin.x);
-            for (int i = 0; i < count; i++)
+            foreach (Collider c in Candidates(qmin, qmax, layerMask, query))
             {
-                if (i == unboundedCount && start > i) i = start;
-                if (i >= count) break;
-                Collider c = colliders[i];
-                if (c.shape.min.x > qmax.x)
-                {
-                    if (i >= unboundedCount) break;
-                    continue;
-                }
-                if (c.shape.max.x < qmin.x || c.shape.min.y > qmax.y || c.shape.max.y < qmin.y || c.shape.min.z > qmax.z || c.shape.max.z < qmin.z) continue;
-                if (!Accepts(c, layerMask, query)) continue;
                 if (Geometry.Separation(sphere, c.shape, out Vector3 normal, out Vector3 point) <= 0f) overlapBuffer.Add(c);
             }
             return overlapBuffer;
