@@ -31,6 +31,8 @@ public static class Player
         {
             if (layers[i] != null) Engine.SetLayerName(i, layers[i]);
         }
+        // The layer matrix: triggers on Ignore Raycast (zones and the player's near-miss sphere) do not meet each other.
+        Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Ignore Raycast"), true);
         Engine.RegisterScene(TitleScene.Name, TitleScene.Build);
         Engine.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
         MatchScene.Register();
@@ -203,7 +205,7 @@ public static class Player
             if (control is Toggle toggle) output.WriteLine(toggle.name + ": " + (toggle.isOn ? "on" : "off"));
             else if (control is Slider slider) output.WriteLine(slider.name + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
         }
-        output.WriteLine("cursor: " + (Cursor.visible ? "shown" : "hidden"));
+        output.WriteLine("cursor: " + (Cursor.visible ? "shown" : "hidden") + (Cursor.lockState == CursorLockMode.Locked ? ", locked" : ""));
         // What the special abilities put into the world (aircraft, shells, supplies), and the training range.
         foreach (MonoBehaviour thing in Engine.SceneComponents<MonoBehaviour>().Where(m => m.isActiveAndEnabled && (m is AirplaneBombingRun || m is AirplaneStrafingRun
             || m is BasicSuicidePlane || m is BasicV2Rocket || m is BasicArtilleryShell || m is BasicAmmoBox || m is BasicMedkit || m is FreezeSandbagsInPlace)))

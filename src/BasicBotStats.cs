@@ -24,15 +24,6 @@ public class BasicBotStats : MonoBehaviour {
     public void UpdateBotStats()
     {
         deaths++;
-        // Teams other than 0 and 1 still count the death but are not reported to the game mode.
-        if (cc.Team == 0)
-        {
-            gameMode.Team0BotKilled(cc.gameObject);
-        }
-        if (cc.Team == 1)
-        {
-            gameMode.Team1BotKilled(cc.gameObject);
-        }        
 
         //get damage source when you die
         vThirdPersonController source = gameObject.GetComponent<vThirdPersonController>().damageSource;
@@ -53,6 +44,15 @@ public class BasicBotStats : MonoBehaviour {
                     sourceStats.kills--;
                 }
             }
+        }
+        // Teams other than 0 and 1 still count the death but are not reported to the game mode.
+        if (cc.Team == 0)
+        {
+            gameMode.Team0BotKilled(cc.gameObject);
+        }
+        if (cc.Team == 1)
+        {
+            gameMode.Team1BotKilled(cc.gameObject);
         }
     }
 

@@ -123,7 +123,7 @@ public class BasicVehicleFlak88 : BasicVehicle
 
         if (driver)
         {
-            Vector3 angles = new Vector3(0f, driver.transform.rotation.y, 0f);
+            Vector3 angles = new Vector3(0f, driver.transform.rotation.eulerAngles.y, 0f);
             driver.gameObject.transform.rotation = Quaternion.Euler(angles);
             driver.gameObject.transform.parent = originalDriverParent;
 

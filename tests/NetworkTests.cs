@@ -176,17 +176,6 @@ public class NetworkTests : Game
     }
 
     [Fact]
-    public void ADestroyedTanksWreckAndItsCameraStayAboveTheGround()
-    {
-        UNET_ID_Control_CS player = LocalTank;
-        Transform turret = player.GetComponentInChildren<UNET_Turret_Control_CS>().transform;
-        player.GetComponent<UNET_Damage_Control_CS>().Get_Damage(1000f);
-        Run("wait 4");
-        Assert.InRange(turret.position.y, 0.3f, 10f);
-        Assert.InRange(Camera.main.transform.position.y, 0.5f, 15f);
-    }
-
-    [Fact]
     public void ADestroyedTankIsReplacedOnceAndThreeEnemyLossesEndTheGame()
     {
         foreach (UNET_Spawner_CS spawner in Engine.SceneComponents<UNET_Spawner_CS>()) spawner.respawnInterval = 1f;

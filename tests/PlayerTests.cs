@@ -269,18 +269,42 @@ public class PlayerTests : Game
     }
 
     [Fact]
+    public void APlayerWhoKillsItselfLosesAKillOnTheBoard()
+    {
+        vThirdPersonController player = Deployed();
+        Run("wait 2");
+        player.GetComponent<BasicBotStats>().kills = 1;
+        player.TakeDamage(500f, player);
+        Assert.Equal(0, Match.playerStats.kills);
+        Assert.Equal(1, Match.playerStats.deaths);
+    }
+
+    [Fact]
+    public void ADeadPlayersBodyTakesNoMoreSteps()
+    {
+        vThirdPersonController player = Deployed();
+        Run("wait 2", "hold W 30");
+        player.TakeDamage(500f, null);
+        Assert.True(player.isDead);
+        player.GetComponent<vThirdPersonAudioController>().footSteps = new System.Collections.Generic.List<AudioClip> { AudioClip.Create("DeadStep", 4410, 1, 44100, false) };
+        Run("wait 2");
+        Assert.DoesNotContain(player.GetComponents<AudioSource>(), s => s.lastOneShot != null && s.lastOneShot.name == "DeadStep");
+    }
+
+    [Fact]
     public void HazardsHurtEveryColliderInThemAndAFallFromTheLookoutHurtsByItsHeight()
     {
         vThirdPersonController player = Deployed();
         Run("wait 2");
-        // The wreck and the gas count the body and the near-miss sphere apiece, per second.
+        // The wreck and the gas hurt by their rates per second, once for the soldier.
         player.transform.position = new Vector3(-20f, 0f, -50f);
         Run("wait 1");
-        Assert.InRange(player.currentHealth, 38f, 44f);
+        Assert.InRange(player.currentHealth, 68f, 72f);
         player.transform.position = new Vector3(25f, 0f, -50f);
         Run("wait 1");
-        Assert.InRange(player.currentHealth, 18f, 24f);
-        player.transform.position = new Vector3(0f, 0f, -60f);
+        Assert.InRange(player.currentHealth, 58f, 62f);
+        // A step outside the wreck's edge is safe.
+        player.transform.position = new Vector3(-17f, 0f, -50f);
         float left = player.currentHealth;
         Run("wait 1");
         Assert.Equal(left, player.currentHealth);

@@ -54,8 +54,7 @@ public class ScreensTests : Game
         Assert.True(Cursor.visible);
         Assert.False(Screen("PlayerHUD").activeSelf);
         Run("frames 1", "click SettingsButton", "click GraphicsAndAudioButton", "set NormalFovSlider 80", "set DetailDistanceSlider 200",
-            "click SaveGraphicsButton");
-        PlayerPrefs.SetString("Jump", "J");
+            "click SaveGraphicsButton", "click ControlsButton", "click Jump", "key J", "click CloseControlsButton");
 
         Run("key Escape");
         Assert.Equal(1f, Time.timeScale);

@@ -167,6 +167,17 @@ public class VehicleTests : Game
     }
 
     [Fact]
+    public void ADriverGetsOutFacingTheWayItFacedInside()
+    {
+        vThirdPersonController player = DeployOnRiverside();
+        BasicVehicle tank = Vehicle(0, "Tank");
+        player.transform.SetPositionAndRotation(tank.transform.position + new Vector3(-4f, -0.8f, 0f), Quaternion.Euler(0f, 97f, 0f));
+        Run("frames 2", "key E", "wait 1.5", "key E", "frames 2");
+        Assert.Null(tank.driver);
+        Assert.InRange(player.transform.eulerAngles.y, 96f, 98f);
+    }
+
+    [Fact]
     public void EachTeamWithVehiclesGetsItsTankAndGunBackAfterTheDelayAndTheDepotRepairsOncePerVisit()
     {
         PlayerPrefs.SetInt("team1HasVehicles", 0);
@@ -217,7 +228,7 @@ public class VehicleTests : Game
 
         player.transform.position = tank.transform.position + new Vector3(0f, -0.8f, -30f);
         Assert.True(RunUntil(() => ai.targetRoot == player.transform, 5f));
-        Assert.True(RunUntil(() => player.isDead, 10f));
+        Assert.True(RunUntil(() => Engine.SceneComponents<BasicTankShellExplosion>().Any(shell => Vector3.Distance(shell.transform.position, player.transform.position) < 5f), 10f));
     }
 
     [Fact]

@@ -39,7 +39,7 @@ public static class MatchUI
         GameObject prefab = Engine.Prefab("TankCanvasImages");
         prefab.AddComponent<RectTransform>();
         prefab.AddComponent<Canvas>();
-        foreach (string name in new[] { "TankCrosshair", "TankSightOverlay" })
+        foreach (string name in new[] { "TankCrosshair", "TankSightOverlay", "Reloading_Circle", "Damage_Warning" })
         {
             GameObject image = Engine.Prefab(name);
             image.AddComponent<Image>();

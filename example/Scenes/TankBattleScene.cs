@@ -8,7 +8,7 @@ using static SceneKit;
 /// <summary>
 /// The tank kit's tank battle, as its scene file holds it: flat ground with its NavMesh, the game
 /// controller with its kill counter, message text, music and tank list, the canvas of the position
-/// markers, the enemies' patrol waypoints, the touch controls, and the spawners: the player's tank and a friend AI tank
+/// markers, the AI tanks' patrol waypoints, the touch controls, and the spawners: the player's tank and a friend AI tank
 /// against two enemy AI tanks. Destroying three tanks of a side ends the mission.
 /// </summary>
 public static class TankBattleScene
@@ -29,11 +29,8 @@ public static class TankBattleScene
         GameObject markers = Canvas("Canvas_Images");
         markers.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);
 
-        GameObject waypoints = Obj("Waypoint_Pack");
-        for (int i = 0; i < 4; i++)
-        {
-            Obj("Waypoint" + i, waypoints.transform).transform.position = new Vector3(i % 2 == 0 ? -40f : 40f, 0f, i < 2 ? 60f : 100f);
-        }
+        GameObject waypoints = Waypoints("Waypoint_Pack", 60f, 100f);
+        GameObject friendWaypoints = Waypoints("Friend_Waypoint_Pack", -60f, -20f);
 
         GameObject shell = Vehicles.Shell();
         GameObject marker = Vehicles.Marker();
@@ -42,7 +39,7 @@ public static class TankBattleScene
         Spawner_CS[] spawners =
         {
             Spawner("Player_Spawner", playerTank, 0, new Vector3(0f, 0f, -40f), 0, null),
-            Spawner("Friend_Spawner", aiTank, 0, new Vector3(-20f, 0f, -50f), 2, null),
+            Spawner("Friend_Spawner", aiTank, 0, new Vector3(-20f, 0f, -50f), 2, friendWaypoints),
             Spawner("Enemy_Spawner_1", aiTank, 1, new Vector3(-20f, 0f, 80f), 2, waypoints),
             Spawner("Enemy_Spawner_2", aiTank, 1, new Vector3(20f, 0f, 80f), 2, waypoints)
         };
@@ -88,6 +85,17 @@ public static class TankBattleScene
         cam.AddComponent<Camera>();
         cam.AddComponent<AudioListener>();
         pivot.AddComponent<RenveVex.PTS.PTS_Simple_Camera_CS>();
+    }
+
+    /// <summary>A patrol of four waypoints: the corners of a rectangle 80 m wide that spans the two distances north.</summary>
+    static GameObject Waypoints(string name, float near, float far)
+    {
+        GameObject pack = Obj(name);
+        for (int i = 0; i < 4; i++)
+        {
+            Obj("Waypoint" + i, pack.transform).transform.position = new Vector3(i % 2 == 0 ? -40f : 40f, 0f, i < 2 ? near : far);
+        }
+        return pack;
     }
 
     static Spawner_CS Spawner(string name, GameObject tank, int relationship, Vector3 position, int respawnTimes, GameObject waypoints)

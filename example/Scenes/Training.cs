@@ -95,7 +95,8 @@ public static class Training
 
     /// <summary>
     /// The tank range: its targets stand up when the training tank drives in. The trigger is told
-    /// of the collider that enters, the tank's hull on its main body.
+    /// of the collider that enters, the tank's hull on its main body; the targets stand beside it,
+    /// since the trigger destroys itself ten seconds after it fires.
     /// </summary>
     static void TankRange(GameObject tank)
     {
@@ -103,8 +104,8 @@ public static class Training
         range.Trigger.Add(tank.transform.Find("MainBody").gameObject);
         for (int i = 0; i < 3; i++)
         {
-            GameObject target = Obj("TankTarget" + i, range.transform);
-            target.transform.localPosition = new Vector3(-6f + i * 6f, 1f, 15f);
+            GameObject target = Obj("TankTarget" + i);
+            target.transform.position = range.transform.position + new Vector3(-6f + i * 6f, 1f, 15f);
             target.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.5f);
             target.AddComponent<MeshRenderer>();
             range.Objects.Add(target);

@@ -195,7 +195,7 @@ public static class Vehicles
 
     /// <summary>
     /// A tank of the map scenes: the hull (BasicVehicle) that players and bots get into, driven by
-    /// its tracks (Wheel_Control_CS), with the hull machine gun in the turret.
+    /// its tracks (Wheel_Control_CS), with the hull machine gun.
     /// </summary>
     public static GameObject MapTank(string name, int relationship, GameObject shell, GameObject tracer, GameObject explosion, bool flak = false)
     {
@@ -213,7 +213,9 @@ public static class Vehicles
         body.AddComponent<NavMeshObstacle>().enabled = false;
         GameObject cam = TankCamera(body);
         AI_Control_CS ai = AICore(body);
-        BasicTankMachinegun mg = Child("Machinegun", body.transform.Find("Turret").gameObject, new Vector3(0.6f, 0.2f, 1.5f)).AddComponent<BasicTankMachinegun>();
+        // The hull machine gun sits ahead of the front plate at a standing soldier's chest height; it
+        // hangs from the turret, whose marker it shares, and fires where the turret faces.
+        BasicTankMachinegun mg = Child("Machinegun", body.transform.Find("Turret").gameObject, new Vector3(0.6f, -0.5f, 3.4f)).AddComponent<BasicTankMachinegun>();
         mg.tracerEffect = tracer;
         mg.fire = AudioClip.Create("TankMG", 4410, 1, 44100, false);
         // A soldier in front of the moving hull is run over.

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -99,8 +100,8 @@ namespace UnityEngine
             if (value is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
             if (value is Delegate d)
             {
-                if (d.Target != null && map.TryGetValue(d.Target, out object target)) return Delegate.CreateDelegate(d.GetType(), target, d.Method);
-                return d;
+                object target = d.Target == null ? null : Copy(d.Target, map);
+                return target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
             }
             if (value is Array array)
             {
@@ -109,6 +110,7 @@ namespace UnityEngine
                 return result;
             }
             Type type = value.GetType();
+            if (type.IsDefined(typeof(CompilerGeneratedAttribute), false)) return CopyCaptures(value, map);
             if (value is IList list && type.IsGenericType)
             {
                 IList result = (IList)Activator.CreateInstance(type);
@@ -128,6 +130,28 @@ namespace UnityEngine
                 return result;
             }
             return value;
+        }
+
+        /// <summary>
+        /// A listener's captured locals, as the target and argument of a wired call: copied when they
+        /// hold an object of the copied hierarchy, so the copy's listener calls into the copy.
+        /// </summary>
+        static object CopyCaptures(object captures, Dictionary<object, object> map)
+        {
+            if (map.TryGetValue(captures, out object done)) return done;
+            object result = Activator.CreateInstance(captures.GetType(), true);
+            map[captures] = result;
+            bool changed = false;
+            foreach (FieldInfo f in captures.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                object from = f.GetValue(captures);
+                object to = from is Object || (from != null && from.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)) ? Copy(from, map) : from;
+                changed |= to != from;
+                f.SetValue(result, to);
+            }
+            if (changed) return result;
+            map[captures] = captures;
+            return captures;
         }
     }
 }

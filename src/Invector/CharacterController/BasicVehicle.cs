@@ -298,9 +298,8 @@ namespace Invector.CharacterController
                 {
                     driver.gameObject.SetActive(true);
 
-                    // Reads the x, y, z or w component of the rotation quaternion, not an Euler
-                    // angle.
-                    Vector3 angles = new Vector3(0f, driver.transform.rotation.y, 0f);
+                    // Keeps only the yaw, so the driver stands upright.
+                    Vector3 angles = new Vector3(0f, driver.transform.rotation.eulerAngles.y, 0f);
                     driver.gameObject.transform.rotation = Quaternion.Euler(angles);
                     // Unparent only after reactivation so the driver comes back at the vehicle's
                     // position.

@@ -1227,6 +1227,8 @@ namespace Invector.CharacterController
             isAiming = false;
             isUsingScope = false;
             StopMoving();
+            animator.SetFloat("InputVertical", 0f);
+            animator.SetFloat("InputHorizontal", 0f);
             if (parachuteInstance != null)
             {
                 Destroy(parachuteInstance);
