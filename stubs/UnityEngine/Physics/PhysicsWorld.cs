@@ -754,6 +754,20 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// A hinged body's contact tips the body it is held to as well: the arm of a unit push along the
+        /// normal about that body's centre and the turn it gives (zero for other bodies). Returns the
+        /// contact point's speed along the normal from that body's turning.
+        /// </summary>
+        static float Tip(Rigidbody rb, Rigidbody m, Vector3 point, Vector3 normal, out Vector3 arm, out Vector3 turn)
+        {
+            arm = turn = Vector3.zero;
+            if (ReferenceEquals(m, rb)) return 0f;
+            arm = FreeRotation(Vector3.Cross(point - CentreOfMass(m), normal), m.constraints);
+            turn = Divide(arm, Inertia(m));
+            return Vector3.Dot(m.spin, arm);
+        }
+
+        /// <summary>
         /// Sweeps a body that moves far in this step (or asks for continuous detection) along its move:
         /// it stops where it first touches a solid collider, and triggers it passes through are noted.
         /// </summary>
@@ -925,12 +939,14 @@ namespace UnityEngine
             }
             Vector3 va = ContactVelocity(ma);
             Vector3 vb = ContactVelocity(mb);
-            float closing = Vector3.Dot(va - vb, normal);
+            float closing = Vector3.Dot(va - vb, normal) + Tip(a, ma, point, normal, out Vector3 armA, out Vector3 turnA) + Tip(b, mb, point, -normal, out Vector3 armB, out Vector3 turnB);
             float allowedClosing = separation > 0f ? -separation / dt : 0f;
             if (closing >= allowedClosing) return 0f;
-            float impulse = (allowedClosing - closing) / total;
+            float impulse = (allowedClosing - closing) / (total + Vector3.Dot(armA, turnA) + Vector3.Dot(armB, turnB));
             if (dynamicA) ma.linearVelocity = va + FreePosition(normal * (impulse * wa), ca);
             if (dynamicB) mb.linearVelocity = vb - FreePosition(normal * (impulse * wb), cb);
+            if (dynamicA) ma.spin += turnA * impulse;
+            if (dynamicB) mb.spin += turnB * impulse;
             Vector3 relative = PointVelocity(a, point) - PointVelocity(b, point);
             Vector3 tangent = relative - normal * Vector3.Dot(relative, normal);
             float slide = tangent.magnitude;
