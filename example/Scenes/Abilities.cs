@@ -173,9 +173,9 @@ public static class Abilities
         Explosive(rocket, explosion);
         BasicV2Rocket script = rocket.AddComponent<BasicV2Rocket>();
         script.speed = 100f;
-        // Turns on a circle of 127 m, under half the 350 m that it is launched above the target, so
-        // it comes down on the target from any launch point, even one right above it.
-        script.turnSpeed = 45f;
+        // Turns 90 degrees a second, so it comes down on the target from any launch point, even one
+        // right above it.
+        script.turnSpeed = 90f;
         script.pyschologicalSfx = Soldiers.Child("Whistle", rocket, Vector3.zero).AddComponent<AudioSource>();
         script.pyschologicalSfx.clip = AudioClip.Create("V2Whistle", 44100, 1, 44100, false);
         return rocket;
