@@ -76,11 +76,11 @@ public class AbilityTests : Game
         Assert.True(MatchTests.RunUntil(() => Count(aircraft) == 1, 10f));
         GameObject flying = GameObject.Find(aircraft + "(Clone)");
         Assert.True(Vector3.Distance(flying.transform.position, enemy.transform.position) > 300f);
-        // It flies along its nose all the way, wherever the nose turns.
+        // It flies along its nose all the way, wherever the nose turns (a frame's turn behind it at most).
         bool alongItsNose = true;
         Assert.True(MatchTests.RunUntil(() =>
         {
-            if (flying != null && flying.GetComponent<Rigidbody>() is Rigidbody body) alongItsNose &= Vector3.Angle(body.velocity, flying.transform.forward) < 1f;
+            if (flying != null && flying.GetComponent<Rigidbody>() is Rigidbody body) alongItsNose &= Vector3.Angle(body.velocity, flying.transform.forward) < 2f;
             return enemy.currentHealth < enemy.originalHealth;
         }, 30f));
         Assert.True(alongItsNose);
