@@ -898,10 +898,22 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Friction holds a dynamic body that gravity keeps down against a sideways push (overlap and
+        /// approach in a step) that would move it less than friction stops in a step (μ·g·dt²).
+        /// </summary>
+        static bool Held(Rigidbody rb, Vector3 normal, float push, float dt)
+        {
+            return !rb.isKinematic && rb.useGravity && normal.y * normal.y < 0.5f && push <= Friction * gravity.magnitude * dt * dt;
+        }
+
+        /// <summary>
         /// Pushes the dynamic side(s) out along the normal (shared by inverse mass), removes the speed
         /// into the surface (more than what closes the gap) and applies friction against the contact
         /// point's slide, which turns spinning and hinged bodies too. A hinged body's contact moves the
-        /// body it is held to, as one of its riders (sharing out its weight). Returns the impulse.
+        /// body it is held to, as one of its riders (sharing out its weight). A kinematic body that no
+        /// MovePosition drives (a character its transform walks) weighs its mass in the sharing and is
+        /// pushed out by its share of the overlap. A side that friction holds leaves the push to the
+        /// other. Returns the impulse.
         /// </summary>
         static float Resolve(Rigidbody a, Rigidbody b, bool dynamicA, bool dynamicB, float separation, Vector3 normal, Vector3 point, float dt)
         {
@@ -909,8 +921,14 @@ namespace UnityEngine
             Rigidbody mb = dynamicB ? Mover(b) : b;
             RigidbodyConstraints ca = dynamicA ? ma.constraints : 0;
             RigidbodyConstraints cb = dynamicB ? mb.constraints : 0;
-            float wa = dynamicA ? 1f / ma.mass : 0f;
-            float wb = dynamicB ? 1f / mb.mass : 0f;
+            float wa = dynamicA || (!ReferenceEquals(a, null) && a.contactVelocity == Vector3.zero) ? 1f / ma.mass : 0f;
+            float wb = dynamicB || (!ReferenceEquals(b, null) && b.contactVelocity == Vector3.zero) ? 1f / mb.mass : 0f;
+            if (wa > 0f && wb > 0f)
+            {
+                float push = MathF.Max(0f, -separation) + MathF.Max(0f, Vector3.Dot(ContactVelocity(mb) - ContactVelocity(ma), normal)) * dt;
+                if (Held(ma, normal, push * wa / (wa + wb), dt)) wa = 0f;
+                else if (Held(mb, normal, push * wb / (wa + wb), dt)) wb = 0f;
+            }
             float sa = ReferenceEquals(ma, a) ? wa : wa * ma.riders;
             float sb = ReferenceEquals(mb, b) ? wb : wb * mb.riders;
             float ea = sa * FreeShare(normal, ca);
@@ -920,8 +938,8 @@ namespace UnityEngine
             if (separation < 0f)
             {
                 float depth = -separation;
-                if (dynamicA) Translate(ma, FreePosition(normal * (depth * ea / total), ca));
-                if (dynamicB) Translate(mb, FreePosition(normal * (-depth * eb / total), cb));
+                if (wa > 0f) Translate(ma, FreePosition(normal * (depth * ea / total), ca));
+                if (wb > 0f) Translate(mb, FreePosition(normal * (-depth * eb / total), cb));
             }
             Vector3 va = ContactVelocity(ma);
             Vector3 vb = ContactVelocity(mb);

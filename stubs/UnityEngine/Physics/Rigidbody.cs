@@ -1,6 +1,7 @@
 // Stand-in for Unity's Rigidbody: a body that the physics stand-in moves each fixed step (gravity,
 // forces, drag, velocities, constraints) together with its whole GameObject and the colliders on it
-// and on its children; kinematic bodies move only when scripts move them.
+// and on its children; kinematic bodies move only when scripts move them, except that one placed by
+// its transform is pushed out of the dynamic bodies it overlaps by its mass's share.
 using System;
 using System.Collections.Generic;
 
