@@ -1,6 +1,7 @@
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -16,6 +17,31 @@ public static class SceneKit
         GameObject go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
         return go;
+    }
+
+    /// <summary>Flat ground: a terrain with its collider and a NavMesh surface that wide and deep.</summary>
+    public static NavMeshSurface Ground(float width, float depth)
+    {
+        GameObject ground = Obj("Terrain");
+        ground.AddComponent<Terrain>();
+        ground.AddComponent<TerrainCollider>();
+        NavMeshSurface surface = ground.AddComponent<NavMeshSurface>();
+        surface.center = Vector3.zero;
+        surface.size = new Vector3(width, 10f, depth);
+        return surface;
+    }
+
+    /// <summary>A trigger box on Ignore Raycast that stands on the ground at that position.</summary>
+    public static GameObject TriggerZone(string name, Vector3 position, Vector3 size, Transform parent = null)
+    {
+        GameObject zone = Obj(name, parent);
+        zone.layer = LayerMask.NameToLayer("Ignore Raycast");
+        zone.transform.position = position;
+        BoxCollider box = zone.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.center = new Vector3(0f, size.y / 2f, 0f);
+        box.size = size;
+        return zone;
     }
 
     public static GameObject Canvas(string name)

@@ -121,6 +121,13 @@ public class VehicleTests : Game
         return Engine.SceneComponents<vThirdPersonInput>().First(i => i.enabled).GetComponent<vThirdPersonController>();
     }
 
+    /// <summary>A soldier of team 1's first class, made at that position under the match as the match's own bots are.</summary>
+    static vThirdPersonController EnemySoldier(Vector3 position)
+    {
+        BotContainerController match = Engine.SceneComponents<BotContainerController>().Single();
+        return UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], position, Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
+    }
+
     static BasicVehicle Vehicle(int team, string kind)
     {
         return Engine.SceneComponents<BasicVehicle>().Single(v => v.idcs.relationship == team && v.transform.root.name.Contains(kind));
@@ -217,9 +224,8 @@ public class VehicleTests : Game
     public void ABotDrivenTankTakesTheNearestVisibleEnemySoldierAsItsTargetAndShellsIt()
     {
         vThirdPersonController player = DeployOnRiverside();
-        BotContainerController match = Engine.SceneComponents<BotContainerController>().Single();
         BasicVehicle tank = Vehicle(1, "Tank");
-        vThirdPersonController bot = UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], tank.transform.position + new Vector3(4f, -0.8f, 0f), Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
+        vThirdPersonController bot = EnemySoldier(tank.transform.position + new Vector3(4f, -0.8f, 0f));
         Run("frames 1");
         Assert.True(tank.EnterVehicle(bot, null, KeyCode.E));
         Assert.False(tank.EnterVehicle(player, Camera.main.GetComponent<vThirdPersonCamera>(), KeyCode.E));
@@ -239,7 +245,7 @@ public class VehicleTests : Game
         BasicVehicle tank = Vehicle(0, "Tank");
         tank.transform.SetPositionAndRotation(new Vector3(-20f, 0.8f, -16f), Quaternion.identity);
         player.transform.position = tank.transform.position + new Vector3(-4f, -0.8f, 0f);
-        vThirdPersonController enemy = UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], new Vector3(-20f, 0f, -8f), Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
+        vThirdPersonController enemy = EnemySoldier(new Vector3(-20f, 0f, -8f));
         enemy.GetComponent<BasicBotController>().enabled = false;
         enemy.GetComponent<BasicBotStats>().gameMode = match.gameMode;
         Run("frames 2", "key E", "hold W 200");
@@ -260,9 +266,8 @@ public class VehicleTests : Game
     public void RocketsDamageATankByTheirAngleOnlyFromTheDriversEnemiesAndTheHullGunFiresForTheDriver()
     {
         vThirdPersonController player = DeployOnRiverside();
-        BotContainerController match = Engine.SceneComponents<BotContainerController>().Single();
         BasicVehicle tank = Vehicle(1, "Tank");
-        vThirdPersonController bot = UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], tank.transform.position + new Vector3(4f, -0.8f, 0f), Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
+        vThirdPersonController bot = EnemySoldier(tank.transform.position + new Vector3(4f, -0.8f, 0f));
         Run("frames 1");
         tank.EnterVehicle(bot, null, KeyCode.E);
         tank.GetComponent<Rigidbody>().isKinematic = true;
@@ -336,7 +341,7 @@ public class VehicleTests : Game
         Assert.InRange(tank.dcs.durability, 200f, 800f);
 
         // With an enemy at the controls, the anti-tank bots around take it on.
-        vThirdPersonController driver = UnityEngine.Object.Instantiate(match.team1Prefabs.teamPrefabs[0], tank.transform.position, Quaternion.identity, match.transform).GetComponent<vThirdPersonController>();
+        vThirdPersonController driver = EnemySoldier(tank.transform.position);
         driver.GetComponent<BasicBotStats>().gameMode = match.gameMode;
         Run("frames 1");
         Assert.True(tank.EnterVehicle(driver, null, KeyCode.E));

@@ -30,13 +30,7 @@ public static class Hazards
 
     static GameObject Zone(string name, Vector3 position, Vector3 size)
     {
-        GameObject zone = Obj(name);
-        zone.layer = LayerMask.NameToLayer("Ignore Raycast");
-        zone.transform.position = position;
-        BoxCollider box = zone.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.center = new Vector3(0f, size.y / 2f, 0f);
-        box.size = size;
+        GameObject zone = TriggerZone(name, position, size);
         zone.AddComponent<ParticleSystem>();
         return zone;
     }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Invector.CharacterController;
 using RenveVex.KTP;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 using static SceneKit;
@@ -142,7 +141,8 @@ public static class MatchScene
         // Time runs from the start, also after a battle whose end or pause menu stopped it.
         Obj("TimeScale").AddComponent<SetTimeScaleAtStart>();
         Obj("Sun").AddComponent<Light>();
-        Ground(layout);
+        // Flat ground whose NavMesh surface the match turns on.
+        Ground(layout.width, layout.depth).enabled = false;
         foreach (Surface surface in layout.surfaces)
         {
             GameObject go = Obj(surface.name);
@@ -191,18 +191,6 @@ public static class MatchScene
         }
     }
 
-    /// <summary>Flat ground: a terrain with its collider and the NavMesh surface that the match turns on.</summary>
-    static void Ground(Layout layout)
-    {
-        GameObject ground = Obj("Terrain");
-        ground.AddComponent<Terrain>();
-        ground.AddComponent<TerrainCollider>();
-        NavMeshSurface surface = ground.AddComponent<NavMeshSurface>();
-        surface.center = Vector3.zero;
-        surface.size = new Vector3(layout.width, 10f, layout.depth);
-        surface.enabled = false;
-    }
-
     static void Objectives(Layout layout)
     {
         GameObject container = Obj("Objectives");
@@ -210,13 +198,7 @@ public static class MatchScene
         AudioClip sting = AudioClip.Create("CapturedSting", 44100, 2, 44100, false);
         foreach (Point point in layout.points)
         {
-            GameObject go = Obj(point.name, container.transform);
-            go.transform.position = point.position;
-            go.layer = LayerMask.NameToLayer("Ignore Raycast");
-            BoxCollider zone = go.AddComponent<BoxCollider>();
-            zone.isTrigger = true;
-            zone.center = new Vector3(0f, 3f, 0f);
-            zone.size = new Vector3(26f, 6f, 26f);
+            GameObject go = TriggerZone(point.name, point.position, new Vector3(26f, 6f, 26f), container.transform);
 
             BasicObjective objective = go.AddComponent<BasicObjective>();
             objective.objectiveName = point.name;

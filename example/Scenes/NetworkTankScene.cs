@@ -1,7 +1,6 @@
 using System.Linq;
 using RenveVex.KTP;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using static SceneKit;
@@ -19,12 +18,7 @@ public static class NetworkTankScene
 
     public static void Build()
     {
-        GameObject ground = Obj("Terrain");
-        ground.AddComponent<Terrain>();
-        ground.AddComponent<TerrainCollider>();
-        NavMeshSurface surface = ground.AddComponent<NavMeshSurface>();
-        surface.center = Vector3.zero;
-        surface.size = new Vector3(400f, 10f, 400f);
+        Ground(400f, 400f);
 
         GameObject hud = Canvas("Canvas_Images");
         hud.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);

@@ -1,6 +1,5 @@
 using RenveVex.KTP;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 using static SceneKit;
@@ -18,12 +17,7 @@ public static class TankBattleScene
     public static void Build()
     {
         Obj("Sun").AddComponent<Light>();
-        GameObject ground = Obj("Terrain");
-        ground.AddComponent<Terrain>();
-        ground.AddComponent<TerrainCollider>();
-        NavMeshSurface surface = ground.AddComponent<NavMeshSurface>();
-        surface.center = Vector3.zero;
-        surface.size = new Vector3(300f, 10f, 300f);
+        Ground(300f, 300f);
 
         Obj("Explosions").AddComponent<BasicExplosion>();
         GameObject markers = Canvas("Canvas_Images");

@@ -49,14 +49,7 @@ public static class Training
 
     static GameObject Trigger(string name, Vector3 position, float size)
     {
-        GameObject go = Obj(name);
-        go.layer = LayerMask.NameToLayer("Ignore Raycast");
-        go.transform.position = position;
-        BoxCollider box = go.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.center = new Vector3(0f, 2f, 0f);
-        box.size = new Vector3(size, 4f, size);
-        return go;
+        return TriggerZone(name, position, new Vector3(size, 4f, size));
     }
 
     /// <summary>A marker over a lesson that keeps facing the gameplay camera.</summary>

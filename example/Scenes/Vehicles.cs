@@ -144,13 +144,7 @@ public static class Vehicles
             gun.transform.SetPositionAndRotation(teamBase + new Vector3(-14f, 0f, 0f), spawner.transform.rotation);
             gun.AddComponent<BasicArtillerySpawner>().team = spawner.GetComponent<BasicTankSpawner>().team;
 
-            GameObject depot = SceneKit.Obj("VehicleDepot" + team);
-            depot.layer = LayerMask.NameToLayer("Ignore Raycast");
-            depot.transform.position = teamBase + new Vector3(14f, 0f, team == 0 ? 16f : -16f);
-            BoxCollider bay = depot.AddComponent<BoxCollider>();
-            bay.isTrigger = true;
-            bay.center = new Vector3(0f, 2f, 0f);
-            bay.size = new Vector3(8f, 4f, 8f);
+            GameObject depot = SceneKit.TriggerZone("VehicleDepot" + team, teamBase + new Vector3(14f, 0f, team == 0 ? 16f : -16f), new Vector3(8f, 4f, 8f));
             AudioSource repairSound = depot.AddComponent<AudioSource>();
             repairSound.clip = AudioClip.Create("Repair", 44100, 1, 44100, false);
             depot.AddComponent<VehicleDepot>().source = repairSound;
