@@ -100,7 +100,7 @@ namespace UnityEngine
             if (value is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
             if (value is Delegate d)
             {
-                object target = d.Target == null ? null : Copy(d.Target, map);
+                object target = Captured(d.Target, map);
                 return target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
             }
             if (value is Array array)
@@ -145,13 +145,20 @@ namespace UnityEngine
             foreach (FieldInfo f in captures.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 object from = f.GetValue(captures);
-                object to = from is Object || (from != null && from.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)) ? Copy(from, map) : from;
+                object to = Captured(from, map);
                 changed |= to != from;
                 f.SetValue(result, to);
             }
             if (changed) return result;
             map[captures] = captures;
             return captures;
+        }
+
+        /// <summary>A listener's target or captured value: its copy if it is an object or captured locals, else itself.</summary>
+        static object Captured(object value, Dictionary<object, object> map)
+        {
+            bool captures = value != null && value.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false);
+            return value is Object || captures ? Copy(value, map) : value;
         }
     }
 }

@@ -162,7 +162,6 @@ namespace RenveVex.KTP
             {
                 return;
             }
-            // The point that the AI watches: the target's aiming height above its position.
             targetPos = targetTransform.position;
             if (aiScript && aiScript.targetRigidbody && fireScript && fireScript.bulletVelocity > 0f)
             {
