@@ -234,7 +234,7 @@ public class VehicleTests : Game
 
         player.transform.position = tank.transform.position + new Vector3(0f, -0.8f, -30f);
         Assert.True(RunUntil(() => ai.targetRoot == player.transform, 5f));
-        Assert.True(RunUntil(() => Engine.SceneComponents<BasicTankShellExplosion>().Any(shell => Vector3.Distance(shell.transform.position, player.transform.position) < 5f), 10f));
+        Assert.True(RunUntil(() => player.isDead, 10f));
     }
 
     [Fact]

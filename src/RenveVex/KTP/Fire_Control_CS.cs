@@ -125,6 +125,10 @@ namespace RenveVex.KTP
         {
             isLoaded = false;
             loadingCount = 0f;
+            if (isAI && turretScript)
+            {
+                turretScript.AI_Random_Offset();
+            }
             if (fireAudio)
             {
                 fireAudio.Play();

@@ -43,6 +43,7 @@ namespace RenveVex.KTP
         private Transform tankTransform;
         private Vector3 currentAngles;
         private Transform targetTransform;
+        private Vector3 targetOffset;
         private bool isAimingAtTank;
         private BasicVehicle vehicle;
         private Fire_Control_CS fireScript;
@@ -162,7 +163,9 @@ namespace RenveVex.KTP
             {
                 return;
             }
-            targetPos = targetTransform.position;
+            // The offset is in the target's own axes, so it follows the target's facing.
+            targetPos = targetTransform.position + targetTransform.forward * targetOffset.z
+                + targetTransform.right * targetOffset.x + targetTransform.up * targetOffset.y;
             if (aiScript && aiScript.targetRigidbody && fireScript && fireScript.bulletVelocity > 0f)
             {
                 // Lead: the target's velocity times the flight time of the shell.
@@ -270,6 +273,17 @@ namespace RenveVex.KTP
         { // Called from 'AI_Control'.
             isTracking = true;
             targetTransform = tempTransform;
+            AI_Random_Offset();
+        }
+
+        /// <summary>
+        /// Where on the target the AI aims: up to 1 m sideways and lengthways, and up to the
+        /// target's aiming height upward. A new point is taken for each shot.
+        /// </summary>
+        internal void AI_Random_Offset()
+        {
+            float upperOffset = aiScript ? aiScript.targetAIUpperOffset : 0f;
+            targetOffset = new Vector3(Random.Range(-1f, 1f), Random.Range(0f, upperOffset), Random.Range(-1f, 1f));
         }
 
         public void AI_Lock_Off()
