@@ -70,8 +70,9 @@ public class SniperBotController : BasicBotController
     public override void Revive()
     {
         base.Revive();
-        // Clearing the flag makes the next idle move pick a fresh spot.
+        // Clearing the flags makes the next idle move pick a fresh spot.
         movingToSniperSpot = false;
+        arrivedAtSpot = false;
     }
 
     //if they are now close and lower than sniper spot, crouch
@@ -80,9 +81,10 @@ public class SniperBotController : BasicBotController
         if (!cc.isDead && !cc.isParachuting)
         {
             // No move target counts as zero height difference. Arrival needs the agent within
-            // stopping distance and the spot less than 1 unit above the bot.
+            // stopping distance and the spot less than 1 unit above the bot, and counts once for
+            // each spot travelled to.
             float heightDiff = moveTarget != null ? moveTarget.transform.position.y - transform.position.y : 0f;
-            if (agent.remainingDistance <= agent.stoppingDistance && heightDiff < 1f)
+            if (movingToSniperSpot && !arrivedAtSpot && agent.remainingDistance <= agent.stoppingDistance && heightDiff < 1f)
             {
                 if (!cc.isCrouching)
                 {
@@ -104,6 +106,7 @@ public class SniperBotController : BasicBotController
         aimAccuracy = originalAimAccuracy;
         yield return new WaitForSeconds(delay);
         movingToSniperSpot = false;
+        arrivedAtSpot = false;
         aimAccuracy = originalAimAccuracy * movementAimPenaltyMultiplier;
     }
 

@@ -175,6 +175,18 @@ public class AbilityTests : Game
     }
 
     [Fact]
+    public void AMedicBotWalksToAHurtAllyAndPutsAMedkitDownByHim()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 0, 0);
+        vThirdPersonController medic = Soldier(0, "Medic", new Vector3(40f, 0f, 20f), Vector3.forward, true);
+        vThirdPersonController hurt = Soldier(0, "Rifleman", new Vector3(40f, 0f, 40f), Vector3.back);
+        hurt.TakeDamage(50f, null);
+        ReadyBot(medic, Soldier(1, "Rifleman", new Vector3(40f, 0f, 120f), Vector3.back));
+        Assert.True(MatchTests.RunUntil(() => Count("Medkit") == 1, 130f));
+        Assert.True(Vector3.Distance(GameObject.Find("Medkit(Clone)").transform.position, hurt.transform.position) < 2.5f);
+    }
+
+    [Fact]
     public void ASupplyCrateHealsAndResuppliesTheSoldiersAroundItEveryTenSeconds()
     {
         MatchTests.Battle(MatchScene.Riverside, 0, 0);

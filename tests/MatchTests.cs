@@ -150,6 +150,18 @@ public class MatchTests : Game
     }
 
     [Fact]
+    public void ABotDropsAnEnemySoldierThatDiedAsItsTarget()
+    {
+        Battle(MatchScene.Riverside, 1, 1);
+        BasicBotController bot = Match.team0Bots[0].GetComponent<BasicBotController>();
+        vThirdPersonController enemy = Match.team1Bots[0];
+        Assert.True(RunUntil(() => bot.attackTarget == enemy.spine, 120f));
+        enemy.TakeDamage(enemy.currentHealth, null);
+        Assert.True(enemy.isDead);
+        Assert.True(RunUntil(() => bot.attackTarget == null, 5f));
+    }
+
+    [Fact]
     public void SniperBotsTakeAFreeSpotOfTheirTeamAndCrouchThere()
     {
         Battle(MatchScene.Riverside, 16, 0);
@@ -160,6 +172,27 @@ public class MatchTests : Game
         SniperSpot[] spots = Engine.SceneComponents<SniperSpot>().Where(s => s.team == 0).ToArray();
         Assert.True(RunUntil(() => sniper.GetComponent<vThirdPersonController>().isCrouching, 120f));
         Assert.Contains(spots, spot => Vector3.Distance(spot.transform.position, sniper.transform.position) < 3f);
+    }
+
+    [Fact]
+    public void ASniperBotHoldsItsSpotOnceForHalfAMinuteToAMinuteBeforeMovingOn()
+    {
+        Battle(MatchScene.Riverside, 0, 0);
+        GameObject prefab = Match.team0Prefabs.teamPrefabs.Find(p => p.GetComponent<SniperBotController>() != null);
+        SniperBotController sniper = UnityEngine.Object.Instantiate(prefab, Objective("West Village").transform.position, Quaternion.identity, Match.transform).GetComponent<SniperBotController>();
+        sniper.container = Match;
+        Assert.True(RunUntil(() => sniper.GetComponent<vThirdPersonController>().isCrouching, 120f));
+        System.Reflection.FieldInfo moving = typeof(SniperBotController).GetField("movingToSniperSpot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        // Each time the hold ends, the bot picks a spot again; one hold lasts 30 to 60 seconds.
+        int picks = 0;
+        bool travelling = true;
+        RunUntil(() =>
+        {
+            if (travelling && !(bool)moving.GetValue(sniper)) picks++;
+            travelling = (bool)moving.GetValue(sniper);
+            return false;
+        }, 62f);
+        Assert.Equal(1, picks);
     }
 
     [Fact]

@@ -192,8 +192,8 @@ public class ScreensTests : Game
 
         Run("click DismissButton", "release X");
         Assert.All(bots, bot => Assert.False(bot.beingCommanded));
-        // Recruit, hold (twice) and move (twice) each doubled the ranges; the dismissal halves them once.
-        Assert.All(bots, bot => Assert.Equal(range * 16f, bot.shootRange));
+        // Recruit, hold and move doubled the ranges once; the dismissal gives them back.
+        Assert.All(bots, bot => Assert.Equal(range, bot.shootRange));
         Assert.False(Screen("CommandRose").activeSelf);
         Assert.Equal(errors, Engine.ErrorCount);
     }

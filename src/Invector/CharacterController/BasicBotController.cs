@@ -184,11 +184,11 @@ namespace Invector.CharacterController
 		private void CalculateTickRates()
 		{
 			// With timeDelayForAIUpdate 0.2 this gives standard 0.2 s, low 0.8 s and high about
-			// 0.167 s. currentTickRate stays 1.0 until ReduceTickRate or IncreaseTickRate assigns
-			// one of these.
+			// 0.167 s. The bot starts at the standard rate.
 			standardTickRate = timeDelayForAIUpdate;
 			lowTickRate = timeDelayForAIUpdate * 4;
 			highTickRate = timeDelayForAIUpdate / 1.2f;
+			currentTickRate = standardTickRate;
 		}
 		IEnumerator AIUpdateTick()
 		{
@@ -403,8 +403,8 @@ namespace Invector.CharacterController
 				float distance = Mathf.Infinity;
 				bool canMove=false;
 				// The collider buffer holds 128 entries. Extra overlaps beyond that are not seen.
-				Physics.OverlapSphereNonAlloc(transform.position, detectRadius, playerColliders, playerIndex);
-				for (int i = 0; i < playerColliders.Length; i++)
+				int playerCount = Physics.OverlapSphereNonAlloc(transform.position, detectRadius, playerColliders, playerIndex);
+				for (int i = 0; i < playerCount; i++)
 				{
 					Collider playerCollider = playerColliders[i];
 					if (playerCollider != null)
@@ -495,7 +495,7 @@ namespace Invector.CharacterController
 			{
 				if (cc.specialAbility != null)
 				{
-					if (cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.STRAFING_RUN || cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.MORTAR_STRIKE || cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.KAMAKAZI || cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.V2_ROCKET)
+					if (cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.STRAFING_RUN)
 					{
 						if (attackTarget != null && canSeeAttackTarget)
 						{
@@ -534,6 +534,10 @@ namespace Invector.CharacterController
 								isMedicGivingHealth = false;
 								ccToHeal = null;
 							}
+							else
+							{
+								SetMoveTarget(ccToHeal.gameObject);
+							}
 						}
 					}
 					else if (cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.AMMO_BOX || cc.specialAbility.abilityHolder.getType() == SpecialAbilityEnum.SpecialAbility.DEPLOYABLE_SANDBAGS)
@@ -560,7 +564,8 @@ namespace Invector.CharacterController
 				goingForTank = false;
 				ignoreObjectiveUpdate = false;
 			}
-			if (goingForTank == true)
+			// A medic walking to a hurt ally keeps the ally as its move target.
+			if (goingForTank == true || ccToHeal != null)
 				return;
 			if (attackTarget != null && canSeeAttackTarget)
 			{
@@ -841,9 +846,10 @@ namespace Invector.CharacterController
 		}
 		private void SphereAlertToEnemy()
 		{
-			Physics.OverlapSphereNonAlloc(transform.position, alertAlliesToEnemyRadius, alliedColliders);
-			foreach (Collider allyCollider in alliedColliders)
+			int allyCount = Physics.OverlapSphereNonAlloc(transform.position, alertAlliesToEnemyRadius, alliedColliders);
+			for (int i = 0; i < allyCount; i++)
             {
+				Collider allyCollider = alliedColliders[i];
 				if (allyCollider != null)
                 {
 					vThirdPersonController allyCharacter = allyCollider.gameObject.GetComponentInParent<vThirdPersonController>();
@@ -990,11 +996,12 @@ namespace Invector.CharacterController
 		}
 		private BasicVehicle FindNearestEnemyTank(float radius)
 		{
-			Physics.OverlapSphereNonAlloc(transform.position, radius, tankColliders);
+			int tankCount = Physics.OverlapSphereNonAlloc(transform.position, radius, tankColliders);
 			float distance = Mathf.Infinity;
 			BasicVehicle enemyTank = null;
-			foreach (Collider tankCollider in tankColliders)
+			for (int i = 0; i < tankCount; i++)
 			{
+				Collider tankCollider = tankColliders[i];
 				if (tankCollider != null)
 				{
 					BasicVehicle tankColliderGO = tankCollider.gameObject.GetComponentInParent<BasicVehicle>();
@@ -1015,11 +1022,12 @@ namespace Invector.CharacterController
 		}
 		private vThirdPersonController FindNearestHurtAlly(float radius)
 		{
-			Physics.OverlapSphereNonAlloc(transform.position, radius, alliedColliders);
+			int friendCount = Physics.OverlapSphereNonAlloc(transform.position, radius, alliedColliders);
 			float distance = Mathf.Infinity;
 			vThirdPersonController tempFriendCC = null;
-			foreach (Collider friendCollider in alliedColliders)
+			for (int i = 0; i < friendCount; i++)
 			{
+				Collider friendCollider = alliedColliders[i];
 				if (friendCollider != null)
 				{
 					vThirdPersonController friendColliderCC = friendCollider.gameObject.GetComponentInParent<vThirdPersonController>();
@@ -1054,6 +1062,8 @@ namespace Invector.CharacterController
 			// All coroutines are stopped, which also ends any prone, crouch or shooting pause. The
 			// tick loops are restarted at the end.
 			StopAllCoroutines();
+			raycasting = false;
+			stoppingToShoot = false;
 			BiasBotToBeNormal();
 			cc.animator.enabled = true;
 			isParachuteDeployed = false;
@@ -1063,11 +1073,11 @@ namespace Invector.CharacterController
 			cc._rigidbody.isKinematic = true;
 			cc._capsuleCollider.enabled = true;
 
-			// The agent is re-enabled only when it is still on the navmesh. Warp then places it at
-			// the current position.
+			// The agent is re-enabled, and set going again when it is on the navmesh. Warp then places
+			// it at the current position.
+			agent.enabled = true;
 			if (agent.isOnNavMesh)
 			{
-				agent.enabled = true;
 				agent.isStopped = false;
 			}
 
@@ -1075,6 +1085,7 @@ namespace Invector.CharacterController
 
 			ignoreObjectiveUpdate = false;
 			ccToHeal = null;
+			isMedicGivingHealth = false;
 			attackTarget = null;
 			moveTarget = null;
 			objectiveTarget = null;
@@ -1270,7 +1281,6 @@ namespace Invector.CharacterController
 					// bot needs reload
 					StartCoroutine(AgentReloadCrouch());
 					StartCoroutine(cc.basicShoot.Reload());
-					this.nextTimeToWeaponSwitch = Time.time + cc.basicShoot.reloadDelay;
 					this.nextTimeToShoot = Time.time + cc.basicShoot.reloadDelay;
 					cc.audioController.PlayReloading();
 					if (canSeeAttackTarget && cc.basicWeaponContainer.transform.childCount > 1 && Time.time > nextTimeToWeaponSwitch && canSwitchWeapons == true)
@@ -1280,6 +1290,7 @@ namespace Invector.CharacterController
 						this.nextTimeToWeaponSwitch = Time.time + cc.basicShoot.reloadDelay;
 						return;
 					}
+					this.nextTimeToWeaponSwitch = Time.time + cc.basicShoot.reloadDelay;
 					return;
 				}
 				if (Time.time >= nextTimeToShoot && attackTargetDistance < shootRange)
@@ -1297,6 +1308,7 @@ namespace Invector.CharacterController
 					fireDirection.y += UnityEngine.Random.Range(-aimAccuracy, aimAccuracy);
 					fireDirection.z += UnityEngine.Random.Range(-aimAccuracy, aimAccuracy);
 					
+					ccHit = null;
 					if (Physics.Linecast(cc.basicShoot.firespot.transform.position, attackTarget.transform.position, out hit, sightlineIndex))
 					{
 						Debug.DrawLine(cc.basicShoot.firespot.transform.position, hit.point, Color.red, 1.0f);
@@ -1345,7 +1357,7 @@ namespace Invector.CharacterController
 		}
 		private void AgentResetAttackParameters()
 		{
-			if (hasTankTarget == true)
+			if (attackTarget != null)
 			{
 				attackTarget = null;
 				canSeeAttackTarget = false;
@@ -1436,7 +1448,7 @@ namespace Invector.CharacterController
 
 		private void BiasBotToBeSmarter()
         {
-			if (beingCommanded)
+			if (!beingCommanded)
             {
 				if (agent != null)
 					agent.updateRotation = false;
@@ -1475,10 +1487,11 @@ namespace Invector.CharacterController
 			followingPlayer = false;
 			this.SetMoveTarget(objectToFollow);
 			followingPlayer = true;
-			// beingCommanded must be true before BiasBotToBeSmarter, or the bias is skipped.
+			// BiasBotToBeSmarter runs before beingCommanded is set, so a bot already under command
+			// is not biased again.
+			BiasBotToBeSmarter();
 			beingCommanded = true;
 			defending = false;
-			BiasBotToBeSmarter();
 		}
 		// Call this to move the AI close to a position
 		public void MoveToCommandedPosition(GameObject moveToObject)
@@ -1489,9 +1502,9 @@ namespace Invector.CharacterController
 			followingPlayer = false;
 			this.SetMoveTarget(moveToObject);
 			movingToCommandedPosition = true;
+			BiasBotToBeSmarter();
 			beingCommanded = true;
 			defending = false;
-			BiasBotToBeSmarter();
 		}
 		// Call this to force ai to hold current position
 		public void HoldPosition(bool value)
@@ -1500,9 +1513,9 @@ namespace Invector.CharacterController
 				return;
 			holdingPosition = value;
 			movingToCommandedPosition = false;
+			BiasBotToBeSmarter();
 			beingCommanded = true;
 			defending = false;
-			BiasBotToBeSmarter();
 		}
 		// Call this to let the AI revert to default
 		public void DismissFromCommand()
