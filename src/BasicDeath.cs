@@ -174,7 +174,7 @@ public class BasicDeath : MonoBehaviour {
 
             if (BulletImpact != null)
             {
-                if (BulletImpact.timeOfHit < Time.time + Time.deltaTime)
+                if (BulletImpact.timeOfHit + Time.deltaTime > Time.time)
                 {
                     // The stored impact force is applied with its sign flipped to every limb.
                     bodyParts[i].AddForce(-BulletImpact.bulletImpactForce);

@@ -208,7 +208,7 @@ public class BodyPool : MonoBehaviour {
 
         // Skins are hidden while the body is moved and posed, which avoids a frame showing the
         // stale pose, and are shown again at the end.
-        SkinnedMeshRenderer[] botSkins = bodyFromPool.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
+        SkinnedMeshRenderer[] botSkins = bodyFromPool.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true);
         foreach(SkinnedMeshRenderer botSkin in botSkins) {
             botSkin.enabled = false;
         }
@@ -234,9 +234,8 @@ public class BodyPool : MonoBehaviour {
             // Each part gets three times the bot's velocity as an instant velocity change.
             bodyParts[i].AddForce(cc._rigidbody.velocity * 3, ForceMode.VelocityChange);
 
-            // The bullet push is applied only when the recorded hit time is before the end of the
-            // current frame.
-            if (bulletTransfer != null && bulletTransfer.timeOfHit < Time.time + Time.deltaTime) {
+            // The bullet push is applied only when the recorded hit came within the current frame.
+            if (bulletTransfer != null && bulletTransfer.timeOfHit + Time.deltaTime > Time.time) {
                 bodyParts[i].AddForce(-bulletTransfer.bulletImpactForce);
             }
         }

@@ -191,7 +191,7 @@ public class vThirdPersonAudioController : MonoBehaviour
 	{
 		if(ammoResupply)
 		{
-			voiceSource.PlayOneShot(ammoResupply, this.voiceSource.volume);
+			resupplySource.PlayOneShot(ammoResupply, this.resupplySource.volume);
 		}
 	}
 
@@ -199,7 +199,7 @@ public class vThirdPersonAudioController : MonoBehaviour
 	{
 		if(healthResupply)
 		{
-			voiceSource.PlayOneShot(healthResupply, this.voiceSource.volume);
+			resupplySource.PlayOneShot(healthResupply, this.resupplySource.volume);
 		}
 	}
 	

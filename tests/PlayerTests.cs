@@ -229,12 +229,18 @@ public class PlayerTests : Game
         Run("wait 2");
         Assert.False(hud.reloadTimerImage.enabled);
 
-        // The sniper rifle's scope shows once the view is first person.
+        // Scoping in from third person switches the view to first person with the scope, and
+        // scoping out switches it back.
+        Run("key Mouse1");
+        Assert.True(hud.scope.enabled && Camera.isFirstPerson);
+        Run("key Mouse1");
+        Assert.False(hud.scope.enabled || Camera.isFirstPerson);
+        // The sniper rifle's scope shows in first person, which stays on scoping out.
         Run("key T", "key Mouse1");
         Assert.True(hud.scope.enabled && !hud.crosshair.enabled);
         Assert.Equal("ScopeOverlay", hud.scope.sprite.name);
         Run("key Mouse1");
-        Assert.False(hud.scope.enabled);
+        Assert.False(hud.scope.enabled || !Camera.isFirstPerson);
     }
 
     [Fact]
@@ -309,14 +315,54 @@ public class PlayerTests : Game
         Run("wait 1");
         Assert.Equal(left, player.currentHealth);
 
-        // A jump does not hurt; a drop of 11.75 m takes 11.75 / (40 - 5) of full health.
+        // A jump does not hurt; a drop of 11.75 m takes (11.75 - 5) / (40 - 5) of full health.
         player.AddHealth(100f);
         Run("key Space", "wait 1.5");
         Assert.Equal(100f, player.currentHealth);
         player.transform.SetPositionAndRotation(new Vector3(-40f, 11.8f, -39f), Quaternion.identity);
         Run("mouse " + (-Mathf.DeltaAngle(0f, Camera.transform.eulerAngles.y) / 3f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0", "hold W 60", "wait 2");
         Assert.True(player.transform.position.z > -37f && player.transform.position.y < 0.1f);
-        Assert.InRange(player.currentHealth, 100f - 100f * 12f / 35f, 100f - 100f * 11.5f / 35f);
+        Assert.InRange(player.currentHealth, 100f - 100f * 7f / 35f, 100f - 100f * 6.5f / 35f);
+    }
+
+    [Fact]
+    public void TheHazardsHurtASoldierOnceForAllHisCollidersAndTheGasForgetsOneThatDiedInIt()
+    {
+        vThirdPersonController player = Deployed("Rifleman", 1);
+        Run("wait 2");
+        // A second collider on the soldier: still 10 a second in the gas and 30 in the wreck.
+        GameObject pack = new GameObject("Pack");
+        pack.transform.SetParent(player.transform, false);
+        pack.AddComponent<BoxCollider>();
+        player.transform.position = new Vector3(25f, 0f, -50f);
+        Run("wait 1");
+        Assert.InRange(player.currentHealth, 88f, 92f);
+        player.transform.position = new Vector3(-20f, 0f, -50f);
+        Run("wait 1");
+        Assert.InRange(player.currentHealth, 58f, 62f);
+
+        // An enemy who dies in the gas is not hurt by it once revived at his base.
+        vThirdPersonController enemy = Match.team1Bots[0];
+        enemy.transform.position = new Vector3(25f, 0f, -46f);
+        Run("wait 0.5");
+        enemy.TakeDamage(enemy.originalHealth, null);
+        Assert.True(MatchTests.RunUntil(() => !enemy.isDead, 35f));
+        Run("wait 2");
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(25f, 0f, -50f)) > 20f);
+        Assert.Equal(enemy.originalHealth, enemy.currentHealth);
+    }
+
+    [Fact]
+    public void AParachuteOpenedAfterTheDeployLandsWithoutFallDamage()
+    {
+        vThirdPersonController player = Deployed();
+        Run("wait 2");
+        player.transform.position = new Vector3(-30f, 30f, -60f);
+        player.DeployParachute();
+        Assert.True(MatchTests.RunUntil(() => !player.isParachuting, 30f));
+        Run("wait 1");
+        Assert.True(player.transform.position.y < 0.1f);
+        Assert.Equal(player.originalHealth, player.currentHealth);
     }
 
     [Fact]

@@ -16,6 +16,15 @@ namespace Invector.CharacterController
         {
             for (int i = 0; i < ccList.Count; i++)
             {
+                // A character destroyed, deactivated (in a vehicle) or dead in the gas sends no exit,
+                // so its entries are dropped here.
+                if (ccList[i] == null || !ccList[i].isActiveAndEnabled || ccList[i].isDead)
+                {
+                    ccList.RemoveAt(i--);
+                    continue;
+                }
+                // A character listed once per collider is hurt by its first entry only.
+                if (ccList.IndexOf(ccList[i]) != i) continue;
                 // Damage is per second. At 5 and 60 fps, each frame deals about 0.083.
                 ccList[i].TakeDamage(damage * Time.deltaTime,damageSource);
                 Debug.Log(ccList[i].gameObject.name + " suffering from gas");
@@ -30,8 +39,8 @@ namespace Invector.CharacterController
 
             if (cc != null)
             {
-                // A character with several colliders is added once per collider, and each entry
-                // deals damage every frame.
+                // A character with several colliders is added once per collider, so it stays
+                // listed until its last collider leaves.
                 ccList.Add(cc);
             }
         }

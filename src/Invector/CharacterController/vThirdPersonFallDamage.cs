@@ -16,8 +16,7 @@ namespace Invector.CharacterController
 		{
 			cc = GetComponent<vThirdPersonController>();
 			// While parachuting, the fall start keeps following the character, so landing only
-			// measures the drop after the parachute ends. If isParachuting is false at Start, the
-			// coroutine exits at once.
+			// measures the drop after the parachute ends, whenever the parachute opens.
 			StartCoroutine(UpdateLastGroundedYForParachute());
 		}
 
@@ -29,9 +28,9 @@ namespace Invector.CharacterController
 
         private IEnumerator UpdateLastGroundedYForParachute()
 		{
-			while (cc.isParachuting)
+			while (true)
 			{
-				lastGroundedY = transform.position.y;
+				if (cc.isParachuting) lastGroundedY = transform.position.y;
 				yield return null;
 			}
 		}
@@ -59,9 +58,9 @@ namespace Invector.CharacterController
 		{
 			if (yDif > minimumFallDistanceBeforeDamage)
 			{
-				// Example with defaults 5 and 40: a 20-unit fall gives 20 / 35 ≈ 0.57, so about
-				// 57% of originalHealth.
-				float howFarFallenRatio = yDif / (maximumFallDistanceBeforeDeath - minimumFallDistanceBeforeDamage);
+				// Example with defaults 5 and 40: a 20-unit fall gives (20 - 5) / 35 ≈ 0.43, so about
+				// 43% of originalHealth.
+				float howFarFallenRatio = (yDif - minimumFallDistanceBeforeDamage) / (maximumFallDistanceBeforeDeath - minimumFallDistanceBeforeDamage);
 				float damage = cc.originalHealth * howFarFallenRatio;
 				cc.TakeDamage(damage, null);
 			}

@@ -286,9 +286,9 @@ namespace Invector.CharacterController
         {
             if (freezeMouseInput) return;
 
-            // Worked out from the current view before any switching, so it is true only when the
-            // weapon is scoped and the camera is already first person.
-            bool useScopeOverlay = cc.basicShoot.scoped && tpCamera.isFirstPerson;
+            // A scoped weapon always uses the overlay; scoping in from third person switches the
+            // camera to first person, and scoping out switches it back.
+            bool useScopeOverlay = cc.basicShoot.scoped;
 
             // Toggle mode flips aim on each press. Hold mode aims while the key is down and ends
             // aim on release. Aiming always forces walk, and ending it releases walk.
@@ -629,10 +629,11 @@ namespace Invector.CharacterController
             // Only acts in scope-overlay mode.
             if (!useScopeOverlay) return;
 
-            if (cc.basicShoot.scoped)
+            if (cc.basicShoot.scoped && !cc.isAiming)
             {
                 // Records whether the view was first person before scoping in, so scoping out can
-                // restore third person only if scoping in switched to first person.
+                // restore third person only if scoping in switched to first person. A held aim
+                // key records it on its first frame only.
                 wasFPSBeforeScoped = tpCamera.isFirstPerson;
 
                 if (!tpCamera.isFirstPerson)
