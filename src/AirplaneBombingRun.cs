@@ -98,10 +98,10 @@ public partial class AirplaneBombingRun : MonoBehaviour
         if (planeGonnaHitSomethingSoPullTheFuckUp)
         {
             var aAngle = transform.rotation.eulerAngles.x + (-pullUpSpeed * Time.deltaTime);
-            // eulerAngles.x reads 330–360 while the nose is up to 30 degrees above level, so the
-            // climb stops at 30 degrees. With pullUpSpeed 10 at 60 fps, each frame adds about 0.17
-            // degrees.
-            if (aAngle > 330 || aAngle < 0)
+            // eulerAngles.x reads 330–360 while the nose is up to 30 degrees above level and 0–90
+            // while it points down, so a nose-down plane also pulls up and the climb stops at 30
+            // degrees. With pullUpSpeed 10 at 60 fps, each frame adds about 0.17 degrees.
+            if (Mathf.DeltaAngle(0f, aAngle) > -30)
             {
                 transform.Rotate(new Vector3(-pullUpSpeed * Time.deltaTime, 0f, 0), Space.Self);
             }

@@ -167,6 +167,9 @@ public class BasicVehicleFlak88 : BasicVehicle
                 anim.enabled = true;
                 bbc.GetComponent<NavMeshAgent>().enabled = true;
                 driver.animator.SetBool("IsSitting", false);
+                driver.isMounted = false;
+                driver._rigidbody.isKinematic = false;
+                driver.SetHeadNubVisibility(headVisibile, 0);
                 bbc.goingForTank = false;
 
                 // Let the bot follow objective updates again

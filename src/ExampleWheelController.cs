@@ -32,13 +32,14 @@ public class ExampleWheelController : MonoBehaviour
         bool backwards = Input.GetKey(KeyCode.DownArrow);
         if (forwards)
         {
-            // adjust the force if needed
-            m_Rigidbody.AddRelativeTorque(new Vector3(-1.0f * acceleration, 0, 0), ForceMode.Acceleration);
+            // adjust the force if needed; a spin change of acceleration times the frame's time, so
+            // the wheel speeds up alike at any frame rate
+            m_Rigidbody.AddRelativeTorque(new Vector3(-1.0f * acceleration * Time.deltaTime, 0, 0), ForceMode.VelocityChange);
         }
         else if (backwards)
         {
             // adjust the force if needed
-            m_Rigidbody.AddRelativeTorque(new Vector3(1.0f * acceleration, 0, 0), ForceMode.Acceleration);
+            m_Rigidbody.AddRelativeTorque(new Vector3(1.0f * acceleration * Time.deltaTime, 0, 0), ForceMode.VelocityChange);
         }
  
         // Negated because forward torque is around -X. Divided by 100 and clamped to ±0.25, so the

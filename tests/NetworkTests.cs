@@ -154,6 +154,21 @@ public class NetworkTests : Game
     }
 
     [Fact]
+    public void AStoppedAiTankPivotsAsFastEitherWayAsThePlayers()
+    {
+        UNET_ID_Control_CS enemy = TankOf("AI_Spawner_Enemy_1");
+        UNET_AI_Control_CS ai = enemy.storedTankProp.aiScript;
+        ai.enabled = false;
+        ai.speedOrder = 0f;
+        ai.turnOrder = 1f;
+        Run("frames 1");
+        Assert.Equal((-0.8f, -0.8f), (Wheels(enemy).wheelLeftRate, Wheels(enemy).wheelRightRate));
+        ai.turnOrder = -1f;
+        Run("frames 1");
+        Assert.Equal((0.8f, 0.8f), (Wheels(enemy).wheelLeftRate, Wheels(enemy).wheelRightRate));
+    }
+
+    [Fact]
     public void AiTanksDriveToTheirWaypointsThenAimAndFireAtTheirEnemy()
     {
         UNET_ID_Control_CS enemy = TankOf("AI_Spawner_Enemy_1");

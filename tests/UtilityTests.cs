@@ -122,6 +122,24 @@ public class UtilityTests : Game
     }
 
     [Fact]
+    public void TheWheelSpinsUpAsFastWhetherFramesComeFasterOrSlowerThanPhysicsSteps()
+    {
+        Battle(MatchScene.Riverside, 1, 1);
+        Rigidbody wheel = Find<Rigidbody>("CartWheel");
+        float SpinAfterHalfASecond(float frameTime)
+        {
+            wheel.angularVelocity = Vector3.zero;
+            Engine.frameTime = frameTime;
+            try { Run("hold UpArrow " + (int)Math.Round(0.5f / frameTime), "wait 0.04"); }
+            finally { Engine.frameTime = 0.02f; }
+            return -wheel.angularVelocity.x;
+        }
+        float spin = SpinAfterHalfASecond(0.02f);
+        Assert.InRange(SpinAfterHalfASecond(0.01f), spin * 0.95f, spin * 1.05f);
+        Assert.InRange(SpinAfterHalfASecond(0.04f), spin * 0.95f, spin * 1.05f);
+    }
+
+    [Fact]
     public void FindDeepChildSearchesBelowTheDirectChildren()
     {
         Battle(MatchScene.Riverside, 1, 1);

@@ -74,6 +74,17 @@ public class VehicleTests : Game
     }
 
     [Fact]
+    public void ARoadWheelGrowingPastFullSizeEndsAtFullSize()
+    {
+        Engine.LoadScene(TankBattleScene.TrackDemo);
+        Transform wheel = GameObject.Find("RoadWheel_L").transform;
+        // From half size, steps of 0.3 reach 0.8 and then 1.1.
+        wheel.GetComponent<RenveVex.PTS.PTS_Wheel_Resize_CS>().Return_Speed = 0.3f;
+        Run("frames 3");
+        Assert.Equal(Vector3.one, wheel.localScale);
+    }
+
+    [Fact]
     public void DestroyingThreeEnemyTanksClearsTheMissionAndStopsTheBattle()
     {
         Engine.LoadScene(TankBattleScene.Name);
@@ -174,6 +185,20 @@ public class VehicleTests : Game
     }
 
     [Fact]
+    public void ABomberThatLookedDownAtItsTargetPullsUpOverTheGroundAfterItsDrop()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 0, 0);
+        BotContainerController match = Engine.SceneComponents<BotContainerController>().Single();
+        GameObject prefab = match.team0Prefabs.teamPrefabs.Select(p => p.GetComponent<SpecialAbilityHolder>()).Single(h => h.specialAbilityType == SpecialAbilityEnum.SpecialAbility.BOMBING_RUN).getPrefab();
+        // On its way in the plane looks at its target (the origin), nose down.
+        AirplaneBombingRun bomber = UnityEngine.Object.Instantiate(prefab, new Vector3(0f, 60f, -400f), Quaternion.identity).GetComponent<AirplaneBombingRun>();
+        Assert.InRange(bomber.transform.eulerAngles.x, 5f, 10f);
+        Assert.True(RunUntil(() => bomber.transform.position.z > 0f, 6f));
+        Run("wait 2");
+        Assert.InRange(Mathf.DeltaAngle(0f, bomber.transform.eulerAngles.x), -30f, -5f);
+    }
+
+    [Fact]
     public void ADriverGetsOutFacingTheWayItFacedInside()
     {
         vThirdPersonController player = DeployOnRiverside();
@@ -182,6 +207,37 @@ public class VehicleTests : Game
         Run("frames 2", "key E", "wait 1.5", "key E", "frames 2");
         Assert.Null(tank.driver);
         Assert.InRange(player.transform.eulerAngles.y, 96f, 98f);
+    }
+
+    [Fact]
+    public void ABotLetOutOfATankOrTheFlak88IsNoLongerSeated()
+    {
+        DeployOnRiverside();
+        foreach (BasicVehicle vehicle in new[] { Vehicle(1, "Tank"), GameObject.Find("Flak88_1").GetComponentInChildren<BasicVehicle>() })
+        {
+            vThirdPersonController bot = EnemySoldier(vehicle.transform.position + new Vector3(4f, -0.8f, 0f));
+            Run("frames 1");
+            Assert.True(vehicle.EnterVehicle(bot, null, KeyCode.E));
+            Run("wait 1.5");
+            vehicle.ExitVehicle();
+            Assert.True(!bot.isMounted && !bot._rigidbody.isKinematic);
+        }
+    }
+
+    [Fact]
+    public void TheKeyOfAPlayerWhoDroveATankDoesNotPutOutTheBotWhoDrivesItNext()
+    {
+        vThirdPersonController player = DeployOnRiverside();
+        BasicVehicle tank = Vehicle(1, "Tank");
+        player.transform.position = tank.transform.position + new Vector3(4f, -0.8f, 0f);
+        Run("frames 2", "key E", "wait 1.5", "key E", "frames 2");
+        Assert.Null(tank.driver);
+        player.transform.position += new Vector3(30f, 0f, 0f);
+        vThirdPersonController bot = EnemySoldier(tank.transform.position + new Vector3(4f, -0.8f, 0f));
+        Run("frames 1");
+        Assert.True(tank.EnterVehicle(bot, null, KeyCode.E));
+        Run("wait 1.5", "key E", "frames 2");
+        Assert.Same(bot, tank.driver);
     }
 
     [Fact]
@@ -347,6 +403,16 @@ public class VehicleTests : Game
         Assert.True(tank.EnterVehicle(driver, null, KeyCode.E));
         Assert.True(RunUntil(() => tank.dcs.damageSource != player, 5f));
         Assert.True(tank.dcs.damageSource.isBot && tank.dcs.damageSource.GetComponent<BasicBotController>().isRocketeer);
+    }
+
+    [Fact]
+    public void ASimpleCameraStartingTiltedDownKeepsItsTilt()
+    {
+        Engine.LoadScene(TankBattleScene.TrackDemo);
+        Transform pivot = GameObject.Find("Camera_Pivot").transform;
+        Transform tilted = UnityEngine.Object.Instantiate(pivot.gameObject, pivot.position, Quaternion.Euler(0f, 0f, -10f)).transform;
+        Run("frames 1");
+        Assert.Equal(-10f, Mathf.DeltaAngle(0f, tilted.eulerAngles.z), 3);
     }
 
     [Fact]

@@ -288,7 +288,7 @@ namespace Invector.CharacterController
         }
 
         /// <summary>
-        /// Before timeToNextExit this does nothing at all, including when called from Destroy.
+        /// Before timeToNextExit this does nothing at all; Destroy clears it first.
         /// </summary>
         public virtual void ExitVehicle()
         {
@@ -322,8 +322,8 @@ namespace Invector.CharacterController
                         }
                         driver.isCrouching = false;
                         driver.isProning = false;
-                        driver.isMounted = false;
                     }
+                    driver.isMounted = false;
 
                     // Assumes every driver has a BasicBotController; a player's controller is
                     // expected to be disabled.
@@ -391,6 +391,8 @@ namespace Invector.CharacterController
                 guncamcs.reticleImage = null;
                 guncamcs.enabled = value;
                 tankMG.enabled = value;
+                // The exit key was the player's; a bot driving later has none.
+                actionInput = KeyCode.None;
             }
 
             else
@@ -452,7 +454,8 @@ namespace Invector.CharacterController
             SetNavMeshObstacle(true);
             // Set control off
             SetBotControl(false);
-            // Kick the driver out, place it outside of the tank
+            // Kick the driver out, place it outside of the tank, even within a second of entry
+            timeToNextExit = 0f;
             ExitVehicle();
             // Set driver to dead
             if (cachedDriver != null)

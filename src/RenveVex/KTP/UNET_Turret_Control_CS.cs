@@ -48,6 +48,7 @@ namespace RenveVex.KTP
 		Vector3 localTargetPos;
 		Vector3 targetOffset;
 		Vector3 adjustAng;
+		Coroutine sendTargetPosCoroutine;
 		const float thresholdAng = 2;
 
 		/// <summary>
@@ -244,9 +245,12 @@ namespace RenveVex.KTP
 
 			if (targetTransform) {
 				isFreeAiming = false;
-				// Started by name so it can be stopped by name; each successful lock starts
-				// another instance.
-				StartCoroutine ("Send_Target_Pos");
+				// Each successful lock starts the loop again, so the loop of an earlier lock is
+				// stopped first.
+				if (sendTargetPosCoroutine != null) {
+					StopCoroutine (sendTargetPosCoroutine);
+				}
+				sendTargetPosCoroutine = StartCoroutine ("Send_Target_Pos");
 			}
 		}
 

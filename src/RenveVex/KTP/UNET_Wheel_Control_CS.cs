@@ -67,11 +67,10 @@ namespace RenveVex.KTP
 			vertical = aiScript.speedOrder;
 			horizontal = aiScript.turnOrder;
 
-			// When stopped, turning is clamped asymmetrically, so pivot turns use pivotTurnClamp
-			// in one direction.
+			// When stopped, turning is clamped to pivotTurnClamp both ways, as for the player.
 			if (vertical == 0) {
-				wheelLeftRate = Mathf.Clamp (-vertical - horizontal, -brakeTurnClamp, pivotTurnClamp);
-				wheelRightRate = Mathf.Clamp (vertical - horizontal, -brakeTurnClamp, pivotTurnClamp);
+				wheelLeftRate = Mathf.Clamp (-vertical - horizontal, -pivotTurnClamp, pivotTurnClamp);
+				wheelRightRate = Mathf.Clamp (vertical - horizontal, -pivotTurnClamp, pivotTurnClamp);
 			} else {
 				wheelLeftRate = Mathf.Clamp (-vertical - horizontal, -brakeTurnClamp, brakeTurnClamp);
 				wheelRightRate = Mathf.Clamp (vertical - horizontal, -brakeTurnClamp, brakeTurnClamp);

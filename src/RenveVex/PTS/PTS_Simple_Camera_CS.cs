@@ -18,8 +18,10 @@ namespace RenveVex.PTS
 
             Cursor.lockState = CursorLockMode.Locked;
 
-            // Start from the current pose so the first frame does not snap the view.
+            // Start from the current pose so the first frame does not snap the view. A downward
+            // tilt reads back near 360 degrees, so it is taken as the negative angle it is.
             currentAngles = thisTransform.eulerAngles;
+            currentAngles.z = Mathf.DeltaAngle(0f, currentAngles.z);
             currentChildPos = childTransform.localPosition;
         }
 

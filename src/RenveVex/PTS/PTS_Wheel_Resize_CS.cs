@@ -35,12 +35,14 @@ namespace RenveVex.PTS
 				if (ScaleDown_Size >= 1f) {
 					thisTransform.localScale = Vector3.one;
 					Destroy (this);
+					return;
 				}
 			} else {
 				ScaleDown_Size -= Return_Speed;
 				if (ScaleDown_Size <= 1f) {
 					thisTransform.localScale = Vector3.one;
 					Destroy (this);
+					return;
 				}
 			}
 			// Set the new scale.
