@@ -19,7 +19,7 @@ public class Artillery : MonoBehaviour
     }
 
     private void OnCollisionEnter(Collision collision) {
-        Destroy(Instantiate(explosion, gameObject.transform.position, Quaternion.Euler(Vector3.up)), 3);
+        Destroy(Instantiate(explosion, gameObject.transform.position, Quaternion.Euler(Vector3.up)).gameObject, 3);
         // The explosion lasts 3 seconds; the shell is removed after 0.5 seconds, so later
         // collisions in that window spawn more explosions.
         Destroy(gameObject, 0.5f);

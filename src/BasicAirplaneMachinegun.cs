@@ -65,7 +65,7 @@ public class BasicAirplaneMachinegun : MonoBehaviour
             shotDirection.z += Random.Range(-spreadFactor, spreadFactor);
             if (tracerEffect != null)
             {
-                var tracer = Instantiate(tracerEffect, muzzlespot.transform.position, Quaternion.Euler(shotDirection));
+                var tracer = Instantiate(tracerEffect, muzzlespot.transform.position, Quaternion.LookRotation(shotDirection));
                 tracer.GetComponent<Rigidbody>().AddForce(shotDirection * 1000f, ForceMode.VelocityChange);
                 tracer.GetComponent<BasicTracer>().SetTracer(false, damage, damageSource, muzzlespot.transform, projectileEffects);
             }
@@ -74,7 +74,7 @@ public class BasicAirplaneMachinegun : MonoBehaviour
  
             if (muzzleFlash != null)
             {
-                var muzzle = Instantiate(muzzleFlash, muzzlespot.transform.position, Quaternion.Euler(muzzlespot.transform.forward));
+                var muzzle = Instantiate(muzzleFlash, muzzlespot.transform.position, Quaternion.LookRotation(muzzlespot.transform.forward));
                 // Parented so the flash follows the moving plane. It is removed after 3 seconds.
                 muzzle.transform.parent = muzzlespot.transform;
                 Destroy(muzzle, 3);

@@ -90,7 +90,7 @@ public class BasicExplodeOnCollision : MonoBehaviour
         {
             if (results[i] == null) continue;
             vThirdPersonController c = results[i].gameObject.GetComponentInParent<vThirdPersonController>();
-            if (!affected.Contains(c))
+            if (c != null && !affected.Contains(c))
                 affected.Add(c);
         }
  

@@ -62,10 +62,10 @@ public class BasicExplosion : MonoBehaviour {
 
         yield return null;
 
-        Physics.OverlapSphereNonAlloc(position, radius, allColliders, playerAndDefaultLayerIndex);
-        // The buffer is never cleared, so slots past this query's count still hold colliders from
-        // earlier calls and can be pushed again.
-        foreach (Collider col in allColliders) {
+        int count = Physics.OverlapSphereNonAlloc(position, radius, allColliders, playerAndDefaultLayerIndex);
+        // The buffer is never cleared, so only the slots this query filled are read.
+        for (int i = 0; i < count; i++) {
+            Collider col = allColliders[i];
             if (col == null) {
                 continue;
             }
@@ -177,15 +177,15 @@ public class BasicExplosion : MonoBehaviour {
     public static void ExplodeVehicleDamageOnly(GameObject origin, float radius, float vehicleDamage, vThirdPersonController damageSource) {
         float vehicleDamageToBeGiven = 0.0f;
         // Triggers are included because vehicle hit volumes on this layer may be triggers.
-        Physics.OverlapSphereNonAlloc(origin.transform.position, radius, vehicleColliders, vehicleRunOverLayer, QueryTriggerInteraction.Collide);
-        foreach(Collider col in vehicleColliders) {
+        int count = Physics.OverlapSphereNonAlloc(origin.transform.position, radius, vehicleColliders, vehicleRunOverLayer, QueryTriggerInteraction.Collide);
+        for (int i = 0; i < count; i++) {
+            Collider col = vehicleColliders[i];
             if (col != null) {
                 RenveVex.KTP.Damage_Control_CS vehicle = col.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
                 if (vehicle) {
-                    // Returning here ends the whole vehicle pass, so no later vehicle is damaged
-                    // and the rigidbody push below is skipped.
+                    // A vehicle that refuses this source is skipped; later vehicles still take theirs.
                     if (!vehicle.ShouldTakeDamage(damageSource)) {
-                        return;
+                        continue;
                     }
                     float distance = Mathf.Abs(Vector3.Distance(origin.transform.position, col.gameObject.transform.position));
                     // Distance is measured to each collider, so several armour colliders on one

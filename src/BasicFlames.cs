@@ -85,6 +85,7 @@ public partial class BasicFlames : MonoBehaviour
         fireTime = Time.time;
         parentTransform = parent;
         this.damage = damage;
+        this.range = range;
         this.damageSource = damageSource;
         // The range check measures from this point, so call this after the flame is placed.
         origin = transform.position;

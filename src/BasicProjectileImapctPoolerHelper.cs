@@ -10,7 +10,7 @@ public class BasicProjectileImapctPoolerHelper : MonoBehaviour
     public void resetScale()
     {
         ps.scalingMode = ParticleSystemScalingMode.Hierarchy;
-        ps.transform.localScale = new Vector3(xScale, yScale, zScale);
+        psAll[0].transform.localScale = new Vector3(xScale, yScale, zScale);
     }
 
     List<ParticleSystem> psAll = new List<ParticleSystem>();
@@ -38,11 +38,11 @@ public class BasicProjectileImapctPoolerHelper : MonoBehaviour
             }
         }
 
-        // The starting scale is kept so resetScale can restore it before a new scale is multiplied
-        // on.
-        xScale = ps.transform.localScale.x;
-        yScale = ps.transform.localScale.y;
-        zScale = ps.transform.localScale.z;
+        // The starting scale of the first system found, the one BasicProjectileImpact scales, is
+        // kept so resetScale can restore it before a new scale is multiplied on.
+        xScale = psAll[0].transform.localScale.x;
+        yScale = psAll[0].transform.localScale.y;
+        zScale = psAll[0].transform.localScale.z;
     }
 
     void Update()

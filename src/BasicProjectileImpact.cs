@@ -10,6 +10,7 @@ public class BasicProjectileImpact : MonoBehaviour
     {
         public int currentInstance;
         public int instanceCount;
+        public Vector3 originalScale;
 
         public List<GameObject> effects = new List<GameObject>();
     }
@@ -54,8 +55,9 @@ public class BasicProjectileImpact : MonoBehaviour
                 var main = effectInstance.GetComponentInChildren<ParticleSystem>().main;
                 // Only the first ParticleSystem found is stopped from playing on activation.
                 main.playOnAwake = false;
-                // The wrapper's scale is applied once, at build time. Later calls multiply onto
-                // it.
+                // The wrapper's scale is applied once, at build time. GetEffect first restores the
+                // scale from before it, as the helper keeps it, then applies its own.
+                effectKey.originalScale = effectInstance.GetComponentInChildren<ParticleSystem>().transform.localScale;
                 ScaleProjectileEffects(effectInstance, wrapper.scale);
                 effectInstance.SetActive(false);
             }
@@ -127,11 +129,15 @@ public class BasicProjectileImpact : MonoBehaviour
 
         var projectilePoolerHelper = particleEffect.GetComponent<BasicProjectileImapctPoolerHelper>();
 
-        // Scale multiplies onto the current scale, so the helper first restores the original
-        // scale.
-        if (projectilePoolerHelper != null && scale != 1)
+        // Scale multiplies onto the current scale, so the helper, or the scale kept at build
+        // time, first restores the original scale.
+        if (projectilePoolerHelper != null)
         {
             projectilePoolerHelper.resetScale();
+        }
+        else
+        {
+            particleEffect.GetComponentInChildren<ParticleSystem>(true).transform.localScale = effectKey.originalScale;
         }
 
         particleEffect.transform.SetPositionAndRotation(position, rotation);

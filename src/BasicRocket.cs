@@ -55,21 +55,28 @@ public class BasicRocket : MonoBehaviour
     {
         if (gravityScale != 1f)
         {
-            // Adds 9.81 × gravityScale downward each physics step. At a scale of exactly 1 nothing
+            // Brings the downward pull to 9.81 × gravityScale each physics step; the built-in
+            // gravity, when useGravity is on, gives 9.81 of it. At a scale of exactly 1 nothing
             // extra is added.
-            Vector3 gravity = globalGravity * gravityScale * Vector3.up;
+            Vector3 gravity = globalGravity * (useGravity ? gravityScale - 1f : gravityScale) * Vector3.up;
             rb.AddForce(gravity, ForceMode.Acceleration);
         }
     }
 
     void OnCollisionEnter(Collision collision)
     {
-        // Only the first contact point decides the impact angle.
-        Explode(collision.gameObject, collision.contacts[0].normal);
+        // Only the first contact point decides the impact angle, and only the first contact
+        // explodes.
+        if (!exploded)
+        {
+            Explode(collision.gameObject, collision.contacts[0].normal);
+        }
     }
 
     void Explode(GameObject hitObject, Vector3 hitNormal)
     {
+        exploded = true;
+
         // Gives 0 for a grazing hit and 90 for a hit square to the surface.
         float hitAngle = Mathf.Abs((90 - Vector3.Angle(transform.forward, hitNormal))); 
 
@@ -78,7 +85,7 @@ public class BasicRocket : MonoBehaviour
 
         DamageCCs();
 
-        Destroy(Instantiate(explosionEffect, transform.position, Quaternion.Euler(hitNormal)), 10);
+        Destroy(Instantiate(explosionEffect, transform.position, Quaternion.LookRotation(hitNormal)), 10);
         Destroy(gameObject);
     }
 

@@ -118,7 +118,7 @@ public class BasicTankMachinegun : MonoBehaviour {
             direction.z += Random.Range(-spreadFactor, spreadFactor);
 
             if(tracerEffect != null) {
-                GameObject tracer = Instantiate(tracerEffect, muzzlespot.transform.position, Quaternion.Euler(direction));
+                GameObject tracer = Instantiate(tracerEffect, muzzlespot.transform.position, Quaternion.LookRotation(direction));
 
                 vThirdPersonController playerTPC = GetComponentInParent<BasicVehicle>().driver == null ? null : GetComponentInParent<BasicVehicle>().driver;
 
@@ -140,7 +140,7 @@ public class BasicTankMachinegun : MonoBehaviour {
             if (muzzleFlash != null) {
                 GameObject prefabGameObj = Instantiate(muzzleFlash,
                                                        muzzlespot.transform.position,
-                                                       Quaternion.Euler(muzzlespot.transform.forward)) as GameObject;
+                                                       Quaternion.LookRotation(muzzlespot.transform.forward)) as GameObject;
 
                 prefabGameObj.transform.parent = muzzlespot.transform;
                 ParticleSystem prefabParticle = prefabGameObj.GetComponent<ParticleSystem>();

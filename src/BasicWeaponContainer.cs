@@ -13,6 +13,7 @@ public class BasicWeaponContainer : MonoBehaviour
     int selectedWeapon = 0;
     int previousWeapon;
     private bool weaponSwapCRRunning = false;
+    private Coroutine weaponSwapCR;
 	private BasicShoot basicShoot;
 	Animator animator;
 	BasicPlayerUI basicPlayerUI;
@@ -66,12 +67,11 @@ public class BasicWeaponContainer : MonoBehaviour
 		}
 		if (weaponSwapCRRunning)
 		{
-			// This starts a new enumerator instead of stopping the running one, so a swap already
-			// in progress is not stopped.
-			StopCoroutine(ActivateWeapons());
+			// Stops the swap still in progress, so that only the newest one clears the flag.
+			StopCoroutine(weaponSwapCR);
 		}
 
-		StartCoroutine(ActivateWeapons());
+		weaponSwapCR = StartCoroutine(ActivateWeapons());
 	}
 
 	public void ResetAllWeaponAmmo()

@@ -39,7 +39,7 @@ public class BulletSnapSphere : MonoBehaviour
                 if (damageSource != null && cc != null && damageSource.Team == cc.Team) { return; }
 
                 //calculate closeness to ratio for volume
-                float ratio = Vector3.Distance(other.transform.position, transform.position) / radius;
+                float ratio = 1 - Vector3.Distance(other.transform.position, transform.position) / radius;
                 // An empty clip list leaves the trigger silent.
                 if (bulletSnaps.Count > 0)
                 {

@@ -9,7 +9,7 @@ public class PlayOneShotOnAwake : MonoBehaviour
     //not very scalable, but fine for now
     public void PlaySource()
     {
-        source.pitch += Random.Range(-0.3f, 0.3f);
+        source.pitch = Random.Range(0.7f, 1.3f);
         // PlayOneShot lets shots overlap instead of cutting off the previous one.
         source.PlayOneShot(source.clip);
     }

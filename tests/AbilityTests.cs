@@ -115,6 +115,21 @@ public class AbilityTests : Game
         Assert.Equal(mortarman, enemy.damageSource);
     }
 
+    [Fact]
+    public void AnEffectOnlyShellsExplosionIsClearedAwayAfterItsThreeSeconds()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 0, 0);
+        GameObject burst = Engine.Prefab("ShellBurst");
+        burst.AddComponent<ParticleSystem>();
+        GameObject shell = new GameObject("Shell");
+        shell.transform.position = new Vector3(40f, 5f, 20f);
+        shell.AddComponent<CapsuleCollider>();
+        shell.AddComponent<Artillery>().explosion = burst.GetComponent<ParticleSystem>();
+        Assert.True(MatchTests.RunUntil(() => Count("ShellBurst") > 0, 3f));
+        Run("wait 3.5");
+        Assert.Equal(0, Count("ShellBurst"));
+    }
+
     /// <summary>Steps the soldier into the spot and lets the physics see it there.</summary>
     static void StepInto(vThirdPersonController soldier, Vector3 spot)
     {

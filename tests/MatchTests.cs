@@ -183,6 +183,52 @@ public class MatchTests : Game
             && Vector3.Distance(go.transform.position, new Vector3(40f, 1.2f, 24.5f)) < 1f);
     }
 
+    [Fact]
+    public void APooledEffectTakesTheScaleOfEachRequestOnItsOwnSize()
+    {
+        Battle(MatchScene.Riverside, 0, 0);
+        GameObject pool = new GameObject("Pool");
+        ParticleEffectWrapperList list = pool.AddComponent<ParticleEffectWrapperList>();
+        foreach (EffectType type in new[] { EffectType.BLOOD, EffectType.METAL })
+        {
+            // A short burst with a longer glow under it; only the first is pooled with the helper.
+            GameObject effect = Engine.Prefab(type + "Burst");
+            var burst = effect.AddComponent<ParticleSystem>().main;
+            burst.duration = 0.5f;
+            GameObject glow = Engine.Prefab("Glow");
+            glow.transform.SetParent(effect.transform, false);
+            var lasting = glow.AddComponent<ParticleSystem>().main;
+            lasting.duration = 2f;
+            ParticleEffectWrapper wrapper = new GameObject(type + "Effect").AddComponent<ParticleEffectWrapper>();
+            wrapper.effectType = type;
+            wrapper.effect = effect;
+            wrapper.instanceCount = 1;
+            wrapper.particleHelper = type == EffectType.BLOOD;
+            list.particleEffectWrapperList.Add(wrapper);
+        }
+        BasicProjectileImpact effects = pool.AddComponent<BasicProjectileImpact>();
+        effects.particleEffectWrappers = list;
+        Engine.Step();
+        foreach (EffectType type in new[] { EffectType.BLOOD, EffectType.METAL })
+        {
+            effects.GetEffect(type, Vector3.zero, Quaternion.identity, 2f);
+            Assert.Equal(3f, effects.GetEffect(type, Vector3.zero, Quaternion.identity, 3f).transform.localScale.x, 3);
+            Assert.Equal(1f, effects.GetEffect(type, Vector3.zero, Quaternion.identity).transform.localScale.x, 3);
+        }
+    }
+
+    [Fact]
+    public void TheDebrisEffectsSoundKeepsItsPitchNearItsOwnHoweverOftenItPlays()
+    {
+        Battle(MatchScene.Riverside, 0, 0);
+        PlayOneShotOnAwake sound = Engine.SceneComponents<PlayOneShotOnAwake>().First();
+        for (int play = 0; play < 100; play++)
+        {
+            sound.PlaySource();
+            Assert.InRange(sound.source.pitch, 0.7f, 1.3f);
+        }
+    }
+
     [Theory]
     [InlineData(1, true, 0f, true)]
     [InlineData(0, true, 0f, true)]

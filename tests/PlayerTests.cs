@@ -373,6 +373,24 @@ public class PlayerTests : Game
     }
 
     [Fact]
+    public void AnImpactGrenadeLeftLyingWhereItWentOffGoesOffOnlyOnce()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 0, 0);
+        vThirdPersonController near = MatchTests.Soldier(0, new Vector3(44f, 0f, 20f), Vector3.left);
+        GameObject prefab = Match.team0Prefabs.teamPrefabs.Single(p => p.name == "Support").GetComponent<vThirdPersonController>().grenadePrefab;
+        Run("frames 2");
+        BasicGrenade grenade = Object.Instantiate(prefab, new Vector3(40f, 0.3f, 20f), Quaternion.identity).GetComponent<BasicGrenade>();
+        // Left lying where it goes off, it rolls along the ground towards the soldier.
+        grenade.destroyOnCollision = false;
+        grenade.GetComponent<Rigidbody>().velocity = new Vector3(6f, 0f, 0f);
+        Assert.True(MatchTests.RunUntil(() => near.currentHealth < near.originalHealth, 1f));
+        float left = near.currentHealth;
+        // It rolls on into the soldier's feet.
+        Run("wait 1");
+        Assert.Equal(left, near.currentHealth);
+    }
+
+    [Fact]
     public void AnExplosionHurtsByDistanceOnlyInSightAndPushesLooseBodies()
     {
         MatchTests.Battle(MatchScene.Riverside, 0, 0);
@@ -396,6 +414,22 @@ public class PlayerTests : Game
     }
 
     [Fact]
+    public void AV2HurtsTheSoldiersAroundItWhereItLandsBesideSomethingOnTheirLayer()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 0, 0);
+        vThirdPersonController near = MatchTests.Soldier(0, new Vector3(84f, 0f, -65f), Vector3.left);
+        // A post on the soldiers' layer that belongs to no soldier.
+        GameObject post = new GameObject("Post");
+        post.layer = LayerMask.NameToLayer("Player");
+        post.transform.position = new Vector3(78f, 1f, -65f);
+        post.AddComponent<BoxCollider>().size = new Vector3(0.3f, 2f, 0.3f);
+        Run("frames 2");
+        GameObject v2 = Match.team1Prefabs.teamPrefabs.Single(p => p.name == "Officer").GetComponent<SpecialAbilityHolder>().specialAbilityPrefab;
+        Object.Instantiate(v2, new Vector3(80f, 1f, -65f), Quaternion.identity);
+        Assert.True(MatchTests.RunUntil(() => near.currentHealth < near.originalHealth, 0.5f));
+    }
+
+    [Fact]
     public void TheFlamethrowersFlamesSetAnEnemyAlight()
     {
         vThirdPersonController player = Deployed("Flamethrower", 1);
@@ -403,6 +437,25 @@ public class PlayerTests : Game
         Run("hold Mouse0 10", "frames 20");
         Assert.True(enemy.currentHealth < enemy.originalHealth);
         Assert.Contains(Engine.SceneComponents<BasicFlames>(), flame => flame.GetComponentInParent<vThirdPersonController>() == enemy);
+    }
+
+    [Fact]
+    public void AFlameThatCatchesOnNothingGoesOutAtTheFlamethrowersRange()
+    {
+        vThirdPersonController player = Deployed("Flamethrower");
+        // Aimed level, over the open ground.
+        Run("mouse 0 3");
+        Vector3 muzzle = player.basicShoot.firespot.transform.position;
+        float farthest = 0f;
+        Input.Press(KeyCode.Mouse0);
+        for (int frame = 0; frame < 60; frame++)
+        {
+            Engine.Step();
+            foreach (BasicFlames flame in Engine.SceneComponents<BasicFlames>()) farthest = System.Math.Max(farthest, Vector3.Distance(muzzle, flame.transform.position));
+        }
+        Input.Release(KeyCode.Mouse0);
+        // The flamethrower's range is 15 m; a flame flies 0.5 m a frame.
+        Assert.InRange(farthest, 14f, 15.5f);
     }
 
     [Fact]
@@ -416,7 +469,8 @@ public class PlayerTests : Game
         Assert.Equal("RifleShot", player.basicShoot.GetComponent<AudioSource>().lastOneShot.name);
         Assert.Contains(Engine.SceneComponents<BulletImpactRicochet>(), impact => impact.GetComponent<AudioSource>().isPlaying && impact.GetComponent<AudioSource>().clip.name == "DIRTParticlesSound");
 
-        // An enemy bullet passing 2 m from the middle of the 4 m near-miss sphere snaps at half volume.
+        // An enemy bullet passing 2 m from the middle of the 4 m near-miss sphere snaps at under half
+        // volume (the closer, the louder), as it is noted a little past that point.
         vThirdPersonController enemy = EnemyInSight(20f, Match.team1Bots.FindIndex(bot => bot.basicShoot.tracerEffect.GetComponent<BasicTracer>() != null));
         AudioSource snap = player.GetComponentInChildren<BulletSnapSphere>().GetComponent<AudioSource>();
         enemy.basicShoot.standingAccuracy = 0f;
@@ -425,7 +479,7 @@ public class PlayerTests : Game
         Run("frames 5");
         Assert.True(snap.isPlaying);
         Assert.Equal("BulletSnap", snap.clip.name);
-        Assert.InRange(snap.volume, 0.4f, 1f);
+        Assert.InRange(snap.volume, 0.25f, 0.5f);
 
         // A grenade that lands within the sphere dings; a shot at the wreck's metal dings; the V2's explosion booms as it appears.
         Object.Instantiate(player.grenadePrefab, player.transform.position + player.transform.right * 3f, Quaternion.identity);

@@ -308,6 +308,44 @@ public class VehicleTests : Game
     }
 
     [Fact]
+    public void ARocketThatStrikesTwoCratesAtOnceExplodesOnce()
+    {
+        MatchTests.Battle(MatchScene.Riverside, 0, 0);
+        vThirdPersonController near = MatchTests.Soldier(0, new Vector3(43f, 0f, 18f), Vector3.forward);
+        for (int side = -1; side <= 1; side += 2)
+        {
+            GameObject crate = new GameObject("Crate");
+            crate.transform.position = new Vector3(40f + side * 0.5f, 1f, 20.5f);
+            crate.AddComponent<BoxCollider>();
+        }
+        Run("frames 2");
+        GameObject rocket = UnityEngine.Object.Instantiate(Vehicles.Rocket(), new Vector3(40f, 1f, 12f), Quaternion.LookRotation(Vector3.forward));
+        rocket.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 50f);
+        Run("wait 0.4");
+        Assert.True(rocket == null);
+        // One blast, about 3.7 m from the soldier, takes about three quarters of its 120 damage.
+        Assert.InRange(near.currentHealth, near.originalHealth - 120f * (10f - 3.5f) / 10f, near.originalHealth - 120f * (10f - 3.9f) / 10f);
+    }
+
+    [Fact]
+    public void AnExplosionSparesTheDriversOwnTankWithoutFriendlyFireButStillHurtsTheEnemyTankBesideIt()
+    {
+        vThirdPersonController player = DeployOnRiverside();
+        BasicVehicle ownTank = Vehicle(0, "Tank"), enemyTank = Vehicle(1, "Tank");
+        player.transform.position = ownTank.transform.position + new Vector3(-4f, -0.8f, 0f);
+        Run("frames 2", "key E");
+        Assert.Same(player, ownTank.driver);
+        player.friendlyFire = false;
+        enemyTank.transform.root.position = ownTank.transform.root.position + new Vector3(6f, 0f, 0f);
+        GameObject blast = new GameObject("Blast");
+        blast.transform.position = ownTank.transform.position + new Vector3(3f, 0f, 0f);
+        Run("frames 2");
+        BasicExplosion.Explode(blast, 0f, 400f, 10f, player, Vector3.zero);
+        Assert.Equal(1000f, ownTank.dcs.durability);
+        Assert.True(enemyTank.dcs.durability < 1000f);
+    }
+
+    [Fact]
     public void TankCrewBotsTakeTheFreeVehiclesAtTheirBaseAndDriveOff()
     {
         MatchTests.Battle(MatchScene.Riverside, 9, 0);

@@ -188,7 +188,7 @@ namespace Invector.CharacterController
                 }
             }
 
-            if (explodeOnCollision)
+            if (explodeOnCollision && !exploded)
             {
                 Explode();
 
@@ -198,7 +198,7 @@ namespace Invector.CharacterController
                 }
             }
 
-            if (explodeOnBulletHit)
+            if (explodeOnBulletHit && !exploded)
             {
                 // Only objects carrying a BasicTracer count as bullet hits.
                 if (collision.gameObject.GetComponent<BasicTracer>())
