@@ -106,7 +106,8 @@ public class BasicEngameUI : MonoBehaviour
     /// <summary>
     /// Lowers time scale to zero step by step, hiding the player and respawn overlays on each step
     /// so nothing re-shows them mid-slowdown. With zeroOutSpeed 5 and a 0.02 s captured delta, each
-    /// step removes 0.1, reaching zero in ten steps.
+    /// step removes 0.1, reaching zero in ten steps. The last step does not wait for a fixed update,
+    /// which never comes while time is stopped and would resume this after the scale is restored.
     /// </summary>
     IEnumerator StopTimeAfterSeconds()
     {
@@ -115,7 +116,7 @@ public class BasicEngameUI : MonoBehaviour
             basicRespawnUI.SetActive(false);
             basicPlayerUI.SetActive(false);
             Time.timeScale = Mathf.MoveTowards(Time.timeScale, 0, deltaTime * zeroOutSpeed);
-            yield return new WaitForFixedUpdate();
+            if (Time.timeScale > 0) yield return new WaitForFixedUpdate();
         }
         // Forces an exact zero after the last step.
         Time.timeScale = 0;

@@ -867,11 +867,10 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
         bool extraSpawnPointsRequired = botContainer.team0BotsWaitingToSpawn.Count > botContainer.GetTotalSpawnPointsAvailableForTeam0();
         List<vThirdPersonController> teamBotsSpawned = new List<vThirdPersonController>();
 
-        for (int i = 0; i < botContainer.team0BotsWaitingToSpawn.Count; i++)
+        for (int i = 0; i < botContainer.team0BotsWaitingToSpawn.Count && this.botContainer.team0Objectives.Count > 0; i++)
         {
-            // The objective is chosen at random per bot from the team's own objectives. With an
-            // empty list Random.Range(0, 0) returns 0, so callers only reach this with objectives
-            // present or on a forced first wave.
+            // The objective is chosen at random per bot from the team's own objectives. A forced
+            // first wave can come while the team owns none; its bots then wait for a later wave.
             BasicObjective objectiveToSpawnAt = this.botContainer.team0Objectives[UnityEngine.Random.Range(0, this.botContainer.team0Objectives.Count)];
 
             // destroyed objectives can ruin a map
@@ -893,16 +892,15 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                 spawnPoint.transform.parent = objectiveToSpawnAt.gameObject.transform;
                 var vector = UnityEngine.Random.insideUnitSphere * 2.0f;
                 spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.transform.position + new Vector3(vector.x, 0.0f, vector.z);
-                objectiveToSpawnAt.gameObject.transform.position += Vector3.up * 5.0f;
+                spawnPoint.transform.position += Vector3.up * 5.0f;
             }
 
             Transform spawnAt = objectiveToSpawnAt.GetRandomSpawn();
 
             float spawnOffset = objectiveToSpawnAt.airborne ? 5.0f : 0.25f;
-            // The jitter is added to the spawn transform itself, not a copy, so each use moves the
-            // stored point. Airborne points drift up to 5 units per axis and ground points up to
-            // 0.25.
-            spawnAt.position += new Vector3(UnityEngine.Random.Range(-spawnOffset, spawnOffset), 0.0f, UnityEngine.Random.Range(-spawnOffset, spawnOffset));
+            // The jitter is added to a copy of the spawn position, so the stored point stays put.
+            // Airborne spawns vary by up to 5 units per axis and ground spawns by up to 0.25.
+            Vector3 spawnPosition = spawnAt.position + new Vector3(UnityEngine.Random.Range(-spawnOffset, spawnOffset), 0.0f, UnityEngine.Random.Range(-spawnOffset, spawnOffset));
 
             // A bot is placed only if the picked objective is still ALLIED. Otherwise it stays in
             // the waiting list for the next wave.
@@ -920,7 +918,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                     if (Time.time >= botController.nextTimeToSpawn)
                     {
                         this.botContainer.team0BotsWaitingToSpawn[i].gameObject.SetActive(true);
-                        this.botContainer.team0BotsWaitingToSpawn[i].gameObject.transform.SetPositionAndRotation(spawnAt.position, spawnAt.rotation);
+                        this.botContainer.team0BotsWaitingToSpawn[i].gameObject.transform.SetPositionAndRotation(spawnPosition, spawnAt.rotation);
                         this.botContainer.team0BotsWaitingToSpawn[i].Revive();
                         this.botContainer.team0BotsWaitingToSpawn[i].GetComponent<BasicDeath>().Revive();
 
@@ -964,7 +962,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
         bool extraSpawnPointsRequired = botContainer.team1BotsWaitingToSpawn.Count > botContainer.GetTotalSpawnPointsAvailableForTeam1();
         List<vThirdPersonController> teamBotsSpawned = new List<vThirdPersonController>();
 
-        for (int i = 0; i < botContainer.team1BotsWaitingToSpawn.Count; i++)
+        for (int i = 0; i < botContainer.team1BotsWaitingToSpawn.Count && this.botContainer.team1Objectives.Count > 0; i++)
         {
             BasicObjective objectiveToSpawnAt = this.botContainer.team1Objectives[UnityEngine.Random.Range(0, this.botContainer.team1Objectives.Count)];
 
@@ -984,7 +982,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                 spawnPoint.transform.parent = objectiveToSpawnAt.gameObject.transform;
                 var vector = UnityEngine.Random.insideUnitSphere * 2.0f;
                 spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.transform.position + new Vector3(vector.x, 0.0f, vector.z);
-                objectiveToSpawnAt.gameObject.transform.position += Vector3.up * 5.0f;
+                spawnPoint.transform.position += Vector3.up * 5.0f;
             }
 
             Transform spawnAt = objectiveToSpawnAt.GetRandomSpawn();
@@ -992,7 +990,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
             // Team 1 airborne spawns jitter by up to 10 units per axis, against 5 for team 0.
             // Ground spawns use 0.25 for both.
             float spawnOffset = objectiveToSpawnAt.airborne ? 10.0f : 0.25f;
-            spawnAt.position += new Vector3(UnityEngine.Random.Range(-spawnOffset, spawnOffset), 0.0f, UnityEngine.Random.Range(-spawnOffset, spawnOffset));
+            Vector3 spawnPosition = spawnAt.position + new Vector3(UnityEngine.Random.Range(-spawnOffset, spawnOffset), 0.0f, UnityEngine.Random.Range(-spawnOffset, spawnOffset));
 
             if (objectiveToSpawnAt != null && objectiveToSpawnAt.owner == OwnerEnum.Owner.AXIS)
             {
@@ -1003,7 +1001,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                     if (Time.time >= botController.nextTimeToSpawn)
                     {
                         this.botContainer.team1BotsWaitingToSpawn[i].gameObject.SetActive(true);
-                        this.botContainer.team1BotsWaitingToSpawn[i].gameObject.transform.SetPositionAndRotation(spawnAt.position, spawnAt.rotation);
+                        this.botContainer.team1BotsWaitingToSpawn[i].gameObject.transform.SetPositionAndRotation(spawnPosition, spawnAt.rotation);
                         this.botContainer.team1BotsWaitingToSpawn[i].Revive();
                         this.botContainer.team1BotsWaitingToSpawn[i].GetComponent<BasicDeath>().Revive();
 
@@ -1862,9 +1860,9 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
 
     private void HandleReverseModeObjectives()
     {
-        // Objective owners are not reversed when the prefs override is set, even outside the
-        // editor. Other reversal steps check only training.
-        if(this.botContainer.isTraining || this.botContainer.ignorePlayerPrefsOverride)
+        // Objective owners are not reversed when the prefs override is set in the editor, where
+        // LoadSettings keeps the container's reverseTeams; a built game reads it from the prefs.
+        if(this.botContainer.isTraining || (this.botContainer.ignorePlayerPrefsOverride && Application.isEditor))
         {
             return;
         }

@@ -552,7 +552,7 @@ public class InstantAction : MonoBehaviour {
     int value;
     var success = int.TryParse(input, out value);
     if (!success) {
-      value = Global.team0TicketsGainedOnCaptureDefault;
+      value = 0;
     }
 
     if (value < 0) {
@@ -583,7 +583,7 @@ public class InstantAction : MonoBehaviour {
     int value;
     var success = int.TryParse(input, out value);
     if (!success) {
-      value = 0;
+      value = Global.team0TicketsGainedOnCaptureDefault;
     }
 
     if (value < 0) {

@@ -20,8 +20,9 @@ public class InstantActionPresetsManager : MonoBehaviour
         }
         var json = JsonUtility.ToJson(settings);
         // The preset name becomes the file name, so saving with an existing name overwrites that
-        // preset.
-        File.WriteAllText(Application.persistentDataPath + "/savedPresets/"+presetName+".txt", json);
+        // preset. Characters a file name cannot hold, path separators among them, become '_', so
+        // the file stays in the presets folder.
+        File.WriteAllText(Application.persistentDataPath + "/savedPresets/"+string.Join("_", presetName.Split(Path.GetInvalidFileNameChars()))+".txt", json);
     }
 
     //Load all the presets

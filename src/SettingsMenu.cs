@@ -98,9 +98,9 @@ public class SettingsMenu : MonoBehaviour
         }
 
         Resolution resolution = resolutions[resolutionIndex];
-        // This keeps the current fullscreen mode, which is why LoadAllSettings applies fullscreen
-        // before resolution.
-        Screen.SetResolution(resolution.width, resolution.height, Screen.fullScreen);
+        // This keeps the fullscreen mode that the toggle holds, which is why LoadAllSettings applies
+        // fullscreen before resolution; Screen.fullScreen changes only at the end of the frame.
+        Screen.SetResolution(resolution.width, resolution.height, fullscreenToggle.isOn);
 
     }
 

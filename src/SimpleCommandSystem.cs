@@ -377,7 +377,8 @@ public class vThirdPersonCommandInput : MonoBehaviour
     {
         moveToIcon.SetActive(true);
         // Keeps turning the icon toward the player every frame until StopMoveToIconCoroutine stops
-        // it.
+        // it; an earlier order's turning is stopped first.
+        StopMoveToIconCoroutine();
         MoveToIconLookAtCoroutine = StartCoroutine(MakeMoveToIconLookAtPlayer());
     }
 
@@ -531,7 +532,7 @@ public class vThirdPersonCommandInput : MonoBehaviour
             Vector3 capsuleEnd = capsuleStart + cameraTransform.forward * capsuleLength;
             Vector3 direction = (capsuleEnd - capsuleStart).normalized;
 
-            int hits = Physics.CapsuleCastNonAlloc(capsuleStart, capsuleEnd, capsuleRadius, direction, capsuleHits, layerMask); //getting all hits
+            int hits = Physics.CapsuleCastNonAlloc(capsuleStart, capsuleEnd, capsuleRadius, direction, capsuleHits, capsuleLength, layerMask); //getting all hits
 
             Debug.DrawLine(capsuleStart, capsuleEnd, Color.black, 1);
 

@@ -99,7 +99,7 @@ public class SpectateCamera : MonoBehaviour
         cam.enabled = false;
         tpCamera.enabled = true;
         tpCameraAudioListener.enabled = true;
-        cam.gameObject.GetComponent<AudioListener>().enabled = true;
+        cam.gameObject.GetComponent<AudioListener>().enabled = false;
 
         // Destroy this spectate camera
         Destroy(this.gameObject);

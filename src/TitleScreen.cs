@@ -25,7 +25,8 @@ public class TitleScreen : MonoBehaviour {
 
 		if (Input.anyKeyDown)
 		{
-			// Each key press starts a new fade and load, as does the timer.
+			// A key press stops the timer and any load already started, so only one load runs.
+			StopAllCoroutines();
 			StartCoroutine(LoadMainMenu());
 		}
 

@@ -117,9 +117,11 @@ public class InstantActionTests : Game
         Run("set Team0BotCountInput many", "set Team1BotCountInput many", "set Team1RespawnDelayInput soon",
             "set Team1VehicleDelayInput 1", "set Team1TicketCountInput 100", "set Team1MaxTicketCountInput 50",
             "set Team0TicketsGainedInput -4");
-        Assert.Equal(new[] { "0", "15", "10", "5", "100", "0" },
+        Assert.Equal(new[] { "0", "0", "10", "5", "100", "0" },
             new[] { ia.team0BotCountInput.text, ia.team1BotCountInput.text, ia.team1RespawnDelayInput.text,
                 ia.team1VehicleDelayInput.text, ia.team1MaxTicketCountInput.text, ia.team0TicketsGainedInput.text });
+        Run("set Team0TicketsGainedInput lots");
+        Assert.Equal("15", ia.team0TicketsGainedInput.text);
     }
 
     [Fact]

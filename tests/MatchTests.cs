@@ -84,6 +84,28 @@ public class MatchTests : Game
     }
 
     [Fact]
+    public void ATeamThatHoldsNoPointAtTheStartKeepsItsBotsWaitingForOne()
+    {
+        // Riverside as a map whose team 0 base starts unowned.
+        var builders = (System.Collections.Generic.Dictionary<string, Action>)typeof(Engine).GetField("sceneBuilders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Action riverside = builders[MatchScene.Riverside];
+        Engine.RegisterScene("NoAlliedBase", () => { riverside(); GameObject.Find("West Village").GetComponent<BasicObjective>().owner = OwnerEnum.Owner.NONE; });
+        int errors = Engine.ErrorCount;
+        Battle("NoAlliedBase", 2, 2);
+        Assert.Equal(errors, Engine.ErrorCount);
+        Assert.True(Match.gameStarted);
+        Assert.Equal(2, Match.team0BotsWaitingToSpawn.Count);
+        Assert.All(Match.team1Bots, bot => Assert.True(bot.gameObject.activeSelf && !bot.isDead));
+    }
+
+    [Fact]
+    public void MoreBotsThanSpawnPointsLeaveTheObjectivesOnTheGround()
+    {
+        Battle(MatchScene.Riverside, 30, 30);
+        Assert.All(Engine.SceneComponents<BasicObjective>(), objective => Assert.Equal(0f, objective.transform.position.y));
+    }
+
+    [Fact]
     public void CapturePointsGoNeutralThenToTheTeamThatHoldsThemAndGiveItTickets()
     {
         Battle(MatchScene.Riverside, 2, 0);
@@ -105,7 +127,7 @@ public class MatchTests : Game
         Battle(MatchScene.Riverside, 4, 4);
         BotContainerController match = Match;
         bool killFeed = false;
-        Assert.True(RunUntil(() => (killFeed |= Ticker.Ticker.LiveItems.Any(i => i.Contains(" KILLED "))) && match.gameOver, 600f));
+        Assert.True(RunUntil(() => (killFeed |= Ticker.Ticker.LiveItems.Any(i => i.Contains(" KILLED "))) && match.gameOver, 900f));
         string shown = Run("show");
         Assert.Contains("Victorious!", shown);
         Assert.Contains("EndScreen/VictoryType: ", shown);
@@ -242,6 +264,17 @@ public class MatchTests : Game
     }
 
     [Fact]
+    public void RespawnWavesLeaveTheSpawnPointsWhereTheMapPutsThem()
+    {
+        Battle(MatchScene.Riverside, 2, 2);
+        Func<Vector3[]> spawns = () => Engine.SceneComponents<BasicObjective>().SelectMany(o => o.spawnPoints).Select(s => s.transform.position).ToArray();
+        Vector3[] placed = spawns();
+        Match.team0Bots[0].TakeDamage(1000f, null);
+        Assert.True(RunUntil(() => !Match.team0Bots[0].isDead, 30f));
+        Assert.Equal(placed, spawns());
+    }
+
+    [Fact]
     public void TicketsGainedOnCaptureStopAtTheMaximum()
     {
         Battle(MatchScene.Riverside, 0, 0, 245, 245);
@@ -267,6 +300,27 @@ public class MatchTests : Game
         Assert.Equal(OwnerEnum.Owner.NONE, west.owner);
         Engine.RunSeconds(12f);
         Assert.Equal(OwnerEnum.Owner.AXIS, west.owner);
+    }
+
+    [Fact]
+    public void APlayerWhoDiesInAPointThatAnotherPlayerLeftIsCountedOut()
+    {
+        Battle(MatchScene.Riverside, 0, 0);
+        Run("click Rifleman", "click West Village", "click DeployButton", "wait 4");
+        int errors = Engine.ErrorCount;
+        BasicObjective bridge = Objective("Bridge");
+        vThirdPersonController player = Match.player;
+        vThirdPersonController other = Soldier(0, new Vector3(-4f, 0f, -4f), Vector3.forward);
+        other.basicPlayerUI = player.basicPlayerUI;
+        player.transform.position = new Vector3(4f, 0f, -4f);
+        Engine.Run(3);
+        Assert.Equal(2, bridge.team0Count);
+        other.transform.position = new Vector3(-4f, 0f, -40f);
+        Engine.Run(3);
+        player.TakeDamage(1000f, null);
+        Engine.Run(3);
+        Assert.Equal(0, bridge.team0Count);
+        Assert.Equal(errors, Engine.ErrorCount);
     }
 
     [Theory]

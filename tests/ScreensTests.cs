@@ -107,6 +107,16 @@ public class ScreensTests : Game
     }
 
     [Fact]
+    public void LeavingTheEndScreenOnceTimeHasStoppedKeepsTimeRunning()
+    {
+        Battle(MatchScene.Riverside, 0, 5);
+        foreach (BasicObjective objective in Engine.SceneComponents<BasicObjective>()) objective.team0Count = 30;
+        Assert.True(RunUntil(() => Time.timeScale == 0f, 30f));
+        Run("click MainMenuButton");
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
     public void TheSpectatorCameraFliesWithTheKeysAndBackspaceReturnsToTheRespawnScreen()
     {
         Battle(MatchScene.Riverside, 0);

@@ -213,7 +213,7 @@ public static class MatchScene
             objective.capturedSting = sting;
             objective.botsCanDeploySandbags = true;
 
-            // More spawn points than bots, so that waves never add points (which raises the objective).
+            // More spawn points than bots, so that waves never add points.
             Vector3 facing = point.position.magnitude > 1f ? -point.position.normalized : new Vector3(0f, 0f, 1f);
             for (int i = 0; i < 24; i++)
             {

@@ -229,9 +229,9 @@ namespace Invector.CharacterController {
                         team1Count--;
                     }
 
-                    if (ccInZone[i].basicPlayerUI != null) {
+                    if (ccInZone[i].basicPlayerUI != null && basicPlayerUI != null) {
                         // Clears the tracked UI whenever a dead character owns any UI, regardless
-                        // of whether it was the one tracked.
+                        // of whether it was the one tracked, unless an exit already cleared it.
                         basicPlayerUI.clearObjectiveIcon();
                         basicPlayerUI = null;
                     }

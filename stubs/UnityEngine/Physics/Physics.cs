@@ -115,10 +115,10 @@ namespace UnityEngine
         }
 
         /// <summary>Fills results with what the swept capsule meets, nearest first; returns how many.</summary>
-        public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results, float maxDistance)
+        public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask)
         {
             Shape capsule = Shape.Capsule(point1, point2, radius);
-            var hits = PhysicsWorld.Cast(capsule, direction, maxDistance, DefaultRaycastLayers, UseGlobal, true);
+            var hits = PhysicsWorld.Cast(capsule, direction, maxDistance, layerMask, UseGlobal, true);
             int count = System.Math.Min(hits.Count, results.Length);
             for (int i = 0; i < count; i++) results[i] = hits[i];
             return count;
