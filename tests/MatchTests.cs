@@ -127,7 +127,7 @@ public class MatchTests : Game
         Battle(MatchScene.Riverside, 4, 4);
         BotContainerController match = Match;
         bool killFeed = false;
-        Assert.True(RunUntil(() => (killFeed |= Ticker.Ticker.LiveItems.Any(i => i.Contains(" KILLED "))) && match.gameOver, 900f));
+        Assert.True(RunUntil(() => (killFeed |= Ticker.Ticker.LiveItems.Any(i => i.Contains(" KILLED "))) && match.gameOver, 600f));
         string shown = Run("show");
         Assert.Contains("Victorious!", shown);
         Assert.Contains("EndScreen/VictoryType: ", shown);
