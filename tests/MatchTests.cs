@@ -187,22 +187,26 @@ public class MatchTests : Game
     public void SniperBotsTakeAFreeSpotOfTheirTeamAndCrouchThere()
     {
         Battle(MatchScene.Riverside, 16, 0);
-        // A soldier of the sniper class joins at the team's base.
-        GameObject prefab = Match.team0Prefabs.teamPrefabs.Find(p => p.GetComponent<SniperBotController>() != null);
-        SniperBotController sniper = UnityEngine.Object.Instantiate(prefab, Objective("West Village").transform.position, Quaternion.identity, Match.transform).GetComponent<SniperBotController>();
-        sniper.container = Match;
+        SniperBotController sniper = SniperAtTheBase();
         SniperSpot[] spots = Engine.SceneComponents<SniperSpot>().Where(s => s.team == 0).ToArray();
         Assert.True(RunUntil(() => sniper.GetComponent<vThirdPersonController>().isCrouching, 120f));
         Assert.Contains(spots, spot => Vector3.Distance(spot.transform.position, sniper.transform.position) < 3f);
+    }
+
+    /// <summary>A soldier of team 0's sniper class joins at the team's base.</summary>
+    static SniperBotController SniperAtTheBase()
+    {
+        GameObject prefab = Match.team0Prefabs.teamPrefabs.Find(p => p.GetComponent<SniperBotController>() != null);
+        SniperBotController sniper = UnityEngine.Object.Instantiate(prefab, Objective("West Village").transform.position, Quaternion.identity, Match.transform).GetComponent<SniperBotController>();
+        sniper.container = Match;
+        return sniper;
     }
 
     [Fact]
     public void ASniperBotHoldsItsSpotOnceForHalfAMinuteToAMinuteBeforeMovingOn()
     {
         Battle(MatchScene.Riverside, 0, 0);
-        GameObject prefab = Match.team0Prefabs.teamPrefabs.Find(p => p.GetComponent<SniperBotController>() != null);
-        SniperBotController sniper = UnityEngine.Object.Instantiate(prefab, Objective("West Village").transform.position, Quaternion.identity, Match.transform).GetComponent<SniperBotController>();
-        sniper.container = Match;
+        SniperBotController sniper = SniperAtTheBase();
         Assert.True(RunUntil(() => sniper.GetComponent<vThirdPersonController>().isCrouching, 120f));
         System.Reflection.FieldInfo moving = typeof(SniperBotController).GetField("movingToSniperSpot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         // Each time the hold ends, the bot picks a spot again; one hold lasts 30 to 60 seconds.
