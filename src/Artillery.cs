@@ -12,7 +12,7 @@ public class Artillery : MonoBehaviour
 
     private void Awake() {
         cap = gameObject.GetComponent<CapsuleCollider>();
-        rb = gameObject.AddComponent<Rigidbody>() as Rigidbody;
+        rb = gameObject.AddComponent<Rigidbody>();
         rb.drag = 1;
         // With the default force mode and drag 1, thrust 50 is a weak push, not a launch speed.
         rb.AddForce(gameObject.transform.up * thrust);

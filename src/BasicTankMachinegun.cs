@@ -140,7 +140,7 @@ public class BasicTankMachinegun : MonoBehaviour {
             if (muzzleFlash != null) {
                 GameObject prefabGameObj = Instantiate(muzzleFlash,
                                                        muzzlespot.transform.position,
-                                                       Quaternion.LookRotation(muzzlespot.transform.forward)) as GameObject;
+                                                       Quaternion.LookRotation(muzzlespot.transform.forward));
 
                 prefabGameObj.transform.parent = muzzlespot.transform;
                 ParticleSystem prefabParticle = prefabGameObj.GetComponent<ParticleSystem>();
