@@ -116,7 +116,6 @@ public partial class AirplaneStrafingRun : MonoBehaviour
         RaycastHit hit;
         if(Physics.Raycast(nose.transform.position, nose.transform.forward, out hit, 500))
         {
-            var aAngle = transform.rotation.eulerAngles.x + (-pullUpSpeed * Time.deltaTime);
             transform.Rotate(new Vector3(-pullUpSpeed * Time.deltaTime, 0f, 0), Space.Self);
         }
     }

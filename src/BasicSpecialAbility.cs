@@ -45,8 +45,6 @@ public class BasicSpecialAbility : MonoBehaviour
         // Spawn is one unit ahead of the player and at half capsule height, so it starts clear of
         // the player's own collider.
         GameObject projectile = Instantiate(projectilePrefab, transform.position + transform.forward + transform.up * (cc._capsuleCollider.height / 2), transform.rotation);
-
-        Rigidbody rb = projectile.GetComponent<Rigidbody>();
     }
     /// <summary>
     /// Puts down a projectile object in front of the player, facing a target
@@ -60,8 +58,6 @@ public class BasicSpecialAbility : MonoBehaviour
 
         GameObject projectile = Instantiate(projectilePrefab, transform.position + transform.forward + transform.up * (cc._capsuleCollider.height / 2), transform.rotation);
         projectile.transform.LookAt(targetObject.transform.position);
-
-        Rigidbody rb = projectile.GetComponent<Rigidbody>();
     }
     private void SingleStrafingRun(Vector3 strikePoint)
     {
