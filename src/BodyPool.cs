@@ -141,7 +141,6 @@ public class BodyPool : MonoBehaviour {
             body.GetComponent<BasicDeath>().dead = true;
             botController.isDead = true;
             botController.airborne = false;
-            botController.airborne = false;
             cc.basicShoot.gameObject.SetActive(false);
 
             cc._rigidbody.isKinematic = true;
