@@ -27,14 +27,14 @@ public class BasicProjectileImapctPoolerHelper : MonoBehaviour
         // Picks the longest-duration system, keeping the earlier one on ties. There must be at
         // least one ParticleSystem, or this index fails.
         ps = psAll[0];
-        float petDuration = ps.main.duration;
+        float longestDuration = ps.main.duration;
 
         for (int i=0; i < psAll.Count; i++)
         {
-            if (psAll[i].main.duration > petDuration)
+            if (psAll[i].main.duration > longestDuration)
             {
                 ps = psAll[i];
-                petDuration = ps.main.duration;
+                longestDuration = ps.main.duration;
             }
         }
 
