@@ -91,12 +91,12 @@ public class BasicRocket : MonoBehaviour
 
     void DamageVehicle(GameObject hitObject, float hitAngle, Vector3 hitNormal)
     {
-        var hit = hitObject.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
+        var vehicle = hitObject.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
 
-        if (hit)
+        if (vehicle)
         {
             // A refused vehicle gets no damage, but humans nearby are still hit.
-            if (!hit.ShouldTakeDamage(damageSource))
+            if (!vehicle.ShouldTakeDamage(damageSource))
             {
                 return;
             }
@@ -113,7 +113,7 @@ public class BasicRocket : MonoBehaviour
                 newDamage *= armorCollider.damageMultiplier;
             }
 
-            hit.Get_Damage(newDamage, damageSource);
+            vehicle.Get_Damage(newDamage, damageSource);
         }
     }
 
