@@ -31,27 +31,27 @@ public class BasicDestroyOnBulletDamage : MonoBehaviour {
         }
     }
     
-    public void OnCollisionEnter(Collision collider) {
+    public void OnCollisionEnter(Collision collision) {
         // Stops a second explosion when more hits land in the same frame, before the object is
         // deactivated.
         if (!isLiving) {
             return;
         }
 
-        BasicTracer bt = collider.gameObject.GetComponent<BasicTracer>();
-        BasicRocket rt = collider.gameObject.GetComponent<BasicRocket>();
+        BasicTracer tracer = collision.gameObject.GetComponent<BasicTracer>();
+        BasicRocket rocket = collision.gameObject.GetComponent<BasicRocket>();
 
-        Bullet_Nav_CS bullet = collider.gameObject.GetComponent<Bullet_Nav_CS>();
+        Bullet_Nav_CS bullet = collision.gameObject.GetComponent<Bullet_Nav_CS>();
 
-        if (bt != null) {
-            health -= bt.getDamage();
+        if (tracer != null) {
+            health -= tracer.getDamage();
             if (health <= 0) {
-                BasicExplosion.ExplodeHumanDamageOnly(this.gameObject, explosionDamage, explosionRadius, bt.getDamageSource(), offset);
+                BasicExplosion.ExplodeHumanDamageOnly(this.gameObject, explosionDamage, explosionRadius, tracer.getDamageSource(), offset);
             }
-        } else if (rt != null) {
-            health -= rt.getDamage();
+        } else if (rocket != null) {
+            health -= rocket.getDamage();
             if (health <= 0) {
-                BasicExplosion.ExplodeHumanDamageOnly(this.gameObject, explosionDamage, explosionRadius, rt.getDamageSource(), offset);
+                BasicExplosion.ExplodeHumanDamageOnly(this.gameObject, explosionDamage, explosionRadius, rocket.getDamageSource(), offset);
             }
         } else if (bullet != null) {
             // A tank shell always destroys the prop, whatever health it has left.
