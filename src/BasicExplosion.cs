@@ -89,11 +89,11 @@ public class BasicExplosion : MonoBehaviour {
                 continue;
             }
 
-            vThirdPersonController col = results[i].gameObject.GetComponentInParent<vThirdPersonController>();
+            vThirdPersonController cc = results[i].gameObject.GetComponentInParent<vThirdPersonController>();
             // One character has many colliders; this keeps each controller once. A collider with
             // no controller parent adds a single null, skipped later.
-            if (!affected.Contains( col)) {
-                affected.Add(col);
+            if (!affected.Contains( cc)) {
+                affected.Add(cc);
             }
         }
     }
