@@ -34,7 +34,7 @@ public class BasicTankShellExplosion : MonoBehaviour
                 continue;
 
             // Distance is never negative, so Abs has no effect here.
-            float distDamageAdjuster = Mathf.Abs(Vector3.Distance(transform.position, cc.transform.position));
+            float distance = Mathf.Abs(Vector3.Distance(transform.position, cc.transform.position));
 
             if (Physics.Linecast(transform.position + Vector3.up, cc.spine.transform.position, out RaycastHit hitInfo))
             {
@@ -44,7 +44,7 @@ public class BasicTankShellExplosion : MonoBehaviour
                 {
                     // With radius 20 and damage 200, a soldier 5 units away takes (15/20)*200 =
                     // 150; beyond the radius the clamp gives 0.
-                    float finalDamage = Mathf.Clamp((((radius - distDamageAdjuster) / radius) * damage), 0, damage);
+                    float finalDamage = Mathf.Clamp((((radius - distance) / radius) * damage), 0, damage);
                     cc.TakeDamage(finalDamage, damageSource);
                 }
             }
@@ -56,7 +56,7 @@ public class BasicTankShellExplosion : MonoBehaviour
                 {
                     // Force uses the same falloff times 10, e.g. 1500 at 5 units with the
                     // defaults.
-                    rb.AddExplosionForce((radius - distDamageAdjuster) / radius * damage * 10, gameObject.transform.position, radius);
+                    rb.AddExplosionForce((radius - distance) / radius * damage * 10, gameObject.transform.position, radius);
                 }
             }
         }
