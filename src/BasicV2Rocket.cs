@@ -76,10 +76,10 @@ public partial class BasicV2Rocket : MonoBehaviour
         Debug.Log("V2 turning to face target");
         while (true)
         {
-            var targetRotation = target - transform.position;
+            var toTarget = target - transform.position;
             // RotateTowards limits the turn to turnSpeed degrees per second, for example 3. The
             // loop ends only when the object is destroyed.
-            transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(targetRotation), Time.deltaTime * turnSpeed);
+            transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(toTarget), Time.deltaTime * turnSpeed);
             // Plays the sound once, the first time the rocket comes within 300 of the target.
             if (!playedPyschoSFX && Vector3.Distance(transform.position, target) < 300)
             {
