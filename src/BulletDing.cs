@@ -26,8 +26,8 @@ public class BulletDing : MonoBehaviour
     {
         var bullet = collision.gameObject.GetComponent<BasicTracer>();
         var rocket = collision.gameObject.GetComponent<BasicRocket>();
-        var tds = collision.gameObject.GetComponent<Bullet_Nav_CS>();
-        if (bullet != null || rocket != null || tds != null)
+        var shell = collision.gameObject.GetComponent<Bullet_Nav_CS>();
+        if (bullet != null || rocket != null || shell != null)
         {
             source.Play();
         }
