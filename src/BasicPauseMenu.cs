@@ -164,10 +164,10 @@ public class BasicPauseMenu : MonoBehaviour
     {
         // Not called from InvasiveLoadSettings, so bot container visuals are not reloaded on
         // resume.
-        BotContainerController cc = FindObjectOfType<BotContainerController>().GetComponent<BotContainerController>();
-        if (cc != null)
+        BotContainerController botContainer = FindObjectOfType<BotContainerController>().GetComponent<BotContainerController>();
+        if (botContainer != null)
         {
-            cc.gameMode.LoadVisualSettings();
+            botContainer.gameMode.LoadVisualSettings();
         }
     }
 
