@@ -2,10 +2,10 @@ using UnityEngine;
 
 public class BasicRoadkill : MonoBehaviour
 {
-    void OnCollisionEnter(Collision obj)
+    void OnCollisionEnter(Collision collision)
     {
         // Any object whose name contains "MarkV" counts. The root must have a BasicDeathAI.
-        if (obj.gameObject.name.Contains("MarkV"))
+        if (collision.gameObject.name.Contains("MarkV"))
         {
             transform.root.GetComponent<BasicDeathAI>().Die();
         }
