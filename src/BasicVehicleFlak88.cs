@@ -157,8 +157,8 @@ public class BasicVehicleFlak88 : BasicVehicle
                 driver.GetComponent<vThirdPersonInput>().enabled = true;
                 driver.SetHeadNubVisibility(headVisibile, 0);
             }
-            var botController2 = driver.GetComponent<BasicBotController>();
-            if (botController2.isActiveAndEnabled)
+            var botController = driver.GetComponent<BasicBotController>();
+            if (botController.isActiveAndEnabled)
             {
                 // Bot gunners hand the gun back from AI control before their own AI resumes.
                 SetBotControl(false);
