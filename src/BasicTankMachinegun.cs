@@ -120,7 +120,7 @@ public class BasicTankMachinegun : MonoBehaviour {
             if(tracerEffect != null) {
                 GameObject tracer = Instantiate(tracerEffect, muzzlespot.transform.position, Quaternion.LookRotation(direction));
 
-                vThirdPersonController playerTPC = GetComponentInParent<BasicVehicle>().driver == null ? null : GetComponentInParent<BasicVehicle>().driver;
+                vThirdPersonController driver = GetComponentInParent<BasicVehicle>().driver == null ? null : GetComponentInParent<BasicVehicle>().driver;
 
                 // VelocityChange ignores mass and gives the tracer direction × 1000 as its
                 // starting velocity.
@@ -130,7 +130,7 @@ public class BasicTankMachinegun : MonoBehaviour {
                 // driver, the source is null.
                 tracer.GetComponent<BasicTracer>().SetTracer(false, 
                                                              damage,
-                                                             playerTPC, 
+                                                             driver, 
                                                              muzzlespot.transform, 
                                                              projectileEffects);
             }
@@ -138,18 +138,18 @@ public class BasicTankMachinegun : MonoBehaviour {
             weaponAudio.Play();
             timeSinceLastShot = Time.time;
             if (muzzleFlash != null) {
-                GameObject prefabGameObj = Instantiate(muzzleFlash,
+                GameObject flashInstance = Instantiate(muzzleFlash,
                                                        muzzlespot.transform.position,
                                                        Quaternion.LookRotation(muzzlespot.transform.forward));
 
-                prefabGameObj.transform.parent = muzzlespot.transform;
-                ParticleSystem prefabParticle = prefabGameObj.GetComponent<ParticleSystem>();
+                flashInstance.transform.parent = muzzlespot.transform;
+                ParticleSystem flashParticles = flashInstance.GetComponent<ParticleSystem>();
 
-                prefabParticle.Play();
+                flashParticles.Play();
 
                 // The muzzle flash is parented to the muzzle so it follows the gun, and it is
                 // removed after 3 seconds.
-                Destroy(prefabGameObj, 3f);
+                Destroy(flashInstance, 3f);
             }
 
             muzzlespot.transform.SetPositionAndRotation(muzzletransform.position, muzzletransform.rotation);
