@@ -97,11 +97,11 @@ public partial class AirplaneBombingRun : MonoBehaviour
  
         if (planeGonnaHitSomethingSoPullTheFuckUp)
         {
-            var aAngle = transform.rotation.eulerAngles.x + (-pullUpSpeed * Time.deltaTime);
+            var pitchAfterPull = transform.rotation.eulerAngles.x + (-pullUpSpeed * Time.deltaTime);
             // eulerAngles.x reads 330–360 while the nose is up to 30 degrees above level and 0–90
             // while it points down, so a nose-down plane also pulls up and the climb stops at 30
             // degrees. With pullUpSpeed 10 at 60 fps, each frame adds about 0.17 degrees.
-            if (Mathf.DeltaAngle(0f, aAngle) > -30)
+            if (Mathf.DeltaAngle(0f, pitchAfterPull) > -30)
             {
                 transform.Rotate(new Vector3(-pullUpSpeed * Time.deltaTime, 0f, 0), Space.Self);
             }
@@ -140,11 +140,11 @@ public partial class AirplaneBombingRun : MonoBehaviour
     private void DropBomb()
     {
         bombsDroped = true;
-        var bmg = Instantiate(bomb, bombBay.transform.position, transform.rotation);
-        bmg.GetComponent<BasicGrenade>().SetDamageSource(damageSource);
-        if (bmg != null)
+        var droppedBomb = Instantiate(bomb, bombBay.transform.position, transform.rotation);
+        droppedBomb.GetComponent<BasicGrenade>().SetDamageSource(damageSource);
+        if (droppedBomb != null)
         {
-            var bombRb = bmg.GetComponent<Rigidbody>();
+            var bombRb = droppedBomb.GetComponent<Rigidbody>();
             bombRb.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
             bombRb.useGravity = true;
             bombRb.AddForce(transform.forward * bombDropForwardSpeed, ForceMode.VelocityChange);
