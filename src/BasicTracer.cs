@@ -183,12 +183,12 @@ public class BasicTracer : MonoBehaviour
 
 	private void DamageVehicle(GameObject hitObject, float hitAngle, Vector3 hitNormal)
     {
-		Damage_Control_CS dmg = hitObject.GetComponentInParent<Damage_Control_CS>();
+		Damage_Control_CS vehicle = hitObject.GetComponentInParent<Damage_Control_CS>();
 
-		if (dmg)
+		if (vehicle)
 		{
 			// The tank decides whether this source may damage it.
-			if (!dmg.ShouldTakeDamage(damageSource))
+			if (!vehicle.ShouldTakeDamage(damageSource))
             {
 				return;
             }
@@ -204,7 +204,7 @@ public class BasicTracer : MonoBehaviour
 				adjustedDamage *= armor.damageMultiplier;
 			}
 
-			dmg.Get_Damage(adjustedDamage, damageSource);
+			vehicle.Get_Damage(adjustedDamage, damageSource);
 		}
 	}
 
