@@ -144,10 +144,10 @@ public class BasicExplodeOnCollision : MonoBehaviour
                 // multiplier. At 15 of 30 with vehicleDamage 300 that is 150.
                 float extraDamage = vehicleDamage * ((radius - distance) / radius);
                 extraDamage = Mathf.Clamp(extraDamage, 0f, vehicleDamage);
-                Armor_Collider_CS colliderCompo = collider.GetComponent<Armor_Collider_CS>();
-                if (colliderCompo)
+                Armor_Collider_CS armor = collider.GetComponent<Armor_Collider_CS>();
+                if (armor)
                 {
-                    extraDamage *= colliderCompo.damageMultiplier;
+                    extraDamage *= armor.damageMultiplier;
                 }
                 vehicle.Get_Damage(extraDamage, null);
                 damageDealt += extraDamage;
