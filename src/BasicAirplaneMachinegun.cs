@@ -45,7 +45,7 @@ public class BasicAirplaneMachinegun : MonoBehaviour
         weaponAudio.spatialBlend = spatialBlend;
         weaponAudio.panStereo = 1;
         weaponAudio.outputAudioMixerGroup = SE;
-        projectileEffects = FindObjectOfType(typeof(BasicProjectileImpact)) as BasicProjectileImpact;
+        projectileEffects = FindObjectOfType<BasicProjectileImpact>();
  
     }
  
