@@ -37,24 +37,24 @@ public class ObjectiveContainer : MonoBehaviour
 
 			// All four pairs are copied before any write, so each team0 flag takes the old team1
 			// value and the reverse.
-			bool swap = objective.isRequiredForTeam0Win;
-			bool swap2 = objective.isRequiredForTeam1Win;
-			bool swap3 = objective.team0TankSpawn;
-			bool swap4 = objective.team1TankSpawn;
-			bool swap5 = objective.team0Attack;
-			bool swap6 = objective.team1Attack;
-			bool swap7 = objective.team0DefendsOnSpawn;
-			bool swap8 = objective.team1DefendsOnSpawn;
+			bool oldRequiredForTeam0Win = objective.isRequiredForTeam0Win;
+			bool oldRequiredForTeam1Win = objective.isRequiredForTeam1Win;
+			bool oldTeam0TankSpawn = objective.team0TankSpawn;
+			bool oldTeam1TankSpawn = objective.team1TankSpawn;
+			bool oldTeam0Attack = objective.team0Attack;
+			bool oldTeam1Attack = objective.team1Attack;
+			bool oldTeam0DefendsOnSpawn = objective.team0DefendsOnSpawn;
+			bool oldTeam1DefendsOnSpawn = objective.team1DefendsOnSpawn;
 
-			objective.isRequiredForTeam0Win = swap2;
-			objective.isRequiredForTeam1Win = swap;
-			objective.team0TankSpawn = swap4;
-			objective.team1TankSpawn = swap3;
-			objective.team0Attack = swap6;
-			objective.team1Attack = swap5;
+			objective.isRequiredForTeam0Win = oldRequiredForTeam1Win;
+			objective.isRequiredForTeam1Win = oldRequiredForTeam0Win;
+			objective.team0TankSpawn = oldTeam1TankSpawn;
+			objective.team1TankSpawn = oldTeam0TankSpawn;
+			objective.team0Attack = oldTeam1Attack;
+			objective.team1Attack = oldTeam0Attack;
 
-			objective.team0DefendsOnSpawn = swap8;
-			objective.team1DefendsOnSpawn = swap7;
+			objective.team0DefendsOnSpawn = oldTeam1DefendsOnSpawn;
+			objective.team1DefendsOnSpawn = oldTeam0DefendsOnSpawn;
 		}
 
 		return;
