@@ -20,10 +20,10 @@ public class ThrowBack : MonoBehaviour
     //This method calls when the AI-Controlled character comes in contact with this object
     private void OnTriggerEnter(Collider other)
     {
-        BasicBotController cc = other.gameObject.GetComponentInParent<BasicBotController>();
-        if (cc != null)
+        BasicBotController bot = other.gameObject.GetComponentInParent<BasicBotController>();
+        if (bot != null)
         {
-            MakeBotThrowBack(cc);
+            MakeBotThrowBack(bot);
         }
     }
 
