@@ -46,8 +46,8 @@ public class TitleScreen : MonoBehaviour {
 		yield return new WaitUntil(() => fadeOverlay.color.a == 1);
 	}
 
-	private IEnumerator LoadMenuInSeconds(float v) {
-		yield return new WaitForSeconds(v);
+	private IEnumerator LoadMenuInSeconds(float seconds) {
+		yield return new WaitForSeconds(seconds);
 
 		StartCoroutine(LoadMainMenu());
 	}
