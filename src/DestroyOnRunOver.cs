@@ -59,8 +59,8 @@ public class DestroyOnRunOver : MonoBehaviour
             return;
         }
 
-        var tds = collision.gameObject.GetComponent<RenveVex.KTP.Bullet_Nav_CS>();
-        if (tds != null && isLiving)
+        var bullet = collision.gameObject.GetComponent<RenveVex.KTP.Bullet_Nav_CS>();
+        if (bullet != null && isLiving)
         {
             Broken();
             return;
