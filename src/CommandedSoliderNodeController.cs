@@ -28,9 +28,9 @@ public class CommandedSoliderNodeController : MonoBehaviour
         gameObject.SetActive(value);
     }
 
-    public void SetProperties(GameObject gameObject, float height)
+    public void SetProperties(GameObject followedObject, float height)
     {
-        objectToFollow = gameObject;
+        objectToFollow = followedObject;
         heightOffset = height;
         // cc stays null if the followed object has no vThirdPersonController, and the death check
         // is then skipped.
