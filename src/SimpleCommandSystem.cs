@@ -542,11 +542,10 @@ public class vThirdPersonCommandInput : MonoBehaviour
                 {
                     continue;
                 }
-                // This local shadows the field; this.cc is the player.
-                vThirdPersonController cc = capsuleHits[i].transform.gameObject.GetComponent<vThirdPersonController>();
-                if (cc != null && cc.Team != this.cc.Team) //we hit an actual other bot vs the player
+                vThirdPersonController ccHit = capsuleHits[i].transform.gameObject.GetComponent<vThirdPersonController>();
+                if (ccHit != null && ccHit.Team != this.cc.Team) //we hit an actual other bot vs the player
                 {
-                    AssignAttackTargetToCommandedBots(cc);
+                    AssignAttackTargetToCommandedBots(ccHit);
                     break;
                 }
             }
