@@ -258,9 +258,8 @@ public class SettingsMenu : MonoBehaviour
 
     public void SaveResolution(string resolution)
     {
-        string resolutionString = resolution;
-        Debug.Log("Saving Resolution: " + resolutionString);
-        PlayerPrefs.SetString("ResolutionString", resolutionString);
+        Debug.Log("Saving Resolution: " + resolution);
+        PlayerPrefs.SetString("ResolutionString", resolution);
     }
 
     public void SaveBulletImpacts()
