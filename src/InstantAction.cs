@@ -681,8 +681,8 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team0CurrentStarting = 0;
-    var bypass = int.TryParse(team0TicketCountInput.text.ToString(), out team0CurrentStarting);
-    if (bypass && value < team0CurrentStarting) {
+    var startingParsed = int.TryParse(team0TicketCountInput.text.ToString(), out team0CurrentStarting);
+    if (startingParsed && value < team0CurrentStarting) {
       value = team0CurrentStarting;
     }
 
@@ -702,8 +702,8 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team1CurrentStarting = 0;
-    var bypass = int.TryParse(team1TicketCountInput.text.ToString(), out team1CurrentStarting);
-    if (bypass && value < team1CurrentStarting) {
+    var startingParsed = int.TryParse(team1TicketCountInput.text.ToString(), out team1CurrentStarting);
+    if (startingParsed && value < team1CurrentStarting) {
       value = team1CurrentStarting;
     }
 
@@ -728,8 +728,8 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team0CurrentMax = 0;
-    var bypass = int.TryParse(team0MaxTicketCountInput.text.ToString(), out team0CurrentMax);
-    if (bypass && value > team0CurrentMax) {
+    var maxParsed = int.TryParse(team0MaxTicketCountInput.text.ToString(), out team0CurrentMax);
+    if (maxParsed && value > team0CurrentMax) {
       value = team0CurrentMax;
     }
 
@@ -749,8 +749,8 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team1CurrentMax = 0;
-    var bypass = int.TryParse(team1MaxTicketCountInput.text.ToString(), out team1CurrentMax);
-    if (bypass && value > team1CurrentMax) {
+    var maxParsed = int.TryParse(team1MaxTicketCountInput.text.ToString(), out team1CurrentMax);
+    if (maxParsed && value > team1CurrentMax) {
       value = team1CurrentMax;
     }
 
