@@ -681,7 +681,7 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team0CurrentStarting = 0;
-    var startingParsed = int.TryParse(team0TicketCountInput.text.ToString(), out team0CurrentStarting);
+    var startingParsed = int.TryParse(team0TicketCountInput.text, out team0CurrentStarting);
     if (startingParsed && value < team0CurrentStarting) {
       value = team0CurrentStarting;
     }
@@ -702,7 +702,7 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team1CurrentStarting = 0;
-    var startingParsed = int.TryParse(team1TicketCountInput.text.ToString(), out team1CurrentStarting);
+    var startingParsed = int.TryParse(team1TicketCountInput.text, out team1CurrentStarting);
     if (startingParsed && value < team1CurrentStarting) {
       value = team1CurrentStarting;
     }
@@ -728,7 +728,7 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team0CurrentMax = 0;
-    var maxParsed = int.TryParse(team0MaxTicketCountInput.text.ToString(), out team0CurrentMax);
+    var maxParsed = int.TryParse(team0MaxTicketCountInput.text, out team0CurrentMax);
     if (maxParsed && value > team0CurrentMax) {
       value = team0CurrentMax;
     }
@@ -749,7 +749,7 @@ public class InstantAction : MonoBehaviour {
     }
 
     int team1CurrentMax = 0;
-    var maxParsed = int.TryParse(team1MaxTicketCountInput.text.ToString(), out team1CurrentMax);
+    var maxParsed = int.TryParse(team1MaxTicketCountInput.text, out team1CurrentMax);
     if (maxParsed && value > team1CurrentMax) {
       value = team1CurrentMax;
     }
