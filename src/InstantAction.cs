@@ -915,8 +915,8 @@ public class InstantAction : MonoBehaviour {
     int team1CurrentBotCount = 0;
     int.TryParse(team0BotCountInput.text, out team0CurrentBotCount);
     int.TryParse(team1BotCountInput.text, out team1CurrentBotCount);
-    var results = team0CurrentBotCount + team1CurrentBotCount;
-    botCountWarningPanel.SetActive(suggestedBotCount < results);
+    var totalCurrentBotCount = team0CurrentBotCount + team1CurrentBotCount;
+    botCountWarningPanel.SetActive(suggestedBotCount < totalCurrentBotCount);
   }
 
   /// <summary>
