@@ -399,36 +399,36 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
         {
             // Each bot is created inactive under the container at the origin. It joins the waiting
             // list and the dead count, so the first wave places it.
-            GameObject botContainerObject = Instantiate(this.botContainer.team0Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team0Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
+            GameObject bot = Instantiate(this.botContainer.team0Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team0Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
 
-            this.botContainer.team0BotsWaitingToSpawn.Add(botContainerObject.GetComponent<vThirdPersonController>());
-            this.botContainer.team0Bots.Add(botContainerObject.GetComponent<vThirdPersonController>());
+            this.botContainer.team0BotsWaitingToSpawn.Add(bot.GetComponent<vThirdPersonController>());
+            this.botContainer.team0Bots.Add(bot.GetComponent<vThirdPersonController>());
             this.botContainer.deadTeam0++;
 
-            SetBotProperties(botContainerObject.GetComponent<vThirdPersonController>(), botContainerObject.GetComponent<BasicBotController>(), botContainerObject.GetComponent<BasicDeath>());
-            botContainerObject.gameObject.SetActive(false);
+            SetBotProperties(bot.GetComponent<vThirdPersonController>(), bot.GetComponent<BasicBotController>(), bot.GetComponent<BasicDeath>());
+            bot.gameObject.SetActive(false);
 
-            SetDifficultySettings(botContainerObject);
+            SetDifficultySettings(bot);
 
             // The bot stays kinematic until spawned, so physics does not move the inactive body.
-            botContainerObject.GetComponent<Rigidbody>().isKinematic = true;
+            bot.GetComponent<Rigidbody>().isKinematic = true;
         }
 
         for (int i = 0; i < this.botContainer.team1BotCount; i++)
         {
-            GameObject botContainerObject = Instantiate(this.botContainer.team1Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team1Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
+            GameObject bot = Instantiate(this.botContainer.team1Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team1Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
 
-            this.botContainer.team1BotsWaitingToSpawn.Add(botContainerObject.GetComponent<vThirdPersonController>());
-            this.botContainer.team1Bots.Add(botContainerObject.GetComponent<vThirdPersonController>());
+            this.botContainer.team1BotsWaitingToSpawn.Add(bot.GetComponent<vThirdPersonController>());
+            this.botContainer.team1Bots.Add(bot.GetComponent<vThirdPersonController>());
 
             this.botContainer.deadTeam1++;
 
-            SetBotProperties(botContainerObject.GetComponent<vThirdPersonController>(), botContainerObject.GetComponent<BasicBotController>(), botContainerObject.GetComponent<BasicDeath>());
-            botContainerObject.gameObject.SetActive(false);
+            SetBotProperties(bot.GetComponent<vThirdPersonController>(), bot.GetComponent<BasicBotController>(), bot.GetComponent<BasicDeath>());
+            bot.gameObject.SetActive(false);
 
-            SetDifficultySettings(botContainerObject);
+            SetDifficultySettings(bot);
 
-            botContainerObject.GetComponent<Rigidbody>().isKinematic = true;
+            bot.GetComponent<Rigidbody>().isKinematic = true;
         }
     }
 
