@@ -691,7 +691,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
 
     private List<BasicObjective> GetFinalObjectiveIfNoObjectivesLeftForTeam0(List<BasicObjective> currentObjectives, BasicBotController agent)
     {
-        var finalObjective = (BasicObjective)null;
+        BasicObjective finalObjective = null;
 
         bool stillObjectivesLeftForTeam1 = false;
 
@@ -729,7 +729,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
 
     private List<BasicObjective> GetFinalObjectiveIfNoObjectivesLeftForTeam1(List<BasicObjective> currentObjectives, BasicBotController agent)
     {
-        var finalObjective = (BasicObjective)null;
+        BasicObjective finalObjective = null;
 
         bool stillObjectivesLeftForTeam0 = false;
 
