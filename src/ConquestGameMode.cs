@@ -1517,7 +1517,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
             botController.maxSteeringAngleBeforeMovement = botController.maxSteeringAngleBeforeMovement * this.botContainer.team0AggressivenessMultipler;
             // Scaling by aggressiveness may exceed 90 degrees, so the angle is clamped to 0 to 90.
             botController.maxSteeringAngleBeforeMovement = Mathf.Clamp(botController.maxSteeringAngleBeforeMovement, 0.0f, 90.0f);
-            botController.rotationSpeed = (float)this.botContainer.team0AggressivenessMultipler;
+            botController.rotationSpeed = this.botContainer.team0AggressivenessMultipler;
             // For example, aggressiveness 1 gives a prone length of 10, and 10 gives 1.
             botController.proneLength = 11.0f - this.botContainer.team0AggressivenessMultipler;
             botController.proneLikeliness = (int)this.botContainer.team0AggressivenessMultipler;
@@ -1543,7 +1543,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
             botController.targetUpdateDelay = botController.targetUpdateDelay / this.botContainer.team1AggressivenessMultipler;
             botController.maxSteeringAngleBeforeMovement = botController.maxSteeringAngleBeforeMovement * this.botContainer.team1AggressivenessMultipler;
             botController.maxSteeringAngleBeforeMovement = Mathf.Clamp(botController.maxSteeringAngleBeforeMovement, 0.0f, 90.0f);
-            botController.rotationSpeed = (float)this.botContainer.team1AggressivenessMultipler;
+            botController.rotationSpeed = this.botContainer.team1AggressivenessMultipler;
             botController.proneLength = 11.0f - this.botContainer.team1AggressivenessMultipler;
             botController.proneLikeliness = (int)this.botContainer.team1AggressivenessMultipler;
             botController.fallBackChance = (int)this.botContainer.team1AggressivenessMultipler;
