@@ -891,7 +891,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                 GameObject spawnPoint = new GameObject("Extra Spawn Point");
                 spawnPoint.transform.parent = objectiveToSpawnAt.gameObject.transform;
                 var vector = UnityEngine.Random.insideUnitSphere * 2.0f;
-                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.transform.position + new Vector3(vector.x, 0.0f, vector.z);
+                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.position + new Vector3(vector.x, 0.0f, vector.z);
                 spawnPoint.transform.position += Vector3.up * 5.0f;
             }
 
@@ -981,7 +981,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                 GameObject spawnPoint = new GameObject("Extra Spawn Point");
                 spawnPoint.transform.parent = objectiveToSpawnAt.gameObject.transform;
                 var vector = UnityEngine.Random.insideUnitSphere * 2.0f;
-                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.transform.position + new Vector3(vector.x, 0.0f, vector.z);
+                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.position + new Vector3(vector.x, 0.0f, vector.z);
                 spawnPoint.transform.position += Vector3.up * 5.0f;
             }
 
