@@ -1854,8 +1854,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
     {
         // This must run before StartGameMode. The player UI and the objective lists read this
         // field, and a scene without an ObjectiveContainer leaves it null.
-        var objectiveContainerFound = FindObjectOfType<ObjectiveContainer>();
-        this.objectiveContainer = objectiveContainerFound;
+        this.objectiveContainer = FindObjectOfType<ObjectiveContainer>();
     }
 
     private void HandleReverseModeObjectives()
