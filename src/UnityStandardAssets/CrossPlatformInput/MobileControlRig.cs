@@ -17,9 +17,9 @@ namespace UnityStandardAssets.CrossPlatformInput
             // none exists.
             if (eventSystem == null)
             {
-                GameObject obj = new GameObject("EventSystem");
-                obj.AddComponent<EventSystem>();
-                obj.AddComponent<StandaloneInputModule>();
+                GameObject eventSystemObject = new GameObject("EventSystem");
+                eventSystemObject.AddComponent<EventSystem>();
+                eventSystemObject.AddComponent<StandaloneInputModule>();
             }
         }
 
