@@ -399,36 +399,36 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
         {
             // Each bot is created inactive under the container at the origin. It joins the waiting
             // list and the dead count, so the first wave places it.
-            GameObject botContainerObject = Instantiate(this.botContainer.team0Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team0Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
+            GameObject bot = Instantiate(this.botContainer.team0Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team0Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
 
-            this.botContainer.team0BotsWaitingToSpawn.Add(botContainerObject.GetComponent<vThirdPersonController>());
-            this.botContainer.team0Bots.Add(botContainerObject.GetComponent<vThirdPersonController>());
+            this.botContainer.team0BotsWaitingToSpawn.Add(bot.GetComponent<vThirdPersonController>());
+            this.botContainer.team0Bots.Add(bot.GetComponent<vThirdPersonController>());
             this.botContainer.deadTeam0++;
 
-            SetBotProperties(botContainerObject.GetComponent<vThirdPersonController>(), botContainerObject.GetComponent<BasicBotController>(), botContainerObject.GetComponent<BasicDeath>());
-            botContainerObject.gameObject.SetActive(false);
+            SetBotProperties(bot.GetComponent<vThirdPersonController>(), bot.GetComponent<BasicBotController>(), bot.GetComponent<BasicDeath>());
+            bot.gameObject.SetActive(false);
 
-            SetDifficultySettings(botContainerObject);
+            SetDifficultySettings(bot);
 
             // The bot stays kinematic until spawned, so physics does not move the inactive body.
-            botContainerObject.GetComponent<Rigidbody>().isKinematic = true;
+            bot.GetComponent<Rigidbody>().isKinematic = true;
         }
 
         for (int i = 0; i < this.botContainer.team1BotCount; i++)
         {
-            GameObject botContainerObject = Instantiate(this.botContainer.team1Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team1Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
+            GameObject bot = Instantiate(this.botContainer.team1Prefabs.teamPrefabs[Random.Range(0, this.botContainer.team1Prefabs.teamPrefabs.Count)], Vector3.zero, Quaternion.Euler(Vector3.zero), this.botContainer.gameObject.transform);
 
-            this.botContainer.team1BotsWaitingToSpawn.Add(botContainerObject.GetComponent<vThirdPersonController>());
-            this.botContainer.team1Bots.Add(botContainerObject.GetComponent<vThirdPersonController>());
+            this.botContainer.team1BotsWaitingToSpawn.Add(bot.GetComponent<vThirdPersonController>());
+            this.botContainer.team1Bots.Add(bot.GetComponent<vThirdPersonController>());
 
             this.botContainer.deadTeam1++;
 
-            SetBotProperties(botContainerObject.GetComponent<vThirdPersonController>(), botContainerObject.GetComponent<BasicBotController>(), botContainerObject.GetComponent<BasicDeath>());
-            botContainerObject.gameObject.SetActive(false);
+            SetBotProperties(bot.GetComponent<vThirdPersonController>(), bot.GetComponent<BasicBotController>(), bot.GetComponent<BasicDeath>());
+            bot.gameObject.SetActive(false);
 
-            SetDifficultySettings(botContainerObject);
+            SetDifficultySettings(bot);
 
-            botContainerObject.GetComponent<Rigidbody>().isKinematic = true;
+            bot.GetComponent<Rigidbody>().isKinematic = true;
         }
     }
 
@@ -691,7 +691,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
 
     private List<BasicObjective> GetFinalObjectiveIfNoObjectivesLeftForTeam0(List<BasicObjective> currentObjectives, BasicBotController agent)
     {
-        var finalObjective = (BasicObjective)null;
+        BasicObjective finalObjective = null;
 
         bool stillObjectivesLeftForTeam1 = false;
 
@@ -729,7 +729,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
 
     private List<BasicObjective> GetFinalObjectiveIfNoObjectivesLeftForTeam1(List<BasicObjective> currentObjectives, BasicBotController agent)
     {
-        var finalObjective = (BasicObjective)null;
+        BasicObjective finalObjective = null;
 
         bool stillObjectivesLeftForTeam0 = false;
 
@@ -891,7 +891,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                 GameObject spawnPoint = new GameObject("Extra Spawn Point");
                 spawnPoint.transform.parent = objectiveToSpawnAt.gameObject.transform;
                 var vector = UnityEngine.Random.insideUnitSphere * 2.0f;
-                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.transform.position + new Vector3(vector.x, 0.0f, vector.z);
+                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.position + new Vector3(vector.x, 0.0f, vector.z);
                 spawnPoint.transform.position += Vector3.up * 5.0f;
             }
 
@@ -981,7 +981,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
                 GameObject spawnPoint = new GameObject("Extra Spawn Point");
                 spawnPoint.transform.parent = objectiveToSpawnAt.gameObject.transform;
                 var vector = UnityEngine.Random.insideUnitSphere * 2.0f;
-                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.transform.position + new Vector3(vector.x, 0.0f, vector.z);
+                spawnPoint.transform.position = objectiveToSpawnAt.gameObject.transform.position + new Vector3(vector.x, 0.0f, vector.z);
                 spawnPoint.transform.position += Vector3.up * 5.0f;
             }
 
@@ -1517,7 +1517,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
             botController.maxSteeringAngleBeforeMovement = botController.maxSteeringAngleBeforeMovement * this.botContainer.team0AggressivenessMultipler;
             // Scaling by aggressiveness may exceed 90 degrees, so the angle is clamped to 0 to 90.
             botController.maxSteeringAngleBeforeMovement = Mathf.Clamp(botController.maxSteeringAngleBeforeMovement, 0.0f, 90.0f);
-            botController.rotationSpeed = (float)this.botContainer.team0AggressivenessMultipler;
+            botController.rotationSpeed = this.botContainer.team0AggressivenessMultipler;
             // For example, aggressiveness 1 gives a prone length of 10, and 10 gives 1.
             botController.proneLength = 11.0f - this.botContainer.team0AggressivenessMultipler;
             botController.proneLikeliness = (int)this.botContainer.team0AggressivenessMultipler;
@@ -1543,7 +1543,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
             botController.targetUpdateDelay = botController.targetUpdateDelay / this.botContainer.team1AggressivenessMultipler;
             botController.maxSteeringAngleBeforeMovement = botController.maxSteeringAngleBeforeMovement * this.botContainer.team1AggressivenessMultipler;
             botController.maxSteeringAngleBeforeMovement = Mathf.Clamp(botController.maxSteeringAngleBeforeMovement, 0.0f, 90.0f);
-            botController.rotationSpeed = (float)this.botContainer.team1AggressivenessMultipler;
+            botController.rotationSpeed = this.botContainer.team1AggressivenessMultipler;
             botController.proneLength = 11.0f - this.botContainer.team1AggressivenessMultipler;
             botController.proneLikeliness = (int)this.botContainer.team1AggressivenessMultipler;
             botController.fallBackChance = (int)this.botContainer.team1AggressivenessMultipler;
@@ -1854,8 +1854,7 @@ public class ConquestGameMode : MonoBehaviour, GameModeStrategy
     {
         // This must run before StartGameMode. The player UI and the objective lists read this
         // field, and a scene without an ObjectiveContainer leaves it null.
-        var objectiveContainerFound = FindObjectOfType<ObjectiveContainer>();
-        this.objectiveContainer = objectiveContainerFound;
+        this.objectiveContainer = FindObjectOfType<ObjectiveContainer>();
     }
 
     private void HandleReverseModeObjectives()
