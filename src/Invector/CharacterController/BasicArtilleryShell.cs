@@ -39,7 +39,7 @@ namespace Invector.CharacterController
         /// <summary>
         /// This is a bit mask that selects only layer 8 for OverlapSphere, not a layer index.
         /// </summary>
-        private int playerLayerIndex = 1 << 8; // player
+        private int playerLayerMask = 1 << 8; // player
 
         public float explosionEffectScale = 2;
 
@@ -85,7 +85,7 @@ namespace Invector.CharacterController
 
         void DamageCCs() // any character controllers (human)
         {
-            Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerIndex);
+            Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerMask);
 
             foreach (var position in units)
             {
@@ -116,7 +116,7 @@ namespace Invector.CharacterController
 
         void DamageVehicles()
         {
-            Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerIndex);
+            Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerMask);
 
             foreach (var position in units)
             {

@@ -53,7 +53,7 @@ namespace Invector.CharacterController
 
         public float tntBellBias = 1;
 
-        private int playerLayerIndex = 1 << 8; // player
+        private int playerLayerMask = 1 << 8; // player
 
         public EffectType typeOfExplosion;
 
