@@ -111,8 +111,8 @@ namespace Invector.CharacterController
 		protected bool canThrowGrenadeAtVehicle = false;
 		protected bool isMedicGivingHealth = false;
 
-		protected int sightlineIndex;
-		protected int playerIndex;
+		protected int sightlineMask;
+		protected int playerMask;
 		protected float previousHealth;
 		protected float nextTimeToGrenade;
 		protected float nextTimeToShoot;
@@ -174,8 +174,8 @@ namespace Invector.CharacterController
 			nextTimeToRaycastForGrenade = Time.time + Random.Range(0f, 5f);
 			nextTimeToTargetUpdate=Time.time + Random.Range(0f, 1f);
 			cc.animator.SetInteger("WeaponType", cc.basicShoot.weaponType);
-			sightlineIndex = LayerMask.GetMask("Default", "Player", "Smoke");
-			playerIndex = LayerMask.GetMask("Player");
+			sightlineMask = LayerMask.GetMask("Default", "Player", "Smoke");
+			playerMask = LayerMask.GetMask("Player");
 			StartCoroutine(AIUpdateTick());
 			StartCoroutine(AIShootTick());
 			StartCoroutine(AIAimTick());
@@ -403,7 +403,7 @@ namespace Invector.CharacterController
 				float distance = Mathf.Infinity;
 				bool canMove=false;
 				// The collider buffer holds 128 entries. Extra overlaps beyond that are not seen.
-				int playerCount = Physics.OverlapSphereNonAlloc(transform.position, detectRadius, playerColliders, playerIndex);
+				int playerCount = Physics.OverlapSphereNonAlloc(transform.position, detectRadius, playerColliders, playerMask);
 				for (int i = 0; i < playerCount; i++)
 				{
 					Collider playerCollider = playerColliders[i];
@@ -749,7 +749,7 @@ namespace Invector.CharacterController
 			if (nearestEnemyTank == null)
 				return;
 			GameObject nearestEnemyTankGameObject = nearestEnemyTank.gameObject;
-			if (Physics.Linecast(spine.transform.position, nearestEnemyTankGameObject.transform.position, out hit, sightlineIndex))
+			if (Physics.Linecast(spine.transform.position, nearestEnemyTankGameObject.transform.position, out hit, sightlineMask))
 			{
 				if (hit.transform.gameObject.GetComponentInParent<BasicVehicle>() == nearestEnemyTank)
 				{
@@ -763,7 +763,7 @@ namespace Invector.CharacterController
 		}
 		private void GrenadeAttackCC()
 		{
-			if (Physics.Linecast(spine.transform.position, attackTarget.transform.position, out hit, sightlineIndex))
+			if (Physics.Linecast(spine.transform.position, attackTarget.transform.position, out hit, sightlineMask))
 			{
 				ccHit = hit.transform.gameObject.GetComponentInParent<vThirdPersonController>();
 				if (ccHit == attackTarget.GetComponentInParent<vThirdPersonController>())
@@ -934,7 +934,7 @@ namespace Invector.CharacterController
 						targetLOF = targetCC.spine;
 					if (DetermineAngleBetweenToAndFrom(targets[i].transform.position, transform.position) < viewConeAngle )
 					{
-						if (targetLOF != null && Physics.Linecast(cc.spine.transform.position, targetLOF.transform.position, out hit, sightlineIndex))
+						if (targetLOF != null && Physics.Linecast(cc.spine.transform.position, targetLOF.transform.position, out hit, sightlineMask))
 						{
 							Debug.DrawLine(cc.spine.transform.position, hit.point, Color.red, 1.0f);
 							ccHit = hit.transform.gameObject.GetComponentInParent<vThirdPersonController>();
@@ -1309,7 +1309,7 @@ namespace Invector.CharacterController
 					fireDirection.z += UnityEngine.Random.Range(-aimAccuracy, aimAccuracy);
 					
 					ccHit = null;
-					if (Physics.Linecast(cc.basicShoot.firespot.transform.position, attackTarget.transform.position, out hit, sightlineIndex))
+					if (Physics.Linecast(cc.basicShoot.firespot.transform.position, attackTarget.transform.position, out hit, sightlineMask))
 					{
 						Debug.DrawLine(cc.basicShoot.firespot.transform.position, hit.point, Color.red, 1.0f);
 						ccHit = hit.transform.gameObject.GetComponentInParent<vThirdPersonController>();
