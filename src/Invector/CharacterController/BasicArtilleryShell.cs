@@ -87,17 +87,17 @@ namespace Invector.CharacterController
         {
             Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerMask);
 
-            foreach (var position in units)
+            foreach (var unit in units)
             {
-                float distance = Mathf.Abs(Vector3.Distance(transform.position, position.gameObject.transform.position));
-                vThirdPersonController cc = position.gameObject.GetComponentInParent<vThirdPersonController>();
+                float distance = Mathf.Abs(Vector3.Distance(transform.position, unit.gameObject.transform.position));
+                vThirdPersonController cc = unit.gameObject.GetComponentInParent<vThirdPersonController>();
 
                 if (cc != null)
                 {
                     cc.TakeDamage(damage, damageSource);
                 }
 
-                Rigidbody rb = position.GetComponent<Rigidbody>();
+                Rigidbody rb = unit.GetComponent<Rigidbody>();
 
                 if (rb != null)
                 {
@@ -118,9 +118,9 @@ namespace Invector.CharacterController
         {
             Collider[] units = Physics.OverlapSphere(transform.position, radius, playerLayerMask);
 
-            foreach (var position in units)
+            foreach (var unit in units)
             {
-                var hit = position.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
+                var hit = unit.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
 
                 if (hit)
                 {
@@ -129,7 +129,7 @@ namespace Invector.CharacterController
                         return;
                     }
 
-                    hit.Get_Damage(((radius - Vector3.Distance(transform.position, position.transform.position)) / radius), damageSource);
+                    hit.Get_Damage(((radius - Vector3.Distance(transform.position, unit.transform.position)) / radius), damageSource);
                 }
             }
         }
