@@ -171,17 +171,17 @@ namespace Invector.CharacterController
             // The vehicle is searched upward first, then downward from the struck object.
             if (isSticky)
             {
-                BasicVehicle component = collision.gameObject.GetComponentInParent<BasicVehicle>();
+                BasicVehicle vehicle = collision.gameObject.GetComponentInParent<BasicVehicle>();
 
-                if (component == null)
+                if (vehicle == null)
                 {
-                    component = collision.gameObject.GetComponentInChildren<BasicVehicle>();
+                    vehicle = collision.gameObject.GetComponentInChildren<BasicVehicle>();
                 }
 
-                if (component != null)
+                if (vehicle != null)
                 {
-                    Debug.Log("TNT Sticking to " + component.gameObject.name);
-                    StickToTargetTransform(component.gameObject, collision);
+                    Debug.Log("TNT Sticking to " + vehicle.gameObject.name);
+                    StickToTargetTransform(vehicle.gameObject, collision);
 
                     // Once stuck, the grenade makes no further bounce sounds.
                     playSound = false;
