@@ -152,7 +152,7 @@ namespace Invector.CharacterController
 
             main.scalingMode = ParticleSystemScalingMode.Hierarchy;
 
-            ps.transform.localScale = new Vector3(ps.transform.localScale.x, ps.transform.localScale.y, ps.transform.localScale.z) * scale;
+            ps.transform.localScale = ps.transform.localScale * scale;
 
         }
 
