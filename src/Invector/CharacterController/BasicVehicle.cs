@@ -212,12 +212,12 @@ namespace Invector.CharacterController
         protected void SetTankPostProcessing(PostProcessingProfile postProcessingProfile)
         {
             var allCamsInTank = GetComponentsInChildren<Camera>(true);
-            for (var iii = 0; iii < allCamsInTank.Length; iii++)
+            for (var i = 0; i < allCamsInTank.Length; i++)
             {
-                var postProcessing = allCamsInTank[iii].gameObject.GetComponent<PostProcessingBehaviour>();
+                var postProcessing = allCamsInTank[i].gameObject.GetComponent<PostProcessingBehaviour>();
                 if (postProcessing == null)
                 {
-                    postProcessing = allCamsInTank[iii].gameObject.AddComponent<PostProcessingBehaviour>();
+                    postProcessing = allCamsInTank[i].gameObject.AddComponent<PostProcessingBehaviour>();
                 }
                 postProcessing.profile = postProcessingProfile;
             }
