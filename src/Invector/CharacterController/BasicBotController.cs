@@ -964,16 +964,16 @@ namespace Invector.CharacterController
 			{
 				if (Physics.Linecast(cc.spine.transform.position, nearestEnemyTank.gameObject.transform.position, out tankHit))
 				{
-					BasicVehicle tankHitCC = tankHit.transform.gameObject.GetComponentInParent<BasicVehicle>();
+					BasicVehicle tankHitVehicle = tankHit.transform.gameObject.GetComponentInParent<BasicVehicle>();
 
-					if (tankHitCC == null)
+					if (tankHitVehicle == null)
 					{
-						tankHitCC = tankHit.transform.gameObject.GetComponentInChildren<BasicVehicle>();
+						tankHitVehicle = tankHit.transform.gameObject.GetComponentInChildren<BasicVehicle>();
 					}
 
-					if (tankHitCC == nearestEnemyTank && nearestEnemyTank != null)
+					if (tankHitVehicle == nearestEnemyTank && nearestEnemyTank != null)
 					{
-						attackTarget = tankHitCC.transform.gameObject;
+						attackTarget = tankHitVehicle.transform.gameObject;
 						hasTankTarget = true;
 						canSeeAttackTarget = true;
 						cc.audioController.PlayTankSpotted();
@@ -1004,16 +1004,16 @@ namespace Invector.CharacterController
 				Collider tankCollider = tankColliders[i];
 				if (tankCollider != null)
 				{
-					BasicVehicle tankColliderGO = tankCollider.gameObject.GetComponentInParent<BasicVehicle>();
-					if (tankColliderGO)
+					BasicVehicle tankVehicle = tankCollider.gameObject.GetComponentInParent<BasicVehicle>();
+					if (tankVehicle)
 					{
-						float tankColliderGODistance = Vector3.Distance(tankColliderGO.gameObject.transform.position, transform.position);
+						float tankDistance = Vector3.Distance(tankVehicle.gameObject.transform.position, transform.position);
 						// A vehicle whose root is tagged "Finish" is treated as destroyed and
 						// never chosen as a target.
-						if (cc != null && tankColliderGO != null && tankColliderGO.transform.root.tag != "Finish" && tankColliderGODistance < distance && tankColliderGO.IsDriverSameTeamAsCCDefaultTrue(cc.Team) == false)
+						if (cc != null && tankVehicle != null && tankVehicle.transform.root.tag != "Finish" && tankDistance < distance && tankVehicle.IsDriverSameTeamAsCCDefaultTrue(cc.Team) == false)
 						{
-							distance = tankColliderGODistance;
-							enemyTank = tankColliderGO;
+							distance = tankDistance;
+							enemyTank = tankVehicle;
 						}
 					}
 				}
@@ -1024,7 +1024,7 @@ namespace Invector.CharacterController
 		{
 			int friendCount = Physics.OverlapSphereNonAlloc(transform.position, radius, alliedColliders);
 			float distance = Mathf.Infinity;
-			vThirdPersonController tempFriendCC = null;
+			vThirdPersonController nearestHurtAlly = null;
 			for (int i = 0; i < friendCount; i++)
 			{
 				Collider friendCollider = alliedColliders[i];
@@ -1037,12 +1037,12 @@ namespace Invector.CharacterController
 						if (cc != null && friendColliderCC != null && friendColliderCC.currentHealth < friendColliderCC.originalHealth && friendColliderCCDistance < distance && cc.Team == friendColliderCC.Team)
 						{
 							distance = friendColliderCCDistance;
-							tempFriendCC = friendColliderCC;
+							nearestHurtAlly = friendColliderCC;
 						}
 					}
 				}
 			}
-			return tempFriendCC;
+			return nearestHurtAlly;
 		}
 		int CompareVehicleDistance(BasicVehicle a, BasicVehicle b)
 		{
