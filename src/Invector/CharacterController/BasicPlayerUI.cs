@@ -345,20 +345,20 @@ public class BasicPlayerUI : MonoBehaviour {
 
             var hudIcon = objectiveIcons[i].GetComponent<Image>();
 
-            var obj = objectiveContainer.transform.GetChild(i).gameObject.GetComponent<BasicObjective>();
+            var objective = objectiveContainer.transform.GetChild(i).gameObject.GetComponent<BasicObjective>();
 
             // Redraw the icon if the owner is different
-            if (obj.owner == OwnerEnum.Owner.NONE)
+            if (objective.owner == OwnerEnum.Owner.NONE)
             {
                 hudIcon.sprite = neutralIcon;
             }
 
-            if (obj.owner == OwnerEnum.Owner.ALLIED)
+            if (objective.owner == OwnerEnum.Owner.ALLIED)
             {
                 hudIcon.sprite = team0Icon.sprite;
             }
 
-            if (obj.owner == OwnerEnum.Owner.AXIS)
+            if (objective.owner == OwnerEnum.Owner.AXIS)
             {
                 hudIcon.sprite = team1Icon.sprite;
             }
@@ -394,10 +394,10 @@ public class BasicPlayerUI : MonoBehaviour {
 
 			var hudIcon = objectiveIconsText [i].GetComponent<TextMeshProUGUI> ();
 
-			var obj = objectiveContainer.transform.GetChild (i).gameObject.GetComponent<BasicObjective> ();
+			var objective = objectiveContainer.transform.GetChild (i).gameObject.GetComponent<BasicObjective> ();
 
 			// Redraw the name
-			hudIcon.text = obj.objectiveName + "\n" + (int)(Vector3.Distance(tpCam.transform.position, obj.transform.position)) + "m";
+			hudIcon.text = objective.objectiveName + "\n" + (int)(Vector3.Distance(tpCam.transform.position, objective.transform.position)) + "m";
 
 			// Remove everything besides the icon if off screen or not to have to draw
 			if (pos.z <= 0 || !drawObjectiveIconsText) {
