@@ -140,9 +140,7 @@ public class BasicPlayerUI : MonoBehaviour {
 			var crateIcon = new GameObject ("Supply Crate Icon");
 			crateIcon.transform.parent = this.gameObject.transform;
 
-			// The chained assignment sets the Image sprite. crateImage ends up holding the sprite,
-			// not the Image.
-			var crateImage = crateIcon.AddComponent<Image> ().sprite = supplyCrateIcon;
+			crateIcon.AddComponent<Image> ().sprite = supplyCrateIcon;
 
 			supplyCrateIcons.Add (crateIcon);
 			// supplyCrates and supplyCrateIcons are filled together and indexed in step by
@@ -159,7 +157,7 @@ public class BasicPlayerUI : MonoBehaviour {
 			var depotIcon = new GameObject ("Vehicle Depot Icon");
 			depotIcon.transform.parent = this.gameObject.transform;
 
-			var crateImage = depotIcon.AddComponent<Image>().sprite = vehicleDepotIcon;
+			depotIcon.AddComponent<Image>().sprite = vehicleDepotIcon;
 
 			vehicleDepotIcons.Add (depotIcon);
 			// vehicleDepots and vehicleDepotIcons are filled together and indexed in step by
@@ -433,8 +431,6 @@ public class BasicPlayerUI : MonoBehaviour {
         int seconds = ((int)timeRemaining - 60 * minutes) % 60;
         //Format Seconds
         string formattedSeconds = seconds <= 9 ? "0" + seconds : seconds.ToString();
-        //Turn Minutes into string
-        string showTimeinMinutes = minutes.ToString();
 
         //Output time into match timer
         timer.text = minutes.ToString() + ":" + formattedSeconds;
