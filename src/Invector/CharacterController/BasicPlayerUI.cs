@@ -572,9 +572,9 @@ public class BasicPlayerUI : MonoBehaviour {
 				specialAbilityIconFill.color = Color.grey;
 			}
 
-			var grenadeTickDown = timeToNextSpecialAbility - Time.time;
+			var specialAbilityTickDown = timeToNextSpecialAbility - Time.time;
 
-			specialAbilityIconFill.fillAmount = 1f - (grenadeTickDown / specialAbilityRearmDelay);
+			specialAbilityIconFill.fillAmount = 1f - (specialAbilityTickDown / specialAbilityRearmDelay);
 
 			yield return new WaitForFixedUpdate();
 		}
@@ -767,15 +767,15 @@ public class BasicPlayerUI : MonoBehaviour {
 	{
 		yield return new WaitForSeconds (0f);
 		HealthImage.enabled = true;
-		var tempHitColor = HealthImage.color;
+		var tempHealthColor = HealthImage.color;
 		// Alpha is the time left until initTime, so the aura fades linearly from 1 to 0 over one
 		// second.
 		var initTime = Time.time + 1f;
 
 		while(initTime > Time.time)
 		{
-			tempHitColor.a = initTime - Time.time;
-			HealthImage.color = tempHitColor;
+			tempHealthColor.a = initTime - Time.time;
+			HealthImage.color = tempHealthColor;
 			yield return null;
 		}
 
