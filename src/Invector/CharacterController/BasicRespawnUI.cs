@@ -257,13 +257,13 @@ namespace Invector.CharacterController
             int numberOfClassButtons = (currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs.Count : team1Prefabs.Count;
             for (int i = 0; i < numberOfClassButtons; i++)
             {
-                Button button = Instantiate(classButtonTemplate) as Button;
+                Button button = Instantiate(classButtonTemplate);
                 button.transform.SetParent(contentPanel.transform, false);
                 // The label shows the class name, while the button's object name holds the prefab
                 // name used by SetCurrentlySelectedPrefab.
                 button.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = ((currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs : team1Prefabs)[i].GetComponent<vThirdPersonController>().className;
                 button.gameObject.GetComponentInChildren<TextMeshProUGUI>().alignment = TextAlignmentOptions.Center;
-                button.gameObject.name = (((currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs : team1Prefabs)[i] as GameObject).name;
+                button.gameObject.name = ((currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs : team1Prefabs)[i].name;
                 button.onClick.AddListener(() => { OnClassButtonClick(); });
             }
         }
@@ -279,7 +279,7 @@ namespace Invector.CharacterController
             GameObject firstButton = null;
             for (int i = 0; i < numberOfSpawnButtons; i++)
             {
-                Button button = Instantiate(classButtonTemplate) as Button;
+                Button button = Instantiate(classButtonTemplate);
                 button.transform.SetParent(contentPanel.transform, false);
 
                 button.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = ((currentTeam == OwnerEnum.Owner.ALLIED) ? botContainerController.team0Objectives : botContainerController.team1Objectives)[i].objectiveName;
@@ -489,7 +489,7 @@ namespace Invector.CharacterController
 
             // The player is created from the same prefab the bots use, under the bot container.
             // ConvertBotPrefabToPlayer then switches it from bot control to player input.
-            newPlayer = Instantiate(currentlySelectedPrefab, spawnLocation.position, spawnLocation.rotation, botContainer.transform) as GameObject;
+            newPlayer = Instantiate(currentlySelectedPrefab, spawnLocation.position, spawnLocation.rotation, botContainer.transform);
 
             previousPlayer = newPlayer;
 
@@ -534,7 +534,7 @@ namespace Invector.CharacterController
             // share a name, the last one wins.
             for(int i =0; i < ((currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs.Count : team1Prefabs.Count); i++)
             {
-                if((((currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs : team1Prefabs)[i] as GameObject).name == prefabName)
+                if(((currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs : team1Prefabs)[i].name == prefabName)
                 {
                     currentlySelectedPrefab = ((currentTeam == OwnerEnum.Owner.ALLIED) ? team0Prefabs : team1Prefabs)[i];
                     SetSoldierTraitsText(currentlySelectedPrefab);
@@ -739,7 +739,7 @@ namespace Invector.CharacterController
 
         public void OnSpectateButtonClick()
         {
-            GameObject spectateCam = GameObject.Instantiate(spectateCameraPrefab, cam.transform.position, cam.transform.rotation) as GameObject;
+            GameObject spectateCam = GameObject.Instantiate(spectateCameraPrefab, cam.transform.position, cam.transform.rotation);
             spectateCam.GetComponent<SpectateCamera>().InitializeCameraOrb(this);
             gameObject.SetActive(false);
 
