@@ -215,12 +215,12 @@ namespace Invector.CharacterController
         /// Switching team clears the class and spawn selection and all stat panels, so nothing from
         /// the old team can be deployed.
         /// </summary>
-        void OnTeamSelectButtonClick(OwnerEnum.Owner teamIndex)
+        void OnTeamSelectButtonClick(OwnerEnum.Owner team)
         {
-            if (teamIndex == currentTeam)
+            if (team == currentTeam)
                 return;
 
-            currentTeam = teamIndex;
+            currentTeam = team;
             currentlySelectedPrefab = null;
             currentlySelectedSpawnPoint = null;
             UpdateObjectives(true);
@@ -353,8 +353,8 @@ namespace Invector.CharacterController
             // this frame.
             for (int i = 0; i < contentPanel.transform.childCount; i++)
             {
-                Button classButton = contentPanel.transform.GetChild(i).gameObject.GetComponent<Button>();
-                Destroy(classButton.gameObject);
+                Button spawnButton = contentPanel.transform.GetChild(i).gameObject.GetComponent<Button>();
+                Destroy(spawnButton.gameObject);
             }
 
             //Re-populate spawn buttons
@@ -715,8 +715,8 @@ namespace Invector.CharacterController
             GameObject contentPanel = spawnScrollPanel.GetComponentInChildren<VerticalLayoutGroup>().gameObject;
             for (int i = 0; i < contentPanel.transform.childCount; i++)
             {
-                Button classButton = contentPanel.transform.GetChild(i).gameObject.GetComponent<Button>();
-                classButton.GetComponent<Image>().sprite = originalButtonImage;
+                Button spawnButton = contentPanel.transform.GetChild(i).gameObject.GetComponent<Button>();
+                spawnButton.GetComponent<Image>().sprite = originalButtonImage;
             }
         }
 
