@@ -468,7 +468,6 @@ namespace Invector.CharacterController
 			});
 			for (int i = 0; i < sortableStaticTanks.Count; i++)
 			{
-				float distanceFromClosestVehicle = Vector3.Distance(sortableStaticTanks[i].gameObject.transform.position, this.gameObject.transform.position);
 				// Tanks are tried nearest first. Only a friendly, driverless tank not already
 				// claimed is taken, and botAttemptingToEnter reserves it so other bots skip it.
 				if (sortableStaticTanks[i].idcs.relationship == cc.Team && sortableStaticTanks[i].driver == null && sortableStaticTanks[i].botAttemptingToEnter == false)
@@ -1134,14 +1133,12 @@ namespace Invector.CharacterController
 		{
 			if (cc.isParachuting || cc.isMounted)
 				return;
-			Vector3 localVelocity = transform.InverseTransformDirection(agent.velocity);
 			// The agent halts for as long as an AgentStopToShoot pause is running.
 			agent.isStopped = stoppingToShoot;
 			if (agent.desiredVelocity.y > 0.25f)
 			{
 				cc.Prone(false);
 			}
-			Vector3 desiredLocalVelocity = transform.InverseTransformDirection(agent.desiredVelocity);
 			// Sprinting needs a move target farther than sprintDistance and no visible enemy. Each
 			// switch between sprint and run locks out the other for 1 s.
 			if (moveTarget != null && canSeeAttackTarget == false && Time.time > nextTimeToSprint && Vector3.Distance(moveTarget.transform.position, this.transform.position) > sprintDistance)
