@@ -111,8 +111,8 @@ namespace Invector.CharacterController
 		protected bool canThrowGrenadeAtVehicle = false;
 		protected bool isMedicGivingHealth = false;
 
-		protected int sightlineIndex;
-		protected int playerIndex;
+		protected int sightlineMask;
+		protected int playerMask;
 		protected float previousHealth;
 		protected float nextTimeToGrenade;
 		protected float nextTimeToShoot;
@@ -174,8 +174,8 @@ namespace Invector.CharacterController
 			nextTimeToRaycastForGrenade = Time.time + Random.Range(0f, 5f);
 			nextTimeToTargetUpdate=Time.time + Random.Range(0f, 1f);
 			cc.animator.SetInteger("WeaponType", cc.basicShoot.weaponType);
-			sightlineIndex = LayerMask.GetMask("Default", "Player", "Smoke");
-			playerIndex = LayerMask.GetMask("Player");
+			sightlineMask = LayerMask.GetMask("Default", "Player", "Smoke");
+			playerMask = LayerMask.GetMask("Player");
 			StartCoroutine(AIUpdateTick());
 			StartCoroutine(AIShootTick());
 			StartCoroutine(AIAimTick());
@@ -403,7 +403,7 @@ namespace Invector.CharacterController
 				float distance = Mathf.Infinity;
 				bool canMove=false;
 				// The collider buffer holds 128 entries. Extra overlaps beyond that are not seen.
-				int playerCount = Physics.OverlapSphereNonAlloc(transform.position, detectRadius, playerColliders, playerIndex);
+				int playerCount = Physics.OverlapSphereNonAlloc(transform.position, detectRadius, playerColliders, playerMask);
 				for (int i = 0; i < playerCount; i++)
 				{
 					Collider playerCollider = playerColliders[i];
@@ -468,7 +468,6 @@ namespace Invector.CharacterController
 			});
 			for (int i = 0; i < sortableStaticTanks.Count; i++)
 			{
-				float distanceFromClosestVehicle = Vector3.Distance(sortableStaticTanks[i].gameObject.transform.position, this.gameObject.transform.position);
 				// Tanks are tried nearest first. Only a friendly, driverless tank not already
 				// claimed is taken, and botAttemptingToEnter reserves it so other bots skip it.
 				if (sortableStaticTanks[i].idcs.relationship == cc.Team && sortableStaticTanks[i].driver == null && sortableStaticTanks[i].botAttemptingToEnter == false)
@@ -749,7 +748,7 @@ namespace Invector.CharacterController
 			if (nearestEnemyTank == null)
 				return;
 			GameObject nearestEnemyTankGameObject = nearestEnemyTank.gameObject;
-			if (Physics.Linecast(spine.transform.position, nearestEnemyTankGameObject.transform.position, out hit, sightlineIndex))
+			if (Physics.Linecast(spine.transform.position, nearestEnemyTankGameObject.transform.position, out hit, sightlineMask))
 			{
 				if (hit.transform.gameObject.GetComponentInParent<BasicVehicle>() == nearestEnemyTank)
 				{
@@ -763,7 +762,7 @@ namespace Invector.CharacterController
 		}
 		private void GrenadeAttackCC()
 		{
-			if (Physics.Linecast(spine.transform.position, attackTarget.transform.position, out hit, sightlineIndex))
+			if (Physics.Linecast(spine.transform.position, attackTarget.transform.position, out hit, sightlineMask))
 			{
 				ccHit = hit.transform.gameObject.GetComponentInParent<vThirdPersonController>();
 				if (ccHit == attackTarget.GetComponentInParent<vThirdPersonController>())
@@ -934,7 +933,7 @@ namespace Invector.CharacterController
 						targetLOF = targetCC.spine;
 					if (DetermineAngleBetweenToAndFrom(targets[i].transform.position, transform.position) < viewConeAngle )
 					{
-						if (targetLOF != null && Physics.Linecast(cc.spine.transform.position, targetLOF.transform.position, out hit, sightlineIndex))
+						if (targetLOF != null && Physics.Linecast(cc.spine.transform.position, targetLOF.transform.position, out hit, sightlineMask))
 						{
 							Debug.DrawLine(cc.spine.transform.position, hit.point, Color.red, 1.0f);
 							ccHit = hit.transform.gameObject.GetComponentInParent<vThirdPersonController>();
@@ -964,16 +963,16 @@ namespace Invector.CharacterController
 			{
 				if (Physics.Linecast(cc.spine.transform.position, nearestEnemyTank.gameObject.transform.position, out tankHit))
 				{
-					BasicVehicle tankHitCC = tankHit.transform.gameObject.GetComponentInParent<BasicVehicle>();
+					BasicVehicle tankHitVehicle = tankHit.transform.gameObject.GetComponentInParent<BasicVehicle>();
 
-					if (tankHitCC == null)
+					if (tankHitVehicle == null)
 					{
-						tankHitCC = tankHit.transform.gameObject.GetComponentInChildren<BasicVehicle>();
+						tankHitVehicle = tankHit.transform.gameObject.GetComponentInChildren<BasicVehicle>();
 					}
 
-					if (tankHitCC == nearestEnemyTank && nearestEnemyTank != null)
+					if (tankHitVehicle == nearestEnemyTank && nearestEnemyTank != null)
 					{
-						attackTarget = tankHitCC.transform.gameObject;
+						attackTarget = tankHitVehicle.transform.gameObject;
 						hasTankTarget = true;
 						canSeeAttackTarget = true;
 						cc.audioController.PlayTankSpotted();
@@ -1004,16 +1003,16 @@ namespace Invector.CharacterController
 				Collider tankCollider = tankColliders[i];
 				if (tankCollider != null)
 				{
-					BasicVehicle tankColliderGO = tankCollider.gameObject.GetComponentInParent<BasicVehicle>();
-					if (tankColliderGO)
+					BasicVehicle tankVehicle = tankCollider.gameObject.GetComponentInParent<BasicVehicle>();
+					if (tankVehicle)
 					{
-						float tankColliderGODistance = Vector3.Distance(tankColliderGO.gameObject.transform.position, transform.position);
+						float tankDistance = Vector3.Distance(tankVehicle.gameObject.transform.position, transform.position);
 						// A vehicle whose root is tagged "Finish" is treated as destroyed and
 						// never chosen as a target.
-						if (cc != null && tankColliderGO != null && tankColliderGO.transform.root.tag != "Finish" && tankColliderGODistance < distance && tankColliderGO.IsDriverSameTeamAsCCDefaultTrue(cc.Team) == false)
+						if (cc != null && tankVehicle != null && tankVehicle.transform.root.tag != "Finish" && tankDistance < distance && tankVehicle.IsDriverSameTeamAsCCDefaultTrue(cc.Team) == false)
 						{
-							distance = tankColliderGODistance;
-							enemyTank = tankColliderGO;
+							distance = tankDistance;
+							enemyTank = tankVehicle;
 						}
 					}
 				}
@@ -1024,7 +1023,7 @@ namespace Invector.CharacterController
 		{
 			int friendCount = Physics.OverlapSphereNonAlloc(transform.position, radius, alliedColliders);
 			float distance = Mathf.Infinity;
-			vThirdPersonController tempFriendCC = null;
+			vThirdPersonController nearestHurtAlly = null;
 			for (int i = 0; i < friendCount; i++)
 			{
 				Collider friendCollider = alliedColliders[i];
@@ -1037,12 +1036,12 @@ namespace Invector.CharacterController
 						if (cc != null && friendColliderCC != null && friendColliderCC.currentHealth < friendColliderCC.originalHealth && friendColliderCCDistance < distance && cc.Team == friendColliderCC.Team)
 						{
 							distance = friendColliderCCDistance;
-							tempFriendCC = friendColliderCC;
+							nearestHurtAlly = friendColliderCC;
 						}
 					}
 				}
 			}
-			return tempFriendCC;
+			return nearestHurtAlly;
 		}
 		int CompareVehicleDistance(BasicVehicle a, BasicVehicle b)
 		{
@@ -1134,14 +1133,12 @@ namespace Invector.CharacterController
 		{
 			if (cc.isParachuting || cc.isMounted)
 				return;
-			Vector3 localVelocity = transform.InverseTransformDirection(agent.velocity);
 			// The agent halts for as long as an AgentStopToShoot pause is running.
 			agent.isStopped = stoppingToShoot;
 			if (agent.desiredVelocity.y > 0.25f)
 			{
 				cc.Prone(false);
 			}
-			Vector3 desiredLocalVelocity = transform.InverseTransformDirection(agent.desiredVelocity);
 			// Sprinting needs a move target farther than sprintDistance and no visible enemy. Each
 			// switch between sprint and run locks out the other for 1 s.
 			if (moveTarget != null && canSeeAttackTarget == false && Time.time > nextTimeToSprint && Vector3.Distance(moveTarget.transform.position, this.transform.position) > sprintDistance)
@@ -1309,7 +1306,7 @@ namespace Invector.CharacterController
 					fireDirection.z += UnityEngine.Random.Range(-aimAccuracy, aimAccuracy);
 					
 					ccHit = null;
-					if (Physics.Linecast(cc.basicShoot.firespot.transform.position, attackTarget.transform.position, out hit, sightlineIndex))
+					if (Physics.Linecast(cc.basicShoot.firespot.transform.position, attackTarget.transform.position, out hit, sightlineMask))
 					{
 						Debug.DrawLine(cc.basicShoot.firespot.transform.position, hit.point, Color.red, 1.0f);
 						ccHit = hit.transform.gameObject.GetComponentInParent<vThirdPersonController>();

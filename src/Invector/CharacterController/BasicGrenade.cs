@@ -53,7 +53,7 @@ namespace Invector.CharacterController
 
         public float tntBellBias = 1;
 
-        private int playerLayerIndex = 1 << 8; // player
+        private int playerLayerMask = 1 << 8; // player
 
         public EffectType typeOfExplosion;
 
@@ -152,7 +152,7 @@ namespace Invector.CharacterController
 
             main.scalingMode = ParticleSystemScalingMode.Hierarchy;
 
-            ps.transform.localScale = new Vector3(ps.transform.localScale.x, ps.transform.localScale.y, ps.transform.localScale.z) * scale;
+            ps.transform.localScale = ps.transform.localScale * scale;
 
         }
 
@@ -171,17 +171,17 @@ namespace Invector.CharacterController
             // The vehicle is searched upward first, then downward from the struck object.
             if (isSticky)
             {
-                BasicVehicle component = collision.gameObject.GetComponentInParent<BasicVehicle>();
+                BasicVehicle vehicle = collision.gameObject.GetComponentInParent<BasicVehicle>();
 
-                if (component == null)
+                if (vehicle == null)
                 {
-                    component = collision.gameObject.GetComponentInChildren<BasicVehicle>();
+                    vehicle = collision.gameObject.GetComponentInChildren<BasicVehicle>();
                 }
 
-                if (component != null)
+                if (vehicle != null)
                 {
-                    Debug.Log("TNT Sticking to " + component.gameObject.name);
-                    StickToTargetTransform(component.gameObject, collision);
+                    Debug.Log("TNT Sticking to " + vehicle.gameObject.name);
+                    StickToTargetTransform(vehicle.gameObject, collision);
 
                     // Once stuck, the grenade makes no further bounce sounds.
                     playSound = false;

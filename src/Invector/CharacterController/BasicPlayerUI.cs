@@ -140,9 +140,7 @@ public class BasicPlayerUI : MonoBehaviour {
 			var crateIcon = new GameObject ("Supply Crate Icon");
 			crateIcon.transform.parent = this.gameObject.transform;
 
-			// The chained assignment sets the Image sprite. crateImage ends up holding the sprite,
-			// not the Image.
-			var crateImage = crateIcon.AddComponent<Image> ().sprite = supplyCrateIcon;
+			crateIcon.AddComponent<Image> ().sprite = supplyCrateIcon;
 
 			supplyCrateIcons.Add (crateIcon);
 			// supplyCrates and supplyCrateIcons are filled together and indexed in step by
@@ -159,7 +157,7 @@ public class BasicPlayerUI : MonoBehaviour {
 			var depotIcon = new GameObject ("Vehicle Depot Icon");
 			depotIcon.transform.parent = this.gameObject.transform;
 
-			var crateImage = depotIcon.AddComponent<Image>().sprite = vehicleDepotIcon;
+			depotIcon.AddComponent<Image>().sprite = vehicleDepotIcon;
 
 			vehicleDepotIcons.Add (depotIcon);
 			// vehicleDepots and vehicleDepotIcons are filled together and indexed in step by
@@ -345,20 +343,20 @@ public class BasicPlayerUI : MonoBehaviour {
 
             var hudIcon = objectiveIcons[i].GetComponent<Image>();
 
-            var obj = objectiveContainer.transform.GetChild(i).gameObject.GetComponent<BasicObjective>();
+            var objective = objectiveContainer.transform.GetChild(i).gameObject.GetComponent<BasicObjective>();
 
             // Redraw the icon if the owner is different
-            if (obj.owner == OwnerEnum.Owner.NONE)
+            if (objective.owner == OwnerEnum.Owner.NONE)
             {
                 hudIcon.sprite = neutralIcon;
             }
 
-            if (obj.owner == OwnerEnum.Owner.ALLIED)
+            if (objective.owner == OwnerEnum.Owner.ALLIED)
             {
                 hudIcon.sprite = team0Icon.sprite;
             }
 
-            if (obj.owner == OwnerEnum.Owner.AXIS)
+            if (objective.owner == OwnerEnum.Owner.AXIS)
             {
                 hudIcon.sprite = team1Icon.sprite;
             }
@@ -394,10 +392,10 @@ public class BasicPlayerUI : MonoBehaviour {
 
 			var hudIcon = objectiveIconsText [i].GetComponent<TextMeshProUGUI> ();
 
-			var obj = objectiveContainer.transform.GetChild (i).gameObject.GetComponent<BasicObjective> ();
+			var objective = objectiveContainer.transform.GetChild (i).gameObject.GetComponent<BasicObjective> ();
 
 			// Redraw the name
-			hudIcon.text = obj.objectiveName + "\n" + (int)(Vector3.Distance(tpCam.transform.position, obj.transform.position)) + "m";
+			hudIcon.text = objective.objectiveName + "\n" + (int)(Vector3.Distance(tpCam.transform.position, objective.transform.position)) + "m";
 
 			// Remove everything besides the icon if off screen or not to have to draw
 			if (pos.z <= 0 || !drawObjectiveIconsText) {
@@ -433,8 +431,6 @@ public class BasicPlayerUI : MonoBehaviour {
         int seconds = ((int)timeRemaining - 60 * minutes) % 60;
         //Format Seconds
         string formattedSeconds = seconds <= 9 ? "0" + seconds : seconds.ToString();
-        //Turn Minutes into string
-        string showTimeinMinutes = minutes.ToString();
 
         //Output time into match timer
         timer.text = minutes.ToString() + ":" + formattedSeconds;
@@ -576,9 +572,9 @@ public class BasicPlayerUI : MonoBehaviour {
 				specialAbilityIconFill.color = Color.grey;
 			}
 
-			var grenadeTickDown = timeToNextSpecialAbility - Time.time;
+			var specialAbilityTickDown = timeToNextSpecialAbility - Time.time;
 
-			specialAbilityIconFill.fillAmount = 1f - (grenadeTickDown / specialAbilityRearmDelay);
+			specialAbilityIconFill.fillAmount = 1f - (specialAbilityTickDown / specialAbilityRearmDelay);
 
 			yield return new WaitForFixedUpdate();
 		}
@@ -771,15 +767,15 @@ public class BasicPlayerUI : MonoBehaviour {
 	{
 		yield return new WaitForSeconds (0f);
 		HealthImage.enabled = true;
-		var tempHitColor = HealthImage.color;
+		var tempHealthColor = HealthImage.color;
 		// Alpha is the time left until initTime, so the aura fades linearly from 1 to 0 over one
 		// second.
 		var initTime = Time.time + 1f;
 
 		while(initTime > Time.time)
 		{
-			tempHitColor.a = initTime - Time.time;
-			HealthImage.color = tempHitColor;
+			tempHealthColor.a = initTime - Time.time;
+			HealthImage.color = tempHealthColor;
 			yield return null;
 		}
 
