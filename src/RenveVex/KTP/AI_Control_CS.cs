@@ -97,7 +97,7 @@ namespace RenveVex.KTP
 				// vehicle instead of moving with it.
 				tempAgentObject = Instantiate (
 					                  navMeshAgentPrefab, transform.position,
-					                  transform.rotation, transform.parent.parent) as GameObject;
+					                  transform.rotation, transform.parent.parent);
 				navAgent = tempAgentObject.GetComponent<NavMeshAgent> ();
 			} else { // Make this components.
 				tempAgentObject = new GameObject ("AI_NavMeshAgent_Object");
@@ -237,7 +237,7 @@ namespace RenveVex.KTP
 			{ // Set the prefab.
 				tempAgentObject = Instantiate(
 						  navMeshAgentPrefab, transform.position,
-						  transform.rotation, transform.parent.parent) as GameObject;
+						  transform.rotation, transform.parent.parent);
 				navAgent = tempAgentObject.GetComponent<NavMeshAgent>();
 			}
 			else

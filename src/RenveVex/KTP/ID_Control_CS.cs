@@ -75,7 +75,7 @@ namespace RenveVex.KTP
             }
 
             // Instantiate Position Marker on the canvas.
-            GameObject thisUI = (GameObject)Instantiate(markerPrefab, Vector3.zero, Quaternion.identity, canvasObject.transform);
+            GameObject thisUI = Instantiate(markerPrefab, Vector3.zero, Quaternion.identity, canvasObject.transform);
 
             // Forces the marker's local scale to one under the canvas, whatever the canvas scale
             // is.

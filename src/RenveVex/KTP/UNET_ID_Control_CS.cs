@@ -123,7 +123,7 @@ namespace RenveVex.KTP
 				Debug.LogWarning ("Canvas for Position Marker cannot be found.");
 				return;
 			}
-			GameObject markerObject = (GameObject)Instantiate (markerPrefab, Vector3.zero, Quaternion.identity, canvasObject.transform);
+			GameObject markerObject = Instantiate (markerPrefab, Vector3.zero, Quaternion.identity, canvasObject.transform);
 			markerObject.transform.localScale = Vector3.one;
 			markerScript = markerObject.GetComponent <UNET_PosMarker_Control_CS> ();
 			// Setup.
@@ -175,7 +175,7 @@ namespace RenveVex.KTP
 		[Command]
 		public void CmdFire (Vector3 position, Quaternion rotation, Vector3 velocity)
 		{
-			GameObject projectileObject = (GameObject)Instantiate (fireScript.bulletPrefab, position, rotation);
+			GameObject projectileObject = Instantiate (fireScript.bulletPrefab, position, rotation);
 			UNET_Bullet_Nav_CS bulletNavScript = projectileObject.GetComponent <UNET_Bullet_Nav_CS> ();
 			bulletNavScript.attackForce = attackForce;
 			bulletNavScript.spawnerScript = spawnerScript;
