@@ -75,14 +75,14 @@ namespace RenveVex.KTP
             }
 
             // Instantiate Position Marker on the canvas.
-            GameObject thisUI = Instantiate(markerPrefab, Vector3.zero, Quaternion.identity, canvasObject.transform);
+            GameObject markerObject = Instantiate(markerPrefab, Vector3.zero, Quaternion.identity, canvasObject.transform);
 
             // Forces the marker's local scale to one under the canvas, whatever the canvas scale
             // is.
-            thisUI.transform.localScale = Vector3.one;
+            markerObject.transform.localScale = Vector3.one;
 
             // Set the reference of this tank to the PosMarker_Control_CS.
-            markerScript = thisUI.GetComponent<PosMarker_Control_CS>();
+            markerScript = markerObject.GetComponent<PosMarker_Control_CS>();
             markerScript.idScript = this;
             markerScript.targetTransform = storedTankProp.bodyTransform;
             markerScript.aiScript = storedTankProp.aiScript;
