@@ -195,8 +195,8 @@ namespace RenveVex.KTP
 			// Bearings are signed yaw from the camera forward, e.g. a point ahead-right at x=1,z=1
 			// gives +45; for right-click the reference is straight ahead.
 			if (direction != 2 && isTracking) {
-				Vector3 direction2 = Camera.main.transform.InverseTransformPoint (targetPos);
-				currentAng = Vector2.Angle (Vector2.up, new Vector2 (direction2.x, direction2.z)) * Mathf.Sign (direction2.x);
+				Vector3 localPos = Camera.main.transform.InverseTransformPoint (targetPos);
+				currentAng = Vector2.Angle (Vector2.up, new Vector2 (localPos.x, localPos.z)) * Mathf.Sign (localPos.x);
 			} else {
 				currentAng = 0;
 			}
@@ -213,8 +213,8 @@ namespace RenveVex.KTP
 				    || (targetTransform && newTransform == targetTransform)) {
 					continue; // if this tank is destroyed or has been locked, go back to FOR clause.
 				}
-				Vector3 direction2 = Camera.main.transform.InverseTransformPoint (newTransform.position);
-				float dirAng = Vector2.Angle (Vector2.up, new Vector2 (direction2.x, direction2.z)) * Mathf.Sign (direction2.x);
+				Vector3 localPos = Camera.main.transform.InverseTransformPoint (newTransform.position);
+				float dirAng = Vector2.Angle (Vector2.up, new Vector2 (localPos.x, localPos.z)) * Mathf.Sign (localPos.x);
 				float deltaAng = Mathf.Abs (Mathf.DeltaAngle (dirAng, currentAng));
 				// Tanks on the requested side compete for the smallest bearing change; the
 				// farthest tank on the other side is kept as a wrap-around fallback.
@@ -408,8 +408,8 @@ namespace RenveVex.KTP
 				thisRigidbody = gameObject.AddComponent <Rigidbody> ();
 				thisRigidbody.mass = 100;
 			}
-			Vector3 force2 = new Vector3 (Random.Range (0, 1.0f), 0, Random.Range (0, 1.0f));
-			thisRigidbody.AddForceAtPosition (thisTransform.up * 500, thisTransform.position + force2, ForceMode.Impulse);
+			Vector3 forceOffset = new Vector3 (Random.Range (0, 1.0f), 0, Random.Range (0, 1.0f));
+			thisRigidbody.AddForceAtPosition (thisTransform.up * 500, thisTransform.position + forceOffset, ForceMode.Impulse);
 
 			if (idScript.isLocalPlayer) {
 				if (markerImage) {
