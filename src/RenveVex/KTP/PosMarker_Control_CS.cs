@@ -85,42 +85,42 @@ namespace RenveVex.KTP
 			var upperValue = upperOffset * Screen.height / canvasScaler.referenceResolution.y;
 			var sideValue = sideOffset * Screen.width / canvasScaler.referenceResolution.x;
 			var distance = Vector3.Distance(Camera.main.transform.position, targetTransform.position);
-			var posA = Camera.main.WorldToScreenPoint (targetTransform.position);
+			var screenPos = Camera.main.WorldToScreenPoint (targetTransform.position);
 			Quaternion rot;
-			if (posA.z > 0) { // The target is in front of the Camera.
-				posA.z = 100;
+			if (screenPos.z > 0) { // The target is in front of the Camera.
+				screenPos.z = 100;
 
-				if (posA.x < 0) { // The target is out of the readable range to the left.
-					posA.x = sideValue;
+				if (screenPos.x < 0) { // The target is out of the readable range to the left.
+					screenPos.x = sideValue;
 					// Lerp clamps the ratio: 0 m gives 20% of screen height, 128 m gives 55%, 256
 					// m or more gives 90%.
-					posA.y = Screen.height * Mathf.Lerp(0.20f, 0.90f, distance / 256); // Move up as the target is far.
+					screenPos.y = Screen.height * Mathf.Lerp(0.20f, 0.90f, distance / 256); // Move up as the target is far.
 					rot = leftRot;
-				} else if (posA.x > Screen.width) { // The target is out of the readable range to the right.
-					posA.x = Screen.width - sideValue;
-					posA.y = Screen.height * Mathf.Lerp(0.20f, 0.90f, distance / 256); // Move up as the target is far.
+				} else if (screenPos.x > Screen.width) { // The target is out of the readable range to the right.
+					screenPos.x = Screen.width - sideValue;
+					screenPos.y = Screen.height * Mathf.Lerp(0.20f, 0.90f, distance / 256); // Move up as the target is far.
 					rot = rightRot;
 				} else { // The target is in the readable range.
 					// On-screen targets keep only their x; y is pinned below the top edge.
-					posA.y = Screen.height - upperValue;
+					screenPos.y = Screen.height - upperValue;
 					rot = initialRot;
 				}
 			} else { // The target is behind the Camera.
-				posA.z = -100;
+				screenPos.z = -100;
 
 				// Behind the camera the projected x comes out mirrored, so the right half maps to
 				// the left edge.
-				if (posA.x > Screen.width * 0.5f) { // The marker is near the left side.
-					posA.x = sideValue;
+				if (screenPos.x > Screen.width * 0.5f) { // The marker is near the left side.
+					screenPos.x = sideValue;
 					rot = leftRot;
 				} else { // The marker is near the right side.
-					posA.x = Screen.width - sideValue;
+					screenPos.x = Screen.width - sideValue;
 					rot = rightRot;
 				}
-				posA.y = Screen.height * Mathf.Lerp(0.20f, 0.90f, distance / 256); // Move up as the target is far.
+				screenPos.y = Screen.height * Mathf.Lerp(0.20f, 0.90f, distance / 256); // Move up as the target is far.
 			}
 
-			thisTransform.SetPositionAndRotation (posA, rot);
+			thisTransform.SetPositionAndRotation (screenPos, rot);
 		}
 	}
 }
