@@ -103,38 +103,38 @@ namespace RenveVex.KTP
 
 			float targetDist = Vector3.Distance (Camera.main.transform.position, targetTransform.position);
 			Vector3 posVector = Camera.main.WorldToScreenPoint (targetTransform.position);		// Use "posVector.x and .y", as the screen pos. .z as the world distance.
-			Quaternion rotVector;
+			Quaternion rotation;
 			if (posVector.z > 0) {
 				posVector.z = 100;
 				if (posVector.x < 0) {
 					// Left side.
 					posVector.x = emphasizedSideOffset;
 					posVector.y = Screen.height * Mathf.Lerp (0.2f, 0.9f, targetDist / 256);
-					rotVector = leftRot;
+					rotation = leftRot;
 				} else if (posVector.x > Screen.width) {
 					// Right side.
 					posVector.x = Screen.width - emphasizedSideOffset;
 					posVector.y = Screen.height * Mathf.Lerp (0.2f, 0.9f, targetDist / 256);
-					rotVector = rightRot;
+					rotation = rightRot;
 				} else {
 					posVector.y = Screen.height - emphasizedUpperOffset;	// For upper.
-					rotVector = initialRot;
+					rotation = initialRot;
 				}
 			} else {
 				posVector.z = -100;
 				if (posVector.x > Screen.width * 0.5f) {
 					// Left side.
 					posVector.x = emphasizedSideOffset;
-					rotVector = leftRot;
+					rotation = leftRot;
 				} else {
 					// Right side.
 					posVector.x = Screen.width - emphasizedSideOffset;
-					rotVector = rightRot;
+					rotation = rightRot;
 				}
 				posVector.y = Screen.height * Mathf.Lerp (0.2f, 0.9f, targetDist / 256);
 			}
 			// Adjust the real position and angle.
-			thisTransform.SetPositionAndRotation (posVector, rotVector);
+			thisTransform.SetPositionAndRotation (posVector, rotation);
 		}
 	}
 }
