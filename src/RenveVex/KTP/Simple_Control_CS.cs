@@ -140,8 +140,7 @@ namespace RenveVex.KTP
 				return; // Do not move or rotate.
 			}
 
-			Vector3 tempVector = bodyTransform.forward;
-			bodyRigidbody.MovePosition(bodyTransform.position + tempVector 
+			bodyRigidbody.MovePosition(bodyTransform.position + bodyTransform.forward 
 				* maxSpeed * currentSpeedRate * Time.fixedDeltaTime);
 			bodyRigidbody.MoveRotation (bodyTransform.rotation * Quaternion.Euler (0, turnSpeed * currentTurnRate * Time.fixedDeltaTime, 0));
 		}
