@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine.AI;
 namespace RenveVex.KTP
 {
-	public partial class AI_Control_CS : MonoBehaviour 
+	public class AI_Control_CS : MonoBehaviour 
 	{
 
 		[Header ("AI settings")]

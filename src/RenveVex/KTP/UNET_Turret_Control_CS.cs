@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace RenveVex.KTP
 {
-	public partial class UNET_Turret_Control_CS : MonoBehaviour
+	public class UNET_Turret_Control_CS : MonoBehaviour
 	{
 
 		[Tooltip ("Assign the 'Gun_Camera'.")]

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace RenveVex.KTP
 {
-	public partial class UNET_Wheel_Rotate_CS : MonoBehaviour
+	public class UNET_Wheel_Rotate_CS : MonoBehaviour
 	{
 		bool isLeft;
 		Rigidbody thisRigidbody;

@@ -3,7 +3,7 @@ using UnityEngine;
 // このスクリプトは、シンプルなカメラのコントローラです。
 namespace RenveVex.PTS
 {
-    public partial class PTS_Simple_Camera_CS : MonoBehaviour
+    public class PTS_Simple_Camera_CS : MonoBehaviour
     {
         private Transform thisTransform;
         private Transform childTransform;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace RenveVex.PTS
 {
-	public partial class PTS_Wheel_Resize_CS : MonoBehaviour
+	public class PTS_Wheel_Resize_CS : MonoBehaviour
 	{
 		/// <summary>
 		/// Sizes at or below 1 grow back to full scale; larger sizes shrink back to it.
