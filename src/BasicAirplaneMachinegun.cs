@@ -27,7 +27,7 @@ public class BasicAirplaneMachinegun : MonoBehaviour
  
  
     private AudioSource weaponAudio;
-    private int playerLayerIndex = 1 << 8;
+    private int playerLayerMask = 1 << 8;
     private float timeToNextFire;
     private float timeSinceLastShot;
     private GameObject firespot;

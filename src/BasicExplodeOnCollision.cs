@@ -23,7 +23,7 @@ public class BasicExplodeOnCollision : MonoBehaviour
     internal vThirdPersonController damageSource;
  
  
-    private int playerLayerIndex = 1 << 8;
+    private int playerLayerMask = 1 << 8;
     private Collider collider;
     private Rigidbody rb;
     private bool exploded = false;
@@ -82,7 +82,7 @@ public class BasicExplodeOnCollision : MonoBehaviour
     {
         exploded = true;
         List<vThirdPersonController> affected = new List<vThirdPersonController>();
-        int count = Physics.OverlapSphereNonAlloc(transform.position, radius, results, playerLayerIndex);
+        int count = Physics.OverlapSphereNonAlloc(transform.position, radius, results, playerLayerMask);
  
         // A character has many colliders, such as ragdoll parts, so it is added once and damaged
         // only once.

@@ -10,7 +10,7 @@ using Invector.CharacterController;
 /// </summary>
 public class BasicExplosion : MonoBehaviour {
     private static BasicExplosion instance;
-    static int playerLayerIndex = 1 << 8;
+    static int playerLayerMask = 1 << 8;
     private int samplesPerFrame = 8;
     /// <summary>
     /// Non-alloc query buffers; a sphere that overlaps more colliders than a buffer holds silently
@@ -83,7 +83,7 @@ public class BasicExplosion : MonoBehaviour {
 
         // The results buffer is reused without clearing, so stale entries from older explosions
         // can reach the loop; the distance check below filters those out.
-        Physics.OverlapSphereNonAlloc(source.transform.position, radius, results, playerLayerIndex);
+        Physics.OverlapSphereNonAlloc(source.transform.position, radius, results, playerLayerMask);
         for (int i = 0; i < results.Length; i++) {
             if (results[i] == null) {
                 continue;

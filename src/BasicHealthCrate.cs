@@ -12,7 +12,7 @@ public class BasicHealthCrate : MonoBehaviour {
     public float delay = 10.0f;
     public float healAmount = 25.0f;
     public Animator anim;
-    int playerLayerIndex = 1 << 8;
+    int playerLayerMask = 1 << 8;
     private float timeToNextHeal;
     private bool playAnim;
     private bool atLeastOneFound;
@@ -24,7 +24,7 @@ public class BasicHealthCrate : MonoBehaviour {
     private void ApplyHealth() {
         if(Time.time > timeToNextHeal) {
             // One character with several colliders on this layer is healed once per collider.
-            Collider[] cols = Physics.OverlapSphere(transform.position, radius, playerLayerIndex);
+            Collider[] cols = Physics.OverlapSphere(transform.position, radius, playerLayerMask);
             foreach(Collider col in cols) {
                 atLeastOneFound = true;
                 // Assumes every collider on the player layer has a controller parent; one without

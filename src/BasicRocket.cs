@@ -26,7 +26,7 @@ public class BasicRocket : MonoBehaviour
 
     public float gravityScale = 1;
 
-    private int playerLayerIndex = 1 << 8; // player
+    private int playerLayerMask = 1 << 8; // player
 
     private Invector.CharacterController.vThirdPersonController damageSource;
 

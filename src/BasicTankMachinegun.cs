@@ -48,7 +48,7 @@ public class BasicTankMachinegun : MonoBehaviour {
     /// <summary>
     /// Kept as the stored value 256.
     /// </summary>
-    int playerLayerIndex = 256;//This is "player" in the list of layers, but for some reason this is the correct number. 
+    int playerLayerMask = 256;//This is "player" in the list of layers, but for some reason this is the correct number. 
 
     private float timeToNextFire = 0f;
 

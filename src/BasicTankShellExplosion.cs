@@ -12,7 +12,7 @@ public class BasicTankShellExplosion : MonoBehaviour
     /// <summary>
     /// Bit mask for layer 8: 1 &lt;&lt; 8 = 256.
     /// </summary>
-    private int playerLayerIndex = 1 << 8;  // Bit shift the index of the Player layer (8) to get a bit mask
+    private int playerLayerMask = 1 << 8;  // Bit shift the index of the Player layer (8) to get a bit mask
     private Collider[] colliders = new Collider[256];
 
     public void Explode()
