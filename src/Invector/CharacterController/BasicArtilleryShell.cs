@@ -120,16 +120,16 @@ namespace Invector.CharacterController
 
             foreach (var unit in units)
             {
-                var hit = unit.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
+                var vehicle = unit.GetComponentInParent<RenveVex.KTP.Damage_Control_CS>();
 
-                if (hit)
+                if (vehicle)
                 {
-                    if (!hit.ShouldTakeDamage(damageSource))
+                    if (!vehicle.ShouldTakeDamage(damageSource))
                     {
                         return;
                     }
 
-                    hit.Get_Damage(((radius - Vector3.Distance(transform.position, unit.transform.position)) / radius), damageSource);
+                    vehicle.Get_Damage(((radius - Vector3.Distance(transform.position, unit.transform.position)) / radius), damageSource);
                 }
             }
         }
