@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
  
-public partial class AirplaneBombingRun : MonoBehaviour
+public class AirplaneBombingRun : MonoBehaviour
 {
     public float lifetime = 60;
     public GameObject nose;

@@ -2,7 +2,7 @@ using Invector.CharacterController;
 using UnityEngine;
 using UnityEngine.AI;
  
-public partial class AirplaneStrafingRun : MonoBehaviour
+public class AirplaneStrafingRun : MonoBehaviour
 {
     public GameObject nose;
     public float lifetime = 60;

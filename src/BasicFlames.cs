@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class BasicFlames : MonoBehaviour
+public class BasicFlames : MonoBehaviour
 {
     private float damage;
     private Invector.CharacterController.vThirdPersonController damageSource;

@@ -2,7 +2,7 @@ using Invector.CharacterController;
 using UnityEngine;
 using UnityEngine.AI;
  
-public partial class BasicSuicidePlane : MonoBehaviour
+public class BasicSuicidePlane : MonoBehaviour
 {
  
     public float lifetime = 60;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
  
-public partial class BasicV2Rocket : MonoBehaviour
+public class BasicV2Rocket : MonoBehaviour
 {
  
     public float lifetime = 60;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public partial class CommandFollowNodeEffect : MonoBehaviour
+public class CommandFollowNodeEffect : MonoBehaviour
 {
     MeshRenderer meshRenderer;
     public float speed = 10f;

@@ -6,7 +6,7 @@ using UnityEngine.AI;
 
 namespace Invector.CharacterController
 {
-	public partial class BasicBotController : MonoBehaviour
+	public class BasicBotController : MonoBehaviour
 	{
 		#region Variables
 		protected NavMeshAgent agent;
